@@ -1,0 +1,9 @@
+using Twaddle.Interface;
+
+namespace Twaddle.UI.OAuth
+{
+    interface INonceGenerator : IDependency
+    {
+        string Generate();
+    }
+}

@@ -1,0 +1,33 @@
+using System.Drawing;
+
+namespace Twaddle.UI.Utilities
+{
+	public static class LinearGradientBrush
+	{
+		/// <summary>
+		/// Builds a 1-pixel-wide vertical gradient that the brush tiles horizontally.
+		/// </summary>
+		public static TextureBrush HorizontalGradientBrush(Color top, Color bottom, int height)
+		{
+			// This is rows per unit of colour change. For example, height 100 with R going 0 to
+			// 200 gives 0.5, so row 50 gets R = 100. When the channels are equal, the division
+			// yields infinity and the channel stays constant.
+			double step_redPercent = height / ((double)(bottom.R - (double)top.R));
+			double step_greenPercent = height / ((double)(bottom.G - (double)top.G));
+			double step_bluePercent = height / ((double)(bottom.B - (double)top.B));
+
+			Bitmap bBackground = new Bitmap(1, height);
+			
+			for(int i = 0; i < height; i++)
+			{
+				int r = top.R + (int)(i/step_redPercent);
+				int g = top.G + (int)(i/step_greenPercent);
+				int b = top.B + (int)(i/step_bluePercent);
+
+				bBackground.SetPixel(0, i, System.Drawing.Color.FromArgb(r, g, b));
+			}
+
+			return new TextureBrush(bBackground);
+		}
+	}
+}

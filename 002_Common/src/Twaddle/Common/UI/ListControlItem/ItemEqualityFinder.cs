@@ -1,0 +1,27 @@
+namespace Twaddle.Common.UI.ListControlItem
+{
+    /// <summary>
+    /// Holds a value to compare list items against by equality; Tag can be replaced between
+    /// searches so one instance serves many lookups.
+    /// </summary>
+    public class ItemEqualityFinder<T>
+    {
+        private T fTag;
+
+        public ItemEqualityFinder() 
+        {
+            fTag = default(T);
+        }
+
+        public ItemEqualityFinder(T tag) 
+        { 
+            fTag = tag; 
+        }
+
+        public T Tag
+        {
+            set { fTag = value; }
+            get { return fTag; }
+        }
+    }
+}

@@ -1,0 +1,77 @@
+using System;
+using Twaddle.Common.UI.Controls;
+
+namespace Twaddle.Common.UI
+{
+    /// <summary>
+    /// Identifies a status by key and creation time, and orders such entries by creation time
+    /// alone.
+    /// </summary>
+    public class StatusListControlItemInfo : IComparable<StatusListControlItemInfo>
+    {
+        private long fKey;
+        private DateTime fCreated;
+
+        public StatusListControlItemInfo(long key, DateTime created)
+        {
+            fKey = key;
+            fCreated = created;
+        }
+
+        #region Properties
+
+        public Int64 Key
+        {
+            get { return fKey; }
+            set { fKey = value; }
+        }
+
+        public DateTime Created
+        {
+            get { return fCreated; }
+            set { fCreated = value; }
+        }
+
+        #endregion
+
+        #region Override
+
+        public override bool Equals(object obj)
+        {
+            StatusListControlItemInfo rhs = obj as StatusListControlItemInfo;
+
+            bool rez = false;
+            if (rhs != null)
+            {
+                // Equal only when both key and time match, yet CompareTo returns 0 for equal times
+                // alone.
+                rez = fKey == rhs.Key && fCreated == rhs.Created;
+            }
+            else
+            {
+                rez = base.Equals(obj);
+            }
+
+            return rez;
+        }
+
+        public override int GetHashCode()
+        {
+            // Returns the identity hash, so two equal instances usually hash apart; do not use
+            // them as dictionary or set keys by value.
+            return base.GetHashCode();
+        }
+
+        #endregion
+
+        #region IComparable<StatusListControlItemInfo> Members
+
+        public int CompareTo(StatusListControlItemInfo other)
+        {
+            // Throws when other is null.
+            return Created.CompareTo(other.Created);
+        }
+
+        #endregion
+    }
+}

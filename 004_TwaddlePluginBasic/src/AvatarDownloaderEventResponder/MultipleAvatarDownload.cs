@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using Twaddle.Interface;
+
+namespace Twaddle.Plugin.Basic.AvatarDownloaderEventResponder
+{
+    /// <summary>
+    /// Fetches several avatars as one queued command and reports each download's outcome
+    /// separately.
+    /// </summary>
+    public class MultipleAvatarDownload : ICommand<List<DownloadInfo>>
+    {
+        private List<DownloadInfo> fDownloads = new List<DownloadInfo>();
+
+        public void AddRequest(long userId, Uri url)
+        {
+            fDownloads.Add(new DownloadInfo(userId, url));
+        }
+
+        #region ICommand<List<DownloadInfo>> Members
+
+        /// <summary>
+        /// Built from every queued user id, e.g. users 5 and 9 give "MultipleAvatarDownload_5_9_".
+        /// </summary>
+        public string Id
+        {
+            get
+            {
+                StringBuilder sb = new StringBuilder("MultipleAvatarDownload_");
+
+                foreach(DownloadInfo di in fDownloads)
+                {
+                    sb.Append(String.Format("{0}_", di.UserId));
+                }
+
+                return sb.ToString();
+            }
+        }
+
+        /// <summary>
+        /// Returns false if any single download failed, but every request, failed ones too, is
+        /// still added to result.
+        /// </summary>
+        public bool Perform(out List<DownloadInfo> result)
+        {
+            bool allSuccess = true;
+
+            result = new List<DownloadInfo>();
+
+            GetImage getImageCommand;
+            byte[] data;
+
+            foreach (DownloadInfo req in fDownloads)
+            {
+                getImageCommand = new GetImage(req.URL.ToString());
+                data = null;
+                // Data is stored even on failure, so callers should look at Success before using
+                // it.
+                req.Success = getImageCommand.Perform(out data);
+                req.Data = data;
+                if (!req.Success)
+                {
+                    allSuccess = false;
+                }
+                result.Add(req);
+            }
+
+            return allSuccess;
+        }
+
+        public bool RequiresNetwork
+        {
+            get { return true; }
+        }
+
+        #endregion
+    }
+}

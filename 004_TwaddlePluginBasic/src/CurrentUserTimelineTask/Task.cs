@@ -1,0 +1,81 @@
+using System.Collections.Generic;
+using Twaddle.Interface;
+using Twaddle.Interface.Twitter;
+using Twaddle.Common.Relationship;
+using Twaddle.Common.Repository;
+
+namespace Twaddle.Plugin.Basic.CurrentUserTimelineTask
+{
+    /// <summary>
+    /// Background refresh for the signed-in user's own posts: fetches posts newer than the stored
+    /// high-water id and stores only ones not already linked to this timeline.
+    /// </summary>
+    public class Task : ITask
+    {
+        private const string kLastFetched = "CurrentUserTimeline_LastFetchedItem";
+
+        private IDependencyResolver fResolver;
+        private IUserInfo fUserInfo;
+        private IAppSettings fAppSettings;
+        private IDatabaseFactory fDBFactory;
+        private IEventSink fSink;
+
+        public Task(IDependencyResolver resolver)
+        {
+            fResolver = resolver;
+            fUserInfo = fResolver.Resolve<IUserInfo>();
+            fAppSettings = fResolver.Resolve<IAppSettings>();
+            fDBFactory = fResolver.Resolve<IDatabaseFactory>();
+            fSink = fResolver.Resolve<IEventSink>();
+        }
+
+        public void Perform()
+        {
+            string oauthToken = fUserInfo.OAuthToken;
+            string oauthSecret = fUserInfo.OAuthSecret;
+
+            int count = fAppSettings.Get<int>("StatusesToDisplay", 20);
+            // Without both OAuth values nothing is fetched and the stored last-fetched id is left
+            // unchanged.
+            if (!string.IsNullOrEmpty(oauthToken) && !string.IsNullOrEmpty(oauthSecret))
+            {
+                // -1 is the default when no fetch has been recorded yet.
+                long lastFetchedStatusId = fAppSettings.Get<long>(kLastFetched, -1);
+                Command FetchLatestStatusesCommandAction = new Command(fResolver, oauthToken, oauthSecret, fUserInfo.Id, count, lastFetchedStatusId);
+                IStatus[] statuses = null;
+                if (FetchLatestStatusesCommandAction.Perform(out statuses) && statuses != null)
+                {
+                    List<IStatus> newStatuses = new List<IStatus>();
+                    // Sorting puts the new statuses into the order the stores and event listeners
+                    // receive them.
+                    System.Array.Sort(statuses);
+                    // The manager is given twice the display count, e.g. 40 when StatusesToDisplay
+                    // is 20.
+                    IRelationshipManager<IStatus> strm = RelationshipFactory.CurrentUserTimeLineStatusManager(fDBFactory, count * 2);
+                    foreach (IStatus status in statuses)
+                    {
+                        if (!strm.Exists(status))
+                        {
+                            newStatuses.Add(status);
+                        }
+                        // The high-water mark advances over every fetched status, including ones
+                        // already stored, so they are not asked for again.
+                        lastFetchedStatusId = System.Math.Max(status.Id, lastFetchedStatusId);
+                    }
+                    // The mark is saved before the new statuses are written, so a failure while
+                    // storing them still moves the mark forward.
+                    fAppSettings.Set<long>(kLastFetched, lastFetchedStatusId);
+                    // Repository, relationship links and listeners are touched only when something
+                    // new arrived.
+                    if (newStatuses.Count > 0)
+                    {
+                        IStatusRepository sr = RepositoryFactory.StatusRespository(fDBFactory);
+                        sr.UpdateStatusList(newStatuses);
+                        strm.BulkCreate(newStatuses.ToArray());
+                        fSink.OnStatusesForUserUpdated(fUserInfo.User, newStatuses);
+                    }
+                }
+            }
+        }
+    }
+}

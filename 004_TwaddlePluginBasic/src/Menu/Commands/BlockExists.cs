@@ -1,0 +1,68 @@
+using System.Net;
+using Twaddle.Interface;
+using Twaddle.Common.Twitter.Types;
+
+namespace Twaddle.Plugin.Basic.Menu.Commands
+{
+    public class BlockExists : ICommand<bool>
+    {
+        private const string kUrlFormat = "http://api.twitter.com/1/blocks/exists.xml";
+
+        private IDependencyResolver fResolver;
+
+        private IHttpRequestContent fContent;
+        
+        private string fToken;
+        private string fSecret;
+        private string fId;
+
+        public BlockExists(IDependencyResolver resolver, long userId, string token, string secret)
+        {
+            fResolver = resolver;
+            fToken = token;
+            fSecret = secret;
+
+            // The user_id parameter is added once here, so each instance checks exactly one user
+            // and is not meant to be reused for another.
+            fContent = fResolver.Resolve<IHttpRequestContent>();
+            fContent.AddParameter("user_id", userId.ToString());
+
+            fId = string.Format("BlockExists_{0}", userId);
+        }
+
+        #region ICommand Members
+
+        public string Id
+        {
+            get { return fId; }
+        }
+
+        public bool Perform(out bool result)
+        {
+            // Defaults to "blocked"; only a WebException from the request flips it to false, so
+            // any response without an exception counts as a block existing.
+            result = true;
+
+            var oauth = fResolver.Resolve<IOAuth>();
+            try
+            {
+                oauth.Request(new System.Uri(kUrlFormat), HTTPVerb.GET, fToken, fSecret, null, fContent);
+            }
+            catch (WebException)
+            {
+                result = false;
+            }            
+
+            // Always reports success, even when the request threw, so the queue's success callback
+            // runs with the block status in either case.
+            return true;
+        }
+
+        public bool RequiresNetwork
+        {
+            get { return true; }
+        }
+
+        #endregion
+    }
+}
