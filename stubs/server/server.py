@@ -344,7 +344,7 @@ def block_exists(me, q, m):
 
 
 def block_create(me, q, m):
-    u = need_user(q, m.group(1))
+    u = need_user(q, m and m.group(1))
     BLOCKS.add((me['id'], u['id']))
     unfollow_both(me['id'], u['id'])
     return user_xml(u, me, True)
@@ -361,7 +361,7 @@ def blocking(me, q, m):
 
 
 def report_spam(me, q, m):
-    return block_create(me, q, m)
+    return block_create(me, q, None)
 
 
 def dm_list(me, q, m):
@@ -533,6 +533,9 @@ class Handler(BaseHTTPRequestHandler):
                 reply = self.answer(host, u.path, url, params, body)
             except ValueError:
                 reply = (400, doc('<hash>\n%s\n%s\n</hash>' % (el('request', u.path), el('error', 'Invalid parameter'))))
+            except Exception as e:
+                self.log_message('failed: %r', e)
+                reply = (500, 'Internal error', 'text/plain')
         self.send(*reply)
 
     do_POST = do_DELETE = do_PUT = do_HEAD = do_GET
@@ -553,7 +556,7 @@ class Handler(BaseHTTPRequestHandler):
             if not re.match(r'(?i)(https?|ftp)://[^\s/]+\.', longurl):
                 return 400, 'Error: Please enter a valid URL to shorten', 'text/plain'
             if longurl not in SHORT:
-                SHORT[longurl] = base36(60000 + len(SHORT))
+                SHORT[longurl] = base36(60000 + len(SHORT) // 2)
                 SHORT[SHORT[longurl]] = longurl
             return 200, 'http://is.gd/' + SHORT[longurl], 'text/plain; charset=utf-8'
         if host == 'is.gd' and path[1:] in SHORT:
