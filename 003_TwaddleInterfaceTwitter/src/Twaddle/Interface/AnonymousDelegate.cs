@@ -1,0 +1,4 @@
+namespace Twaddle.Interface
+{
+	public delegate void AnonymousDelegate();
+}

@@ -1,0 +1,9 @@
+namespace Twaddle.Interface
+{
+	public interface ICursorManager
+	{
+		void Show();
+		void Hide();
+		bool IsVisible { get; }
+	}
+}

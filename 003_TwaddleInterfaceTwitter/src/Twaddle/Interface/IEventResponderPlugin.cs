@@ -1,0 +1,7 @@
+namespace Twaddle.Interface
+{
+	public interface IEventResponderPlugin : IPlugin
+	{
+		void Initialise(IDependencyResolver resolver);
+	}
+}

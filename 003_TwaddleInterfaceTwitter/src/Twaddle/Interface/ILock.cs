@@ -1,0 +1,9 @@
+namespace Twaddle.Interface
+{
+	public interface ILock
+	{
+		void Set();
+		void Reset();
+		void Wait();
+	}
+}
