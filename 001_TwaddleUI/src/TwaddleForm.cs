@@ -84,10 +84,10 @@ namespace Twaddle.UI
          Twaddle.Interface.IDependencyResolver resolver = Twaddle.UI.MiniDI.Container.Resolver;
          using (var factory = resolver.Resolve<Twaddle.Interface.IImageFactory>())
          {
-           this.fIconItemPost = new IconBarItem(resolver, factory.TransparentImage("IconBar\\post.png", Twaddle.Interface.PathBase.Application));
-           this.fIconItemSettings = new IconBarItem(resolver, factory.TransparentImage("IconBar\\settings.png", Twaddle.Interface.PathBase.Application));
-           this.ucIconBar.Background = new Bitmap(factory.Image("IconBar\\background.png", Twaddle.Interface.PathBase.Application));
-           this.ucIconBar.ExpanderImage = new Bitmap(factory.Image("IconBar\\expander.png", Twaddle.Interface.PathBase.Application));
+           this.fIconItemPost = new IconBarItem(resolver, factory.TransparentImage("IconBar\\post.png", Twaddle.Interface.PathBase.ApplicationWorkingDirectory));
+           this.fIconItemSettings = new IconBarItem(resolver, factory.TransparentImage("IconBar\\settings.png", Twaddle.Interface.PathBase.ApplicationWorkingDirectory));
+           this.ucIconBar.Background = new Bitmap(factory.Image("IconBar\\background.png", Twaddle.Interface.PathBase.ApplicationWorkingDirectory));
+           this.ucIconBar.ExpanderImage = new Bitmap(factory.Image("IconBar\\expander.png", Twaddle.Interface.PathBase.ApplicationWorkingDirectory));
          }
          this.ucIconBar.AddItem(fIconItemPost);
          this.ucIconBar.AddItem(fIconItemSettings);

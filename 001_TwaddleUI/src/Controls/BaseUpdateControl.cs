@@ -639,12 +639,12 @@ namespace Twaddle.UI.Controls
         /// </summary>
         public Image GetIcon(long key)
         {
-            return fImageFactory.Image(string.Format("AvatarCache/{0}", key), PathBase.PublicData);
+            return fImageFactory.Image(string.Format("AvatarCache/{0}", key), PathBase.ApplicationWorkingDirectory);
         }
         
         public IImage GetAttributeIcon(string id)
         {
-            return fImageFactory.TransparentImage(id, PathBase.ResourceData);
+            return fImageFactory.TransparentImage(id, PathBase.ContentDirectory);
         }
         
         public bool CallerMustDisposeIcon

@@ -46,8 +46,8 @@ namespace Twaddle.UI.Controls
 			// factory is disposed.
 			using (var imageFactory = Resolver.Resolve<IImageFactory>())
 			{
-				ucIconBar.Background = new Bitmap(imageFactory.Image(@"IconBar\background.png", PathBase.Ui));
-				ucIconBar.ExpanderImage = new Bitmap(imageFactory.Image(@"IconBar\expander.png", PathBase.Ui));
+				ucIconBar.Background = new Bitmap(imageFactory.Image(@"IconBar\background.png", PathBase.ApplicationWorkingDirectory));
+				ucIconBar.ExpanderImage = new Bitmap(imageFactory.Image(@"IconBar\expander.png", PathBase.ApplicationWorkingDirectory));
 			}
 		}
 

@@ -466,7 +466,7 @@ namespace Twaddle.UI.Controls
                 {
                     IStatus status = fResolver.Resolve<ICache<long, IStatus>>().Fetch(item.Tag.Key);
 
-                    ICollection<MenuItem> contextMenu = fResolver.Resolve<IMenuItemFactory>().Items(MenuLocation.Status, status);
+                    ICollection<MenuItem> contextMenu = fResolver.Resolve<IMenuItemFactory>().Items(MenuLocation.SoftKey, status);
                     if (contextMenu != null)
                     {
                         foreach (MenuItem cmItem in contextMenu)
@@ -835,7 +835,7 @@ namespace Twaddle.UI.Controls
 
                 if (node != null)
                 {
-                    menuItems = resolver.Resolve<IMenuItemFactory>().Items(MenuLocation.Item, status);
+                    menuItems = resolver.Resolve<IMenuItemFactory>().Items(MenuLocation.Context, status);
                 }
             }
 

@@ -84,7 +84,7 @@ namespace Twaddle.UI.Controls
 			get
 			{
 				using(IImageFactory factory = this.Resolver.Resolve<IImageFactory>())
-				{	return factory.TransparentImage(@"IconBar\post.png", PathBase.EntryDirectory);	}
+				{	return factory.TransparentImage(@"IconBar\post.png", PathBase.ApplicationWorkingDirectory);	}
 			}
 		}
 		
@@ -143,13 +143,13 @@ namespace Twaddle.UI.Controls
 				// field.
 				item = new StatusListControlItem(this, this, this, user.Id, user.ScreenName, Text.ReplaceHTMLEntities(replyText), replyStatus.CreatedAt, Status.DetermineAttributes(replyStatus));
 				item.Tag = new StatusListControlItemInfo(replyStatus.Id, replyStatus.CreatedAt);
-				MenuCreator = new DirectMessageMenuCreator(Resolver, MenuLocation.Status, true);
+				MenuCreator = new DirectMessageMenuCreator(Resolver, MenuLocation.Context, true);
 			} else {
 				item = new StatusListControlItem(this, this, this, user.Id, user.ScreenName, Text.ReplaceHTMLEntities(replyMessage.Text), replyMessage.CreatedAt, DirectMessage.DetermineAttributes(replyMessage, true));
 				item.Tag = new StatusListControlItemInfo(replyMessage.Id, replyMessage.CreatedAt);
-				// MenuLocation.Status is used for both branches. The false flag makes the menu
+				// MenuLocation.Context is used for both branches. The false flag makes the menu
 				// resolve the key as a direct message.
-				MenuCreator = new DirectMessageMenuCreator(Resolver, MenuLocation.Status, false);
+				MenuCreator = new DirectMessageMenuCreator(Resolver, MenuLocation.Context, false);
 			}
 			
 			Init(initialContent, new IStatusListControlItem[]{item});		            						

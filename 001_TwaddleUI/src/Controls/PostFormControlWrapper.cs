@@ -37,7 +37,7 @@ namespace Twaddle.UI.Controls
                 // handed out.
                 using (IImageFactory ifac = Container.Resolver.Resolve<IImageFactory>())
                 {
-                    return ifac.TransparentImage(@"IconBar\post.png", PathBase.WorkerPath);
+                    return ifac.TransparentImage(@"IconBar\post.png", PathBase.ApplicationWorkingDirectory);
                 }
             }
         }
@@ -87,7 +87,7 @@ namespace Twaddle.UI.Controls
 
                 // The status menu is only set up when there is a status to show.
                 MenuCreator = new StatusMenuCreator(Resolver,
-                    MenuLocation.PostForm);
+                    MenuLocation.Context);
                 items.Add(item);
             }
             else

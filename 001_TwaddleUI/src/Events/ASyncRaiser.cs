@@ -4,7 +4,7 @@ using Twaddle.Interface;
 using OpenNETCF.ComponentModel;
 using OpenNETCF;
 using Twaddle.Interface.Twitter;
-using Twaddle.Interface.EventHandlers;
+using static Twaddle.Interface.EventHandlers;
 using Twaddle.UI.Utilities;
 using Twaddle.UI.MiniDI;
 using Twaddle.Interface.UI;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Twaddle.Interface;
-using Twaddle.Interface.EventHandlers;
+using static Twaddle.Interface.EventHandlers;
 using Twaddle.Interface.Twitter;
 
 namespace Twaddle.UI.Events

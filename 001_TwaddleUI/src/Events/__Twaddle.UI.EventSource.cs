@@ -1,5 +1,5 @@
 using Twaddle.Interface;
-using Twaddle.Interface.EventHandlers;
+using static Twaddle.Interface.EventHandlers;
 using Twaddle.Interface.Twitter;
 
 namespace Twaddle.UI.Events

@@ -34,7 +34,7 @@ namespace Twaddle.UI.Utilities
                 // been loaded.
                 using (IImageFactory factory = fResolver.Resolve<IImageFactory>())
                 {
-                    image = factory.TransparentImage("IconBar\\unknownicon.png", PathBase.CommonDocuments);
+                    image = factory.TransparentImage("IconBar\\unknownicon.png", PathBase.ApplicationWorkingDirectory);
                 }
             }
             return new IconBarItem(fResolver, image);

@@ -139,12 +139,12 @@ namespace Twaddle.Plugin.Basic.AutoURLShortener
 
         public UsageAmount Memory
         {
-            get { return UsageAmount.Trivial; }
+            get { return UsageAmount.Minimal; }
         }
 
         public UsageAmount CPU
         {
-            get { return UsageAmount.Trivial; }
+            get { return UsageAmount.Minimal; }
         }
 
         public UsageAmount Battery

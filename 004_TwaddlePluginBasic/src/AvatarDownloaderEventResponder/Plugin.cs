@@ -67,27 +67,27 @@ namespace Twaddle.Plugin.Basic.AvatarDownloaderEventResponder
 
 		public UsageAmount Data
 		{
-			get { return UsageAmount.Significant; }
+			get { return UsageAmount.High; }
 		}
 
 		public UsageAmount Memory
 		{
-			get { return UsageAmount.Moderate; }
+			get { return UsageAmount.Medium; }
 		}
 
 		public UsageAmount CPU
 		{
-			get { return UsageAmount.Moderate; }
+			get { return UsageAmount.Medium; }
 		}
 
 		public UsageAmount Battery
 		{
-			get { return UsageAmount.Moderate; }
+			get { return UsageAmount.Medium; }
 		}
 
 		public UsageAmount Storage
 		{
-			get { return UsageAmount.Significant; }
+			get { return UsageAmount.High; }
 		}
 
 		private void StatusesRetrieved(IPlugin source, IList<IStatus> statuses)

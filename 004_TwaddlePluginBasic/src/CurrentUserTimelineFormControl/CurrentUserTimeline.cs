@@ -55,7 +55,7 @@ namespace Twaddle.Plugin.Basic.CurrentUserTimelineFormControl
             AppSettings.SettingsChanged += new AppSettingsHandlers.SettingsChangedHandler(AppSettings_SettingsChanged);
             Host.ScaleChanged += new GuiScaleInfoHandler.ScaleChangedHandler(Host_ScaleChanged);
 
-            ucTimeLine.MenuCreator = new MenuCreator(MenuLocation.ContentArea, Resolver, new StatusListControlMenuCreator<IStatus>(MenuLocation.ContentArea, Resolver, this));
+            ucTimeLine.MenuCreator = new MenuCreator(MenuLocation.Context, Resolver, new StatusListControlMenuCreator<IStatus>(MenuLocation.Context, Resolver, this));
 
             PeriodicRedraw += new PeriodicRedrawHandler(FriendsTimeline_PeriodicRedraw);
 
@@ -171,13 +171,13 @@ namespace Twaddle.Plugin.Basic.CurrentUserTimelineFormControl
                     // is still refreshed.
                     switch (t.Status)
                     {
-                        case PendingStatus.AttemptingSend:
+                        case PendingStatus.Sending:
                             pending.Tag.Status = PendingItemInfo.State.AttemptingSend;
                             break;
                         case PendingStatus.Failed:
                             pending.Tag.Status = PendingItemInfo.State.FailedSend;
                             break;
-                        case PendingStatus.NotReachable:
+                        case PendingStatus.Offline:
                             pending.Tag.Status = PendingItemInfo.State.WaitingReachable;
                             break;
                         case PendingStatus.Pending:
@@ -429,14 +429,14 @@ namespace Twaddle.Plugin.Basic.CurrentUserTimelineFormControl
                 // The factory is disposed once the image has been created.
                 using (IImageFactory imageFactory = Resolver.Resolve<IImageFactory>())
                 {
-                    return imageFactory.TransparentImage("iconbar\\yourtweets.png", PathBase.StartupDirectory);
+                    return imageFactory.TransparentImage("iconbar\\yourtweets.png", PathBase.ApplicationWorkingDirectory);
                 }
             }
         }
 
         public override System.Collections.Generic.ICollection<MenuItem> RightSoftKeyMenuItems()
         {
-            MenuCreator menuCreator = new MenuCreator(MenuLocation.RightSoftKey, Resolver, new StatusListControlMenuCreator<IStatus>(MenuLocation.RightSoftKey, Resolver, this));
+            MenuCreator menuCreator = new MenuCreator(MenuLocation.SoftKey, Resolver, new StatusListControlMenuCreator<IStatus>(MenuLocation.SoftKey, Resolver, this));
             return menuCreator.Generate(ucTimeLine, ucTimeLine.SelectedItem);
         }
 

@@ -64,7 +64,7 @@ namespace Twaddle.Plugin.Basic.CurrentUserTimelineFormControl
 
         public UsageAmount Battery
         {
-            get { return UsageAmount.Small; }
+            get { return UsageAmount.Low; }
         }
 
         public UsageAmount Storage

@@ -62,7 +62,7 @@ namespace Twaddle.Plugin.Basic.CurrentUserTimelineTask
 		/// </summary>
 		public UsageAmount Memory
 		{
-			get { return UsageAmount.Small; }
+			get { return UsageAmount.Low; }
 		}
 
 		/// <summary>
@@ -75,12 +75,12 @@ namespace Twaddle.Plugin.Basic.CurrentUserTimelineTask
 
 		public UsageAmount Battery
 		{
-			get { return UsageAmount.Large; }
+			get { return UsageAmount.High; }
 		}
 
 		public UsageAmount Storage
 		{
-			get { return UsageAmount.Small; }
+			get { return UsageAmount.Low; }
 		}
 		#endregion
 	}

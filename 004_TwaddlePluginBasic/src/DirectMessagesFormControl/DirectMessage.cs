@@ -121,10 +121,10 @@ namespace Twaddle.Plugin.Basic.DirectMessagesFormControl
 			
 			Host.ScaleChanged += new GuiScaleInfoHandler.ScaleChangedHandler(Host_ScaleChanged);
 			
-			fReceivedDMs.MenuCreator = new StatusListControlMenuCreator<IDirectMessage>(MenuLocation.MouseClick, Resolver, this);
+			fReceivedDMs.MenuCreator = new StatusListControlMenuCreator<IDirectMessage>(MenuLocation.Context, Resolver, this);
 			// The sent list wraps the standard menu creator so pending items get pending-message
 			// menus while sent messages get the normal ones.
-			fSentDMs.MenuCreator = new MenuCreator(MenuLocation.MouseClick, Resolver, new StatusListControlMenuCreator<IDirectMessage>(MenuLocation.MouseClick, Resolver, this));
+			fSentDMs.MenuCreator = new MenuCreator(MenuLocation.Context, Resolver, new StatusListControlMenuCreator<IDirectMessage>(MenuLocation.Context, Resolver, this));
 			
 			this.EventSource.ReceivedDirectMessagesRetrieved += new Twaddle.Interface.EventHandlers.ReceivedDirectMessagesRetrievedHandler(ReceivedDirectMessagesRetrieved);
 			EventSource.SentDirectMessagesRetrieved += new Twaddle.Interface.EventHandlers.SentDirectMessagesRetrievedHandler(SentDirectMessagesRetrieved);
@@ -553,7 +553,7 @@ namespace Twaddle.Plugin.Basic.DirectMessagesFormControl
 			// depend on it staying open.
 			get {	using (IImageFactory factory = Resolver.Resolve<IImageFactory>())
 					{
-						return factory.TransparentImage("iconbar\\directmessages.png", PathBase.Plugin);
+						return factory.TransparentImage("iconbar\\directmessages.png", PathBase.PluginDirectory);
 					}
 			}
 		}
@@ -566,11 +566,11 @@ namespace Twaddle.Plugin.Basic.DirectMessagesFormControl
 			
 			if (fCurrentControl == fSentDMs)
 			{
-				menu = new MenuCreator(MenuLocation.RightSoftKey, Resolver, new StatusListControlMenuCreator<IDirectMessage>(MenuLocation.RightSoftKey, Resolver, this));
+				menu = new MenuCreator(MenuLocation.SoftKey, Resolver, new StatusListControlMenuCreator<IDirectMessage>(MenuLocation.SoftKey, Resolver, this));
 			}
 			else
 			{
-				menu = new StatusListControlMenuCreator<IDirectMessage>(MenuLocation.RightSoftKey, Resolver, this);
+				menu = new StatusListControlMenuCreator<IDirectMessage>(MenuLocation.SoftKey, Resolver, this);
 			}
 
 			items.Add(fMenuSent);

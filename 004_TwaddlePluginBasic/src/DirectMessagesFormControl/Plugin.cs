@@ -55,17 +55,17 @@ namespace Twaddle.Plugin.Basic.DirectMessagesFormControl
 
         public UsageAmount Memory
         {
-            get { return UsageAmount.Some; }
+            get { return UsageAmount.Medium; }
         }
 
         public UsageAmount CPU
         {
-            get { return UsageAmount.Lots; }
+            get { return UsageAmount.High; }
         }
 
         public UsageAmount Battery
         {
-            get { return UsageAmount.Some; }
+            get { return UsageAmount.Medium; }
         }
 
         public UsageAmount Storage

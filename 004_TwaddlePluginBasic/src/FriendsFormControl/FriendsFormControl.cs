@@ -30,7 +30,7 @@ namespace Twaddle.Plugin.Basic.FriendsFormControl
       EventSource.FriendsListRetrieved += new EventHandlers.FriendsListRetrievedHandler(FriendsListRetrieved);
       Host.ScaleChanged += new GuiScaleInfoHandler.ScaleChangedHandler(Host_ScaleChanged);
       // Menus built for items in this list are placed at the Tweet location.
-      ucFriends.MenuCreator = new StatusListControlMenuCreator<IUserWithStatus>(MenuLocation.Tweet, Resolver, this);
+      ucFriends.MenuCreator = new StatusListControlMenuCreator<IUserWithStatus>(MenuLocation.Context, Resolver, this);
       EventSource.AvatarsUpdated += new EventHandlers.AvatarsUpdatedHandler(AvatarsUpdated);
     }
 
@@ -168,7 +168,7 @@ namespace Twaddle.Plugin.Basic.FriendsFormControl
         // caller.
         using (IImageFactory factory = Resolver.Resolve<IImageFactory>())
         {
-          return factory.TransparentImage(@"iconbar\friends.png", PathBase.Application);
+          return factory.TransparentImage(@"iconbar\friends.png", PathBase.ApplicationWorkingDirectory);
         }
       }
     }

@@ -45,17 +45,17 @@ namespace Twaddle.Plugin.Basic.FriendsFormControl
 
 		public UsageAmount Memory
 		{
-			get { return UsageAmount.Moderate; }
+			get { return UsageAmount.Medium; }
 		}
 
 		public UsageAmount CPU
 		{
-			get { return UsageAmount.Moderate; }
+			get { return UsageAmount.Medium; }
 		}
 
 		public UsageAmount Battery
 		{
-			get { return UsageAmount.Little; }
+			get { return UsageAmount.Low; }
 		}
 
 		public UsageAmount Storage

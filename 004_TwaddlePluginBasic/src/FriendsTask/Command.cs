@@ -40,7 +40,7 @@ namespace Twaddle.Plugin.Basic.FriendsTask
 			IOAuth oauth = fResolver.Resolve<IOAuth>();
 
 			// get the data from twitter
-			string rawData = oauth.Request(new Uri(kUrl), HTTPVerb.HTTP_GET,
+			string rawData = oauth.Request(new Uri(kUrl), HTTPVerb.GET,
 				fToken, fSecret, null, null);
 
 			// convert the result

@@ -58,7 +58,7 @@ namespace Twaddle.Plugin.Basic.FriendsTask
 
         public UsageAmount Memory
         {
-            get { return UsageAmount.Trivial; }
+            get { return UsageAmount.Minimal; }
         }
 
         public UsageAmount CPU
@@ -73,7 +73,7 @@ namespace Twaddle.Plugin.Basic.FriendsTask
 
         public UsageAmount Storage
         {
-            get { return UsageAmount.Trivial; }
+            get { return UsageAmount.Minimal; }
         }
 
         #endregion

@@ -34,7 +34,7 @@ namespace Twaddle.Plugin.Basic.HomeTimelineFormControl
             PeriodicRedraw += new PeriodicRedrawHandler(FriendsTimeline_PeriodicRedraw);
             Host.ScaleChanged += new GuiScaleInfoHandler.ScaleChangedHandler(fHost_ScaleChanged);
 
-            ucTimeLine.MenuCreator = new StatusListControlMenuCreator<IStatus>(MenuLocation.Timeline, Resolver, this);
+            ucTimeLine.MenuCreator = new StatusListControlMenuCreator<IStatus>(MenuLocation.Context, Resolver, this);
 
             // Timeline batches, avatar updates and sent tweets all feed the list from these
             // events.
@@ -180,7 +180,7 @@ namespace Twaddle.Plugin.Basic.HomeTimelineFormControl
                 // block.
                 using (var factory = Resolver.Resolve<IImageFactory>())
                 {
-                    return factory.TransparentImage("IconBar\\timeline.png", PathBase.BuiltIn);
+                    return factory.TransparentImage("IconBar\\timeline.png", PathBase.ApplicationWorkingDirectory);
                 }
             }
         }

@@ -43,7 +43,7 @@ namespace Twaddle.Plugin.Basic.HomeTimelineFormControl
 
     public UsageAmount Data
     {
-      get { return UsageAmount.Negligible; }
+      get { return UsageAmount.Minimal; }
     }
 
     public UsageAmount Memory
@@ -58,12 +58,12 @@ namespace Twaddle.Plugin.Basic.HomeTimelineFormControl
 
     public UsageAmount Battery
     {
-      get { return UsageAmount.Med; }
+      get { return UsageAmount.Medium; }
     }
 
     public UsageAmount Storage
     {
-      get { return UsageAmount.Negligible; }
+      get { return UsageAmount.Minimal; }
     }
   } // class Plugin
 } // namespace

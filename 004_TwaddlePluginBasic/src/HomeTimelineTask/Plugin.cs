@@ -71,7 +71,7 @@ namespace Twaddle.Plugin.Basic.HomeTimelineTask
 		/// </summary>
 		public UsageAmount Memory
 		{
-			get { return UsageAmount.Small; }
+			get { return UsageAmount.Low; }
 		}
 
 		/// <summary>
@@ -84,12 +84,12 @@ namespace Twaddle.Plugin.Basic.HomeTimelineTask
 
 		public UsageAmount Battery
 		{
-			get { return UsageAmount.Large; }
+			get { return UsageAmount.High; }
 		}
 
 		public UsageAmount Storage
 		{
-			get { return UsageAmount.Small; }
+			get { return UsageAmount.Low; }
 		}
 		#endregion
 	}

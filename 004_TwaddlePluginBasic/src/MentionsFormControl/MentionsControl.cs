@@ -40,7 +40,7 @@ namespace Twaddle.Plugin.Basic.MentionsFormControl
             EventSource.MentionsRetrieved += new EventHandlers.MentionsRetrievedHandler(MentionsRetrieved);
             Host.ScaleChanged += new GuiScaleInfoHandler.ScaleChangedHandler(Host_ScaleChanged);
 
-            ucTimeLine.MenuCreator = new StatusListControlMenuCreator<IStatus>(MenuLocation.TimelineMention, Resolver, this);
+            ucTimeLine.MenuCreator = new StatusListControlMenuCreator<IStatus>(MenuLocation.Context, Resolver, this);
         }
 
         public void SetInitialStatuses(List<IStatus> statuses)
@@ -174,7 +174,7 @@ namespace Twaddle.Plugin.Basic.MentionsFormControl
                 // caller.
                 using (var factory = Resolver.Resolve<IImageFactory>())
                 {
-                    return factory.TransparentImage("iconbar\\mentions.png", PathBase.BuiltIn);
+                    return factory.TransparentImage("iconbar\\mentions.png", PathBase.ApplicationWorkingDirectory);
                 }
             }
         }

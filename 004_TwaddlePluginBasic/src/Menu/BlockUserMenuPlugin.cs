@@ -18,7 +18,7 @@ namespace Twaddle.Plugin.Basic.Menu
 
         public MenuLocation DefaultLocation 
         {
-            get { return MenuLocation.RightSoftKey; } 
+            get { return MenuLocation.SoftKey; } 
         }
 
         public void Init(IDependencyResolver resolver)
@@ -86,7 +86,7 @@ namespace Twaddle.Plugin.Basic.Menu
 
         public UsageAmount Data
         {
-            get { return UsageAmount.Moderate; }
+            get { return UsageAmount.Medium; }
         }
 
         public UsageAmount Memory

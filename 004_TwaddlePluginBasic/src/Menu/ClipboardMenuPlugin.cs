@@ -21,7 +21,7 @@ namespace Twaddle.Plugin.Basic.Menu
 
         public MenuLocation DefaultLocation
         {
-            get { return MenuLocation.Content; }
+            get { return MenuLocation.Context; }
         }
 
         public void Init(IDependencyResolver resolver)
@@ -133,17 +133,17 @@ namespace Twaddle.Plugin.Basic.Menu
 
         public UsageAmount Memory
         {
-            get { return UsageAmount.Small; }
+            get { return UsageAmount.Low; }
         }
 
         public UsageAmount CPU
         {
-            get { return UsageAmount.Small; }
+            get { return UsageAmount.Low; }
         }
 
         public UsageAmount Battery
         {
-            get { return UsageAmount.Small; }
+            get { return UsageAmount.Low; }
         }
 
         public UsageAmount Storage

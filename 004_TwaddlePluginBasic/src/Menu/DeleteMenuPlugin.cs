@@ -27,7 +27,7 @@ namespace Twaddle.Plugin.Basic.Menu
 
         public MenuLocation DefaultLocation
         {
-            get { return MenuLocation.DependsOnItem; }
+            get { return MenuLocation.Context; }
         }
 
         public void Init(IDependencyResolver resolver)
@@ -139,17 +139,17 @@ namespace Twaddle.Plugin.Basic.Menu
 
         public UsageAmount Memory
         {
-            get { return UsageAmount.Trivial; }
+            get { return UsageAmount.Minimal; }
         }
 
         public UsageAmount CPU
         {
-            get { return UsageAmount.Trivial; }
+            get { return UsageAmount.Minimal; }
         }
 
         public UsageAmount Battery
         {
-            get { return UsageAmount.Trivial; }
+            get { return UsageAmount.Minimal; }
         }
 
         public UsageAmount Storage

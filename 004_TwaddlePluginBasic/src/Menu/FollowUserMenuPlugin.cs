@@ -33,7 +33,7 @@ namespace Twaddle.Plugin.Basic.Menu
 
     public MenuLocation DefaultLocation
     {
-      get { return MenuLocation.Status; }
+      get { return MenuLocation.Context; }
     }
 
     /// <summary>
@@ -95,27 +95,27 @@ namespace Twaddle.Plugin.Basic.Menu
 
     public UsageAmount Data
     {
-      get { return UsageAmount.Med; }
+      get { return UsageAmount.Medium; }
     }
 
     public UsageAmount Memory
     {
-      get { return UsageAmount.Med; }
+      get { return UsageAmount.Medium; }
     }
 
     public UsageAmount CPU
     {
-      get { return UsageAmount.Med; }
+      get { return UsageAmount.Medium; }
     }
 
     public UsageAmount Battery
     {
-      get { return UsageAmount.Med; }
+      get { return UsageAmount.Medium; }
     }
 
     public UsageAmount Storage
     {
-      get { return UsageAmount.Negligible; }
+      get { return UsageAmount.Minimal; }
     }
 
 #endregion

@@ -22,7 +22,7 @@ namespace Twaddle.Plugin.Basic.Menu
 
     public MenuLocation DefaultLocation
     {
-      get { return MenuLocation.Status; }
+      get { return MenuLocation.Context; }
     }
 
     public void Init(IDependencyResolver resolver)
@@ -161,27 +161,27 @@ namespace Twaddle.Plugin.Basic.Menu
 
     public UsageAmount Data
     {
-      get { return UsageAmount.Negligible; }
+      get { return UsageAmount.Minimal; }
     }
 
     public UsageAmount Memory
     {
-      get { return UsageAmount.Med; }
+      get { return UsageAmount.Medium; }
     }
 
     public UsageAmount CPU
     {
-      get { return UsageAmount.Med; }
+      get { return UsageAmount.Medium; }
     }
 
     public UsageAmount Battery
     {
-      get { return UsageAmount.Med; }
+      get { return UsageAmount.Medium; }
     }
 
     public UsageAmount Storage
     {
-      get { return UsageAmount.Negligible; }
+      get { return UsageAmount.Minimal; }
     }
 
 #endregion

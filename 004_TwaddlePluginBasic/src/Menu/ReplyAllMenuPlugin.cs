@@ -28,7 +28,7 @@ namespace Twaddle.Plugin.Basic.Menu
         {
             get
             {
-                return MenuLocation.Concrete;
+                return MenuLocation.Both;
             }
         }
 

@@ -25,7 +25,7 @@ namespace Twaddle.Plugin.Basic.Menu
         public MenuLocation DefaultLocation
         {
             // The entry may be placed in either menu location.
-            get { return MenuLocation.Either; }
+            get { return MenuLocation.Both; }
         }
 
         public System.Collections.Generic.ICollection<IMenuItemInfo> Items(string text)
@@ -93,17 +93,17 @@ namespace Twaddle.Plugin.Basic.Menu
 
         public UsageAmount Memory
         {
-            get { return UsageAmount.Small; }
+            get { return UsageAmount.Low; }
         }
 
         public UsageAmount CPU
         {
-            get { return UsageAmount.Small; }
+            get { return UsageAmount.Low; }
         }
 
         public UsageAmount Battery
         {
-            get { return UsageAmount.Small; }
+            get { return UsageAmount.Low; }
         }
 
         public UsageAmount Storage

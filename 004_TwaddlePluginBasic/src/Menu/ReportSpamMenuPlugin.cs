@@ -33,7 +33,7 @@ namespace Twaddle.Plugin.Basic.Menu
 
         public MenuLocation DefaultLocation
         {
-            get { return MenuLocation.Start; }
+            get { return MenuLocation.SoftKey; }
         }
 
         /// <summary>
@@ -86,22 +86,22 @@ namespace Twaddle.Plugin.Basic.Menu
 
         public UsageAmount Data
         {
-            get { return UsageAmount.Some; }
+            get { return UsageAmount.Medium; }
         }
 
         public UsageAmount Memory
         {
-            get { return UsageAmount.Some; }
+            get { return UsageAmount.Medium; }
         }
 
         public UsageAmount CPU
         {
-            get { return UsageAmount.Some; }
+            get { return UsageAmount.Medium; }
         }
 
         public UsageAmount Battery
         {
-            get { return UsageAmount.Some; }
+            get { return UsageAmount.Medium; }
         }
 
         public UsageAmount Storage

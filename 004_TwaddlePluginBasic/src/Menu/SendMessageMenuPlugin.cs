@@ -27,7 +27,7 @@ namespace Twaddle.Plugin.Basic.Menu
 
     public MenuLocation DefaultLocation
     {
-      get { return MenuLocation.All; }
+      get { return MenuLocation.Both; }
     }
 
     public ICollection<IMenuItemInfo> Items(string text)
@@ -120,27 +120,27 @@ namespace Twaddle.Plugin.Basic.Menu
 
     public UsageAmount Data
     {
-      get { return UsageAmount.Negligible; }
+      get { return UsageAmount.Minimal; }
     }
 
     public UsageAmount Memory
     {
-      get { return UsageAmount.Med; }
+      get { return UsageAmount.Medium; }
     }
 
     public UsageAmount CPU
     {
-      get { return UsageAmount.Med; }
+      get { return UsageAmount.Medium; }
     }
 
     public UsageAmount Battery
     {
-      get { return UsageAmount.Med; }
+      get { return UsageAmount.Medium; }
     }
 
     public UsageAmount Storage
     {
-      get { return UsageAmount.Negligible; }
+      get { return UsageAmount.Minimal; }
     }
 
 #endregion

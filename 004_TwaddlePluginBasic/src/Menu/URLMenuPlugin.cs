@@ -22,7 +22,7 @@ namespace Twaddle.Plugin.Basic.Menu
 
         public MenuLocation DefaultLocation
         {
-            get { return MenuLocation.Content; }
+            get { return MenuLocation.Context; }
         }
 
         public void Init(IDependencyResolver resolver)
@@ -91,17 +91,17 @@ namespace Twaddle.Plugin.Basic.Menu
 
         public UsageAmount Memory
         {
-            get { return UsageAmount.Small; }
+            get { return UsageAmount.Low; }
         }
 
         public UsageAmount CPU
         {
-            get { return UsageAmount.Small; }
+            get { return UsageAmount.Low; }
         }
 
         public UsageAmount Battery
         {
-            get { return UsageAmount.Small; }
+            get { return UsageAmount.Low; }
         }
 
         public UsageAmount Storage

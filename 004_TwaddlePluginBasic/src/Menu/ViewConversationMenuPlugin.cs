@@ -17,7 +17,7 @@ namespace Twaddle.Plugin.Basic.Menu
 
     public MenuLocation DefaultLocation
     {
-      get { return MenuLocation.Bookmarks; }
+      get { return MenuLocation.Both; }
     }
 
     public void Init(IDependencyResolver resolver)
@@ -100,17 +100,17 @@ namespace Twaddle.Plugin.Basic.Menu
 
     public UsageAmount Memory
     {
-      get { return UsageAmount.Moderate; }
+      get { return UsageAmount.Medium; }
     }
 
     public UsageAmount CPU
     {
-      get { return UsageAmount.Moderate; }
+      get { return UsageAmount.Medium; }
     }
 
     public UsageAmount Battery
     {
-      get { return UsageAmount.Moderate; }
+      get { return UsageAmount.Medium; }
     }
 
     public UsageAmount Storage

@@ -48,28 +48,28 @@ namespace Twaddle.Plugin.Basic.PicturePostFormControl
 
 		public UsageAmount Data
 		{
-			get { return UsageAmount.UsageMinimal; }
+			get { return UsageAmount.Minimal; }
 		}
 
 		public UsageAmount Memory
 		{
 			// Rated high on memory and storage, in line with its work on images.
-			get { return UsageAmount.UsageHuge; }
+			get { return UsageAmount.Huge; }
 		}
 
 		public UsageAmount CPU
 		{
-			get { return UsageAmount.UsageLots; }
+			get { return UsageAmount.High; }
 		}
 
 		public UsageAmount Battery
 		{
-			get { return UsageAmount.UsageLots; }
+			get { return UsageAmount.High; }
 		}
 
 		public UsageAmount Storage
 		{
-			get { return UsageAmount.UsageHuge; }
+			get { return UsageAmount.Huge; }
 		}
 
 		#endregion

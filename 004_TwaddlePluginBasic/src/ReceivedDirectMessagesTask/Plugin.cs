@@ -60,7 +60,7 @@ namespace Twaddle.Plugin.Basic.ReceivedDirectMessagesTask
 
         public UsageAmount Memory
         {
-            get { return UsageAmount.Trivial; }
+            get { return UsageAmount.Minimal; }
         }
 
         public UsageAmount CPU
@@ -75,7 +75,7 @@ namespace Twaddle.Plugin.Basic.ReceivedDirectMessagesTask
 
         public UsageAmount Storage
         {
-            get { return UsageAmount.Trivial; }
+            get { return UsageAmount.Minimal; }
         }
 
         #endregion

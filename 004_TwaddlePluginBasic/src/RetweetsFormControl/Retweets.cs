@@ -64,7 +64,7 @@ namespace Twaddle.Plugin.Basic.RetweetsFormControl
 			Host.ScaleChanged += new GuiScaleInfoHandler.ScaleChangedHandler(Host_ScaleChanged);
 
 			// configure the status list menus
-			ucRetweetsToMe.MenuCreator = new StatusListControlMenuCreator<IStatus>(MenuLocation.screenRetweets, Resolver, this);
+			ucRetweetsToMe.MenuCreator = new StatusListControlMenuCreator<IStatus>(MenuLocation.Context, Resolver, this);
 
 			// hook into events from the server
 			EventSource.AvatarsUpdated += new EventHandlers.AvatarsUpdatedHandler(AvatarsUpdated);
@@ -240,7 +240,7 @@ namespace Twaddle.Plugin.Basic.RetweetsFormControl
 				{
 					// The image factory is disposed after the icon is made, so the returned image
 					// must not depend on the factory staying alive.
-					return imageFactory.TransparentImage(@"iconbar\retweets.png", PathBase.BaseAssemblyOrCompactFlash);
+					return imageFactory.TransparentImage(@"iconbar\retweets.png", PathBase.ApplicationWorkingDirectory);
 				}
 			}
 		}

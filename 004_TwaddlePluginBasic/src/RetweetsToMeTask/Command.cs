@@ -75,7 +75,7 @@ namespace Twaddle.Plugin.Basic.RetweetsToMeTask
 			IOAuth oauth = fResolver.Resolve<IOAuth>();
 
 			// get the data from twitter
-			string rawData = oauth.Request(new Uri(kURL), HTTPVerb.HTTP_GET,
+			string rawData = oauth.Request(new Uri(kURL), HTTPVerb.GET,
 				fToken, fSecret, null, fRequestContent);
 
 			// convert the result

@@ -69,7 +69,7 @@ namespace Twaddle.Plugin.Basic.RetweetsToMeTask
 
     public UsageAmount Battery
     {
-      get { return UsageAmount.Moderate; }
+      get { return UsageAmount.Medium; }
     }
 
     public UsageAmount Storage

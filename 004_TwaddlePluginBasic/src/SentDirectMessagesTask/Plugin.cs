@@ -65,7 +65,7 @@ namespace Twaddle.Plugin.Basic.SentDirectMessagesTask
 
         public UsageAmount Memory
         {
-            get { return UsageAmount.Small; }
+            get { return UsageAmount.Low; }
         }
 
         public UsageAmount CPU
@@ -75,12 +75,12 @@ namespace Twaddle.Plugin.Basic.SentDirectMessagesTask
 
         public UsageAmount Battery
         {
-            get { return UsageAmount.Large; }
+            get { return UsageAmount.High; }
         }
 
         public UsageAmount Storage
         {
-            get { return UsageAmount.Small; }
+            get { return UsageAmount.Low; }
         }
 
         #endregion

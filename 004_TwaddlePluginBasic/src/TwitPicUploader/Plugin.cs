@@ -47,7 +47,7 @@ namespace Twaddle.Plugin.Basic.TwitPicUploader
 			}
 
 			// Reports success even when no link came back, so the update is posted without it.
-			return PreProcessResult.Sucessful;
+			return PreProcessResult.Continue;
 		}
 
 		public void PostProcess(IPendingTweet pending, IStatus status)
@@ -56,7 +56,7 @@ namespace Twaddle.Plugin.Basic.TwitPicUploader
 
 		public PreProcessResult PreProcess(IPendingDirectMessage pending)
 		{
-			return PreProcessResult.Sucessful;
+			return PreProcessResult.Continue;
 		}
 
 		public void PostProcess(IPendingDirectMessage pending, IDirectMessage message)
@@ -92,7 +92,7 @@ namespace Twaddle.Plugin.Basic.TwitPicUploader
 		/// </summary>
 		public UsageAmount Data
 		{
-			get { return UsageAmount.Large; }
+			get { return UsageAmount.High; }
 		}
 
 		/// <summary>

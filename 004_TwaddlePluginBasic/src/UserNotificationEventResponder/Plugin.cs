@@ -80,27 +80,27 @@ namespace Twaddle.Plugin.Basic.UserNotificationEventResponder
 
 		public UsageAmount Data
 		{
-			get { return UsageAmount.UsageMinimal; }
+			get { return UsageAmount.Minimal; }
 		}
 
 		public UsageAmount Memory
 		{
-			get { return UsageAmount.UsageSome; }
+			get { return UsageAmount.Medium; }
 		}
 
 		public UsageAmount CPU
 		{
-			get { return UsageAmount.UsageLots; }
+			get { return UsageAmount.High; }
 		}
 
 		public UsageAmount Battery
 		{
-			get { return UsageAmount.UsageLots; }
+			get { return UsageAmount.High; }
 		}
 
 		public UsageAmount Storage
 		{
-			get { return UsageAmount.UsageMinimal; }
+			get { return UsageAmount.Minimal; }
 		}
 
 		void StatusesRetrieved(IPlugin source, IList<IStatus> statuses)

@@ -277,7 +277,7 @@ namespace Twaddle.Plugin.Basic.UserNotificationEventResponder
 
             using(IImageFactory factory = this.fResolver.Resolve<IImageFactory>())
             {
-                this.fPopUp.Icon  = factory.Icon("Twaddle.ico", PathBase.Executable, 16, 16);
+                this.fPopUp.Icon  = factory.Icon("Twaddle.ico", PathBase.ApplicationWorkingDirectory, 16, 16);
             }
             // Spinners show the paging arrows that raise SpinnerClick.
             this.fPopUp.Spinners = true;

@@ -66,7 +66,7 @@ namespace Twaddle.Plugin.Basic.Menu.Commands
 			IOAuth oauth = fResolver.Resolve<IOAuth>();
 
 			// perform the destroy
-			string rawData = oauth.Request(new Uri(kUrl), HTTPVerb.HTTP_POST,
+			string rawData = oauth.Request(new Uri(kUrl), HTTPVerb.POST,
 				fToken, fSecret, null, fContent);
 
 			// convert the result

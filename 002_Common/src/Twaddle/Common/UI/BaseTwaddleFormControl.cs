@@ -301,7 +301,7 @@ namespace Twaddle.Common.UI
         public virtual ICollection<MenuItem> RightSoftKeyMenuItems()
         {
             // Dynamically generate the menu based on the selected item information
-            StatusListControlMenuCreator<T> creator = new StatusListControlMenuCreator<T>(MenuLocation.RightSoftKey, this.Resolver, this);
+            StatusListControlMenuCreator<T> creator = new StatusListControlMenuCreator<T>(MenuLocation.SoftKey, this.Resolver, this);
             IStatusListControl list = this.StatusListControl;
             return creator.Generate(list, list.SelectedItem);
         }
@@ -336,12 +336,12 @@ namespace Twaddle.Common.UI
         public Image GetIcon(long key)
         {
             // This should always return a valid image, even if the cache no longer has one cached for the key
-            Image icon = fImageFactory.Image(string.Format("AvatarCache\\{0}", key), PathBase.Absolute);
+            Image icon = fImageFactory.Image(string.Format("AvatarCache\\{0}", key), PathBase.ApplicationWorkingDirectory);
 
             if(icon == null)
             {
                 // When the cache no longer has an image return a default static one
-                icon = fImageFactory.Image("default_profile.png", PathBase.Startup);
+                icon = fImageFactory.Image("default_profile.png", PathBase.ContentDirectory);
             }
 
             return icon;
@@ -349,7 +349,7 @@ namespace Twaddle.Common.UI
 
         public OpenNETCF.Drawing.Imaging.IImage GetAttributeIcon(string key)
         {
-            return fImageFactory.TransparentImage(key, PathBase.Startup);
+            return fImageFactory.TransparentImage(key, PathBase.ContentDirectory);
         }
 
         public bool CallerMustDisposeIcon { get { return fImageFactory.CallerMustDisposeImage; } }

@@ -47,7 +47,7 @@ namespace Twaddle.Common.Twitter.Status
             try
             {
                 IOAuth oauth = fResolver.Resolve<IOAuth>();
-                string content = oauth.Request(new Uri(String.Format(Show.kUrlFormat, fId)), HTTPVerb.Get, fToken, fSecret, null, null);
+                string content = oauth.Request(new Uri(String.Format(Show.kUrlFormat, fId)), HTTPVerb.GET, fToken, fSecret, null, null);
 
                 using (IXmlDeserialiser<IStatus> de = XmlSerialiserFactory.Get<IStatus>())
                 {
