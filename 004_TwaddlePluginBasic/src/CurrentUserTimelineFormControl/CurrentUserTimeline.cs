@@ -429,7 +429,7 @@ namespace Twaddle.Plugin.Basic.CurrentUserTimelineFormControl
                 // The factory is disposed once the image has been created.
                 using (IImageFactory imageFactory = Resolver.Resolve<IImageFactory>())
                 {
-                    return imageFactory.TransparentImage("iconbar\\yourtweets.png", PathBase.ApplicationWorkingDirectory);
+                    return imageFactory.TransparentImage("iconbar\\yourtweets.png", PathBase.PluginDirectory);
                 }
             }
         }

@@ -168,7 +168,7 @@ namespace Twaddle.Plugin.Basic.FriendsFormControl
         // caller.
         using (IImageFactory factory = Resolver.Resolve<IImageFactory>())
         {
-          return factory.TransparentImage(@"iconbar\friends.png", PathBase.ApplicationWorkingDirectory);
+          return factory.TransparentImage(@"iconbar\friends.png", PathBase.PluginDirectory);
         }
       }
     }

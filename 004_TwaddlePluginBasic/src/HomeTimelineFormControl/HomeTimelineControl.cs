@@ -180,7 +180,7 @@ namespace Twaddle.Plugin.Basic.HomeTimelineFormControl
                 // block.
                 using (var factory = Resolver.Resolve<IImageFactory>())
                 {
-                    return factory.TransparentImage("IconBar\\timeline.png", PathBase.ApplicationWorkingDirectory);
+                    return factory.TransparentImage("IconBar\\timeline.png", PathBase.PluginDirectory);
                 }
             }
         }

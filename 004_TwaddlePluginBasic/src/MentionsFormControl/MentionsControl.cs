@@ -174,7 +174,7 @@ namespace Twaddle.Plugin.Basic.MentionsFormControl
                 // caller.
                 using (var factory = Resolver.Resolve<IImageFactory>())
                 {
-                    return factory.TransparentImage("iconbar\\mentions.png", PathBase.ApplicationWorkingDirectory);
+                    return factory.TransparentImage("iconbar\\mentions.png", PathBase.PluginDirectory);
                 }
             }
         }

@@ -240,7 +240,7 @@ namespace Twaddle.Plugin.Basic.RetweetsFormControl
 				{
 					// The image factory is disposed after the icon is made, so the returned image
 					// must not depend on the factory staying alive.
-					return imageFactory.TransparentImage(@"iconbar\retweets.png", PathBase.ApplicationWorkingDirectory);
+					return imageFactory.TransparentImage(@"iconbar\retweets.png", PathBase.PluginDirectory);
 				}
 			}
 		}
