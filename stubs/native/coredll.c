@@ -59,6 +59,7 @@
 #include <dlfcn.h>
 #include <math.h>
 #include <pthread.h>
+#include <stddef.h>
 #include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -152,7 +153,6 @@ static struct
 	GpStatus (*GetGenericFontFamilySansSerif)(void **family);
 	GpStatus (*CreateFont)(void *family, float size, int style, int unit, void **font);
 	GpStatus (*FillRectangleI)(void *graphics, void *brush, int x, int y, int width, int height);
-	GpStatus (*DrawRectangleI)(void *graphics, void *pen, int x, int y, int width, int height);
 	GpStatus (*FillPolygonI)(void *graphics, void *brush, const POINT *points, int count, int fillMode);
 	GpStatus (*DrawPolygonI)(void *graphics, void *pen, const POINT *points, int count);
 	GpStatus (*DrawLinesI)(void *graphics, void *pen, const POINT *points, int count);
@@ -183,7 +183,6 @@ static void gdip_load(void)
 	LOAD(gdip, lib, "Gdip", GetGenericFontFamilySansSerif);
 	LOAD(gdip, lib, "Gdip", CreateFont);
 	LOAD(gdip, lib, "Gdip", FillRectangleI);
-	LOAD(gdip, lib, "Gdip", DrawRectangleI);
 	LOAD(gdip, lib, "Gdip", FillPolygonI);
 	LOAD(gdip, lib, "Gdip", DrawPolygonI);
 	LOAD(gdip, lib, "Gdip", DrawLinesI);
@@ -257,7 +256,7 @@ typedef struct
 	gdiobj *pen;
 	COLORREF text;
 	COLORREF bk;
-	int mode;
+	uint32_t mode;
 	int clipped;
 	RECT clip;
 } dcstate;
@@ -513,43 +512,38 @@ HGDIOBJ CreateSolidBrush(COLORREF crColor)
 	return newobj(OBJ_BRUSH, crColor, 0, 0);
 }
 
-COLORREF SetTextColor(HDC hdc, COLORREF crColor)
+/* Sets (or with a NULL value only reads) the DC's text colour, background colour or mode. */
+static uint32_t exchange(HDC hdc, size_t field, const uint32_t *value)
 {
 	dcstate *s = lock_state(hdc);
-	COLORREF old = s->text;
+	uint32_t *p = (uint32_t *)((char *)s + field), old = *p;
 
-	s->text = crColor;
+	if (value)
+		*p = *value;
 	pthread_mutex_unlock(&lock);
 	return old;
+}
+
+COLORREF SetTextColor(HDC hdc, COLORREF crColor)
+{
+	return exchange(hdc, offsetof(dcstate, text), &crColor);
 }
 
 COLORREF SetBkColor(HDC hdc, COLORREF crColor)
 {
-	dcstate *s = lock_state(hdc);
-	COLORREF old = s->bk;
-
-	s->bk = crColor;
-	pthread_mutex_unlock(&lock);
-	return old;
+	return exchange(hdc, offsetof(dcstate, bk), &crColor);
 }
 
 COLORREF GetBkColor(HDC hdc)
 {
-	dcstate *s = lock_state(hdc);
-	COLORREF bk = s->bk;
-
-	pthread_mutex_unlock(&lock);
-	return bk;
+	return exchange(hdc, offsetof(dcstate, bk), NULL);
 }
 
 int SetBkMode(HDC hdc, int iBkMode)
 {
-	dcstate *s = lock_state(hdc);
-	int old = s->mode;
+	uint32_t mode = iBkMode;
 
-	s->mode = iBkMode;
-	pthread_mutex_unlock(&lock);
-	return old;
+	return exchange(hdc, offsetof(dcstate, mode), &mode);
 }
 
 BOOL ExtTextOutW(HDC hdc, int X, int Y, UINT fuOptions, const RECT *lprc, const WCHAR *lpString, UINT cbCount, const int *lpDx)
@@ -650,60 +644,45 @@ int FillRect(HDC hDC, const RECT *lprc, HGDIOBJ hbr)
 	return 1;
 }
 
-/* Filled with the selected brush, outlined inside the bounds with the selected pen. */
-BOOL Rectangle(HDC hdc, int nLeftRect, int nTopRect, int nRightRect, int nBottomRect)
+/* Fills the area with the DC's brush (unless area is NULL), then draws the outline with its pen,
+ * closed or open. */
+static BOOL shape(HDC hdc, const POINT *area, const POINT *outline, int n, int closed)
 {
 	dcstate *s;
 	void *g = begin(hdc, &s);
-	void *brush = brush_of(s->brush), *pen = pen_of(s->pen);
+	void *brush = area ? brush_of(s->brush) : NULL, *pen = pen_of(s->pen);
 
 	if (brush)
 	{
-		gdip.FillRectangleI(g, brush, nLeftRect, nTopRect, nRightRect - nLeftRect, nBottomRect - nTopRect);
+		gdip.FillPolygonI(g, brush, area, n, 0);
 		gdip.DeleteBrush(brush);
 	}
 	if (pen)
 	{
-		gdip.DrawRectangleI(g, pen, nLeftRect, nTopRect, nRightRect - nLeftRect - 1, nBottomRect - nTopRect - 1);
+		(closed ? gdip.DrawPolygonI : gdip.DrawLinesI)(g, pen, outline, n);
 		gdip.DeletePen(pen);
 	}
 	end(g);
 	return TRUE;
+}
+
+/* The outline lies inside the bounds, on the last column and row. */
+BOOL Rectangle(HDC hdc, int nLeftRect, int nTopRect, int nRightRect, int nBottomRect)
+{
+	POINT area[4] = { { nLeftRect, nTopRect }, { nRightRect, nTopRect }, { nRightRect, nBottomRect }, { nLeftRect, nBottomRect } };
+	POINT outline[4] = { { nLeftRect, nTopRect }, { nRightRect - 1, nTopRect }, { nRightRect - 1, nBottomRect - 1 }, { nLeftRect, nBottomRect - 1 } };
+
+	return shape(hdc, area, outline, 4, TRUE);
 }
 
 BOOL Polygon(HDC hdc, const POINT *lpPoints, int nCount)
 {
-	dcstate *s;
-	void *g = begin(hdc, &s);
-	void *brush = brush_of(s->brush), *pen = pen_of(s->pen);
-
-	if (brush)
-	{
-		gdip.FillPolygonI(g, brush, lpPoints, nCount, 0);
-		gdip.DeleteBrush(brush);
-	}
-	if (pen)
-	{
-		gdip.DrawPolygonI(g, pen, lpPoints, nCount);
-		gdip.DeletePen(pen);
-	}
-	end(g);
-	return TRUE;
+	return shape(hdc, lpPoints, lpPoints, nCount, TRUE);
 }
 
 BOOL Polyline(HDC hdc, const POINT *lppt, int cPoints)
 {
-	dcstate *s;
-	void *g = begin(hdc, &s);
-	void *pen = pen_of(s->pen);
-
-	if (pen)
-	{
-		gdip.DrawLinesI(g, pen, lppt, cPoints);
-		gdip.DeletePen(pen);
-	}
-	end(g);
-	return TRUE;
+	return shape(hdc, NULL, lppt, cPoints, FALSE);
 }
 
 /* CryptoAPI: SHA-1 hashes through GLib's GChecksum; one provider handle serves all. */
