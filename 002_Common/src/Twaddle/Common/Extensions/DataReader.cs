@@ -4,11 +4,11 @@ namespace Twaddle.Common.Extensions
 {
     public static class DataReader
     {
-        public static TType? NullableValue<TType>(IDataReader reader, string prefix, string column, TType nullValue) where TType : struct
+        public static TType? NullableValue<TType>(this IDataReader reader, string prefix, string column, TType nullValue) where TType : struct
         {
             return NullableValue<TType>(reader, string.Format("{0}{1}", prefix, column), nullValue);
         }
-        public static TType? NullableValue<TType>(IDataReader reader, string column, TType nullValue) where TType : struct
+        public static TType? NullableValue<TType>(this IDataReader reader, string column, TType nullValue) where TType : struct
         {
             var ret = NullableValue<TType>(reader, column);
 
@@ -19,14 +19,14 @@ namespace Twaddle.Common.Extensions
 
             return ret;
         }
-        public static TType? NullableValue<TType>(IDataReader reader, string prefix, string column) where TType : struct
+        public static TType? NullableValue<TType>(this IDataReader reader, string prefix, string column) where TType : struct
         {
             return NullableValue<TType>(reader, string.Format("{0}{1}", prefix, column));
         }
         /// <summary>
         /// A DBNull value gives null, and a missing column makes GetOrdinal throw.
         /// </summary>
-        public static TType? NullableValue<TType>(IDataReader reader, string column) where TType : struct
+        public static TType? NullableValue<TType>(this IDataReader reader, string column) where TType : struct
         {
             TType? ret = null;
 
@@ -42,16 +42,16 @@ namespace Twaddle.Common.Extensions
         }
 
 
-        public static TType Value<TType>(IDataReader reader, string column)
+        public static TType Value<TType>(this IDataReader reader, string column)
         {
             // A DBNull value gives default(TType): null for reference types and zero for numbers.
             return Value<TType>(reader, column, default(TType));
         }
-        public static TType Value<TType>(IDataReader reader, string prefix, string column)
+        public static TType Value<TType>(this IDataReader reader, string prefix, string column)
         {
             return Value<TType>(reader, string.Format("{0}{1}", prefix, column), default(TType));
         }
-        public static TType Value<TType>(IDataReader reader, string prefix, string column, TType nullValue)
+        public static TType Value<TType>(this IDataReader reader, string prefix, string column, TType nullValue)
         {
             return Value<TType>(reader, string.Format("{0}{1}", prefix, column), nullValue);
         }
@@ -59,7 +59,7 @@ namespace Twaddle.Common.Extensions
         /// The prefixed overloads join the prefix and column name, so prefix "u_" and column "Id"
         /// read "u_Id".
         /// </summary>
-        public static TType Value<TType>(IDataReader reader, string column, TType nullValue)
+        public static TType Value<TType>(this IDataReader reader, string column, TType nullValue)
         {
             TType ret = nullValue;
 

@@ -1,6 +1,5 @@
 namespace Twaddle.Common.Repository
 {
-    using Database = Twaddle.Common.Repository.Database;
     using Twaddle.Interface;
 
     /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using Twaddle.Common.UI.Controls;
 
 namespace Twaddle.Common.UI
 {

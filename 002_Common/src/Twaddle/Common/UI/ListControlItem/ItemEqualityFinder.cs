@@ -23,5 +23,11 @@ namespace Twaddle.Common.UI.ListControlItem
             set { fTag = value; }
             get { return fTag; }
         }
+
+        public bool Match(IStatusListControlItem potential)
+        {
+            ITaggedControl<T> tagged = potential as ITaggedControl<T>;
+            return tagged != null && object.Equals(tagged.Tag, fTag);
+        }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Twaddle.Common.UI.Controls;
 
 namespace Twaddle.Common.UI.ListControlItem
 {

@@ -45,6 +45,16 @@ namespace Twaddle.Common.UI.Utilities
             return new BrushGDI(hbrush);
         }
 
+        public static bool operator ==(BrushGDI brush, IntPtr hbrush)
+        {
+            return (IntPtr)brush == hbrush;
+        }
+
+        public static bool operator !=(BrushGDI brush, IntPtr hbrush)
+        {
+            return (IntPtr)brush != hbrush;
+        }
+
         private void Release()
         {
             if (m_hbrush != IntPtr.Zero)
