@@ -116,7 +116,7 @@ namespace Twaddle.Common.UI
             List<TextLine> lines = new List<TextLine>();
 
             // A 1x1 bitmap only supplies a Graphics for measuring text; nothing is drawn to it.
-            using (Bitmap image = new Bitmap(1, 1, System.Drawing.Imaging.PixelFormat.Format16bppRgb565))
+            using (Bitmap image = new Bitmap(1, 1, System.Drawing.Imaging.PixelFormat.Format32bppRgb))
             using (Graphics gfx = Graphics.FromImage(image))
             {
                 // Available width subtracts padding on both sides; for a 240 pixel control lines

@@ -257,6 +257,7 @@ namespace Twaddle.Common.UI {
                 int imgWidth = (int) Math.Round(image.Target.Width*scaleX);
                 int imgHeight = (int) Math.Round(image.Target.Height*scaleY);
 
+                using (Graphics hdcGfx = Graphics.FromHdc(hdc.Handle))
                 foreach (OverlayIconInfo info in fOverlayIcon) {
                     IImage attrIcon = fIconRepository.GetAttributeIcon(info.Key);
                     if (attrIcon!=null) {
@@ -322,7 +323,7 @@ namespace Twaddle.Common.UI {
                         // Without the Transparent option a white block is painted first so the
                         // badge shows clearly on the picture.
                         if ((info.Options & OverlayIconInfo.DrawingOptions.Transparent) == 0) {
-                            gfx.FillRectangle( 
+                            hdcGfx.FillRectangle( 
                                     new SolidBrush( Color.White ), 
                                     attrBounds.left, 
                                     attrBounds.top,
@@ -334,7 +335,7 @@ namespace Twaddle.Common.UI {
                         // The border sits one pixel outside the badge on every side.
                         if ((info.Options & OverlayIconInfo.DrawingOptions.Border) 
                                 == OverlayIconInfo.DrawingOptions.Border)  {
-                            gfx.DrawRectangle(
+                            hdcGfx.DrawRectangle(
                                     new Pen(Color.Black, 1),
                                     attrBounds.left-1, 
                                     attrBounds.top-1,

@@ -61,7 +61,7 @@ namespace Twaddle.Common.UI
 
                 // The bitmap only supplies a Graphics for text measurement; its contents are never
                 // used.
-                using (Bitmap bmp = new Bitmap(fSize.Width - scrollbarWidth, fSize.Height, System.Drawing.Imaging.PixelFormat.Format16bppRgb565))
+                using (Bitmap bmp = new Bitmap(fSize.Width - scrollbarWidth, fSize.Height, System.Drawing.Imaging.PixelFormat.Format32bppRgb))
                 {
                     using (Graphics gfx = Graphics.FromImage(bmp))
                     {
@@ -426,7 +426,7 @@ namespace Twaddle.Common.UI
                         width -= fScrollbarWidth;
                     }
                     // A 1 by 1 bitmap is enough because only measurement is done.
-                    using (Bitmap bmp = new Bitmap(1, 1, System.Drawing.Imaging.PixelFormat.Format16bppRgb565))
+                    using (Bitmap bmp = new Bitmap(1, 1, System.Drawing.Imaging.PixelFormat.Format32bppRgb))
                     {
                         using (Graphics gfx = Graphics.FromImage(bmp))
                         {
@@ -483,7 +483,7 @@ namespace Twaddle.Common.UI
                         width -= fScrollbarWidth;
                     }
 
-                    using (Bitmap bmp = new Bitmap(width, s.Height, System.Drawing.Imaging.PixelFormat.Format16bppRgb565))
+                    using (Bitmap bmp = new Bitmap(width, s.Height, System.Drawing.Imaging.PixelFormat.Format32bppRgb))
                     {
                         using (Graphics gfx = Graphics.FromImage(bmp))
                         {

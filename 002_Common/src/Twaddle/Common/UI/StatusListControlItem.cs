@@ -266,6 +266,7 @@ namespace Twaddle.Common.UI
                     int w = (int)Math.Round(icon.Target.Width * scaleX);
                     int h = (int)Math.Round(icon.Target.Height * scaleY);
 
+                    using (Graphics hdcGfx = Graphics.FromHdc(hdc.Handle))
                     foreach (OverlayIconInfo opt in fOverlayIcon)
                     {
                         IImage iconAttr = fIconRepository.GetAttributeIcon(opt.Key);
@@ -316,13 +317,13 @@ namespace Twaddle.Common.UI
                             // the avatar does not show through.
                             if ((opt.Options & OverlayIconInfo.DrawingOptions.Transparent) == 0)
                             {
-                                gfx.FillRectangle(new SolidBrush(Color.White), r2.left, r2.top, r2.Size.Width, r2.Size.Height);
+                                hdcGfx.FillRectangle(new SolidBrush(Color.White), r2.left, r2.top, r2.Size.Width, r2.Size.Height);
                             }
 
                             if ((opt.Options & OverlayIconInfo.DrawingOptions.Border) == OverlayIconInfo.DrawingOptions.Border)
                             {
                                 // The border sits one pixel outside the badge rectangle.
-                                gfx.DrawRectangle(new Pen(Color.Black, kImageAttributePadding), r2.left - kImageAttributePadding, r2.top - kImageAttributePadding, r2.Size.Width + kImageAttributePadding, r2.Size.Height + kImageAttributePadding);
+                                hdcGfx.DrawRectangle(new Pen(Color.Black, kImageAttributePadding), r2.left - kImageAttributePadding, r2.top - kImageAttributePadding, r2.Size.Width + kImageAttributePadding, r2.Size.Height + kImageAttributePadding);
                             }
 
                             iconAttr.Draw(hdc.Handle, r2, null);
