@@ -11,6 +11,7 @@ namespace Twaddle.Common.Twitter.Types {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="", IsNullable=false, ElementName="direct_message")]
     public class DirectMessage : IDirectMessage, System.IComparable<IDirectMessage>, System.IEquatable<IDirectMessage> {
         
         private long idField;
@@ -72,6 +73,7 @@ namespace Twaddle.Common.Twitter.Types {
             }
         }
         
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public IUser Sender {
             get {
                 return this.senderField;
@@ -82,6 +84,7 @@ namespace Twaddle.Common.Twitter.Types {
             }
         }
         
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public IUser Recipient {
             get {
                 return this.recipientField;

@@ -9,6 +9,7 @@ namespace Twaddle.Common.Twitter.Types
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="", IsNullable=false, ElementName="status")]
     public class Status : IStatus, IComparable<Interface.Twitter.IStatus>, IEquatable<Interface.Twitter.IStatus>
     {
         private System.DateTime created_atField;

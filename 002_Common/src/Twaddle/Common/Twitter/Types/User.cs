@@ -9,6 +9,7 @@ namespace Twaddle.Common.Twitter.Types
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="", IsNullable=false, ElementName="user")]
     public class User : IComparable<User>, IEquatable<User>, IUser, IComparable<IUser>, IEquatable<IUser>
     {
         

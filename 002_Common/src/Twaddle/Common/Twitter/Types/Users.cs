@@ -7,7 +7,7 @@ namespace Twaddle.Common.Twitter.Types {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
-    [System.Xml.Serialization.XmlRootAttribute(Namespace="", IsNullable=false)]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="", IsNullable=false, ElementName="users")]
     public partial class Users {
         
         private UserWithStatus[] userField;
