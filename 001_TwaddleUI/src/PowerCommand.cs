@@ -51,10 +51,10 @@ namespace Twaddle.UI
                 // disposing it releases both requirements.
                 blocker = new CompositeDisposable(
                     new Common.Power.DevicePowerRequirement("IPD0:",
-                    Common.Power.DevicePowerRequirement.PowerLevel.D0,
+                    Common.Power.DevicePowerRequirement.PowerLevel.FullPower,
                     true),
                     new Common.Power.DevicePowerRequirement("TCP0:",
-                    Common.Power.DevicePowerRequirement.PowerLevel.D0,
+                    Common.Power.DevicePowerRequirement.PowerLevel.FullPower,
                     true));
             }
             else

@@ -155,7 +155,7 @@ namespace Twaddle.UI.Controls
                     DateTime firstItemDate = ((StatusListControlItem)ucListBox.ItemAt(0)).Date;
                     
                     int timeTextLength;
-                    fRedraw.Interval = Time.RedrawInterval(firstItemDate, out timeTextLength);
+                    fRedraw.Interval = Common.UI.Utilities.Time.RedrawInterval(firstItemDate, out timeTextLength);
                     fRedraw.Enabled = true;
                 }
                 

@@ -145,9 +145,9 @@ namespace Twaddle.UI.PeriodicUpdater
             ILogger logger = MiniDI.Container.Resolver.Resolve<ILogger>();
             using (Common.Power.UnattendedMode unattendedMode = new Common.Power.UnattendedMode())
             {
-                using (Common.Power.DevicePowerRequirement disk = new Common.Power.DevicePowerRequirement("IPD0:", Common.Power.DevicePowerRequirement.PowerLevel.On, true))
+                using (Common.Power.DevicePowerRequirement disk = new Common.Power.DevicePowerRequirement("IPD0:", Common.Power.DevicePowerRequirement.PowerLevel.FullPower, true))
                 {
-                    using (Common.Power.DevicePowerRequirement tcp = new Common.Power.DevicePowerRequirement("TCP0:", Common.Power.DevicePowerRequirement.PowerLevel.On, true))
+                    using (Common.Power.DevicePowerRequirement tcp = new Common.Power.DevicePowerRequirement("TCP0:", Common.Power.DevicePowerRequirement.PowerLevel.FullPower, true))
                     {
                         List<AsyncTask> toFire;
                         lock (fTasks)
