@@ -16,6 +16,7 @@ namespace Twaddle.Common.Relationship.Database
         private IDatabaseFactory fDBFactory;
         private bool fPreload;
         private List<long> fNotified;
+        private string fTable;
 
         /// <summary>
         /// Passing -1 disables preloading, so every Exists call queries the database.
@@ -26,8 +27,17 @@ namespace Twaddle.Common.Relationship.Database
         }
 
         public NotifiedStatus(IDatabaseFactory dbFactory, int preloadCount)
+            : this(dbFactory, preloadCount, "NotifiedStatus")
+        {
+        }
+
+        /// <summary>
+        /// For another table of the same shape, a single StatusId column, such as RetweetToMe.
+        /// </summary>
+        protected NotifiedStatus(IDatabaseFactory dbFactory, int preloadCount, string table)
         {
             fDBFactory = dbFactory;
+            fTable = table;
             // Zero or a negative count skips preloading; only a positive count builds the
             // in-memory list.
             if (preloadCount > 0)
@@ -45,7 +55,7 @@ namespace Twaddle.Common.Relationship.Database
                                 "select " +
                                 "   StatusId " +
                                 "from " +
-                                "   NotifiedStatus " +
+                                "   " + fTable + " " +
                                 "order by " +
                                 "    StatusId desc " +
                                 "limit " +
@@ -90,7 +100,7 @@ namespace Twaddle.Common.Relationship.Database
                                 "select " +
                                 "   'true' as [Exists] " +
                                 "from " +
-                                "   NotifiedStatus " +
+                                "   " + fTable + " " +
                                 "where " +
                                 "   StatusId = @StatusId",
                                 fDBFactory.CreateParameter("@StatusId", item.Id, DbType.Int64)))
@@ -133,7 +143,7 @@ namespace Twaddle.Common.Relationship.Database
                     // transaction avoids a commit per row.
                     fDBFactory.ExecuteNonQuery(conn, false, "BEGIN IMMEDIATE TRANSACTION");
 
-                    using (ITypedDbCommand cmd = fDBFactory.PrepareCommand(conn, "insert into NotifiedStatus ( " +
+                    using (ITypedDbCommand cmd = fDBFactory.PrepareCommand(conn, "insert into " + fTable + " ( " +
                             "      StatusId " +
                             ") select " +
                             "@StatusId ", fDBFactory.CreateParameter("@StatusId", DbType.Int64)))
