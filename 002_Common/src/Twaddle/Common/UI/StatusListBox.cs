@@ -97,16 +97,16 @@ namespace Twaddle.Common.UI
             return fItems.ItemAt(index);
         }
 
-        public void RemoveItemAt(int index)
+        public bool RemoveItemAt(int index)
         {
             this.Removed(fItems.ItemAt(index));
-            fItems.RemoveItemAt(index);
+            return fItems.RemoveItemAt(index);
         }
 
-        public void RemoveItem(IStatusListControlItem item)
+        public bool RemoveItem(IStatusListControlItem item)
         {
             this.Removed(item);
-            fItems.RemoveItem(item);
+            return fItems.RemoveItem(item);
         }
 
         public void ClearItems()
