@@ -19,6 +19,7 @@ namespace Twaddle.Common.UI
         private const int kFlickInterval = 40;
         private const float kFlickFriction = 0.9f;
         private const float kMinFlickVelocity = 0.05f;
+        private const int kHoldInterval = 600;
 
         public event IStatusListControlHandler.SelectedItemChangedHandler SelectedItemChanged;
         public event IStatusListControlHandler.ItemDoubleClickedHandler ItemDoubleClicked;
@@ -51,6 +52,8 @@ namespace Twaddle.Common.UI
         /// </summary>
         private float fVelocity;
         private Timer fFlick;
+        private Timer fHold;
+        private Point fHoldPoint;
 
         public StatusListBox()
         {
@@ -60,6 +63,10 @@ namespace Twaddle.Common.UI
             fFlick = new Timer();
             fFlick.Interval = kFlickInterval;
             fFlick.Tick += new EventHandler(fFlick_Tick);
+
+            fHold = new Timer();
+            fHold.Interval = kHoldInterval;
+            fHold.Tick += new EventHandler(fHold_Tick);
 
             fUsernameFont = new Font(Font.Name, Font.Size, FontStyle.Bold);
             fDateFont = new Font(Font.Name, Font.Size, FontStyle.Italic);
@@ -349,8 +356,8 @@ namespace Twaddle.Common.UI
         #region Input
 
         /// <summary>
-        /// A tap selects the item under the stylus; holding it there opens the menu creator's menu
-        /// for that item.
+        /// A tap selects the item under the stylus; holding it there without dragging opens the
+        /// menu creator's menu for that item.
         /// </summary>
         protected override void OnMouseDown(MouseEventArgs e)
         {
@@ -371,10 +378,8 @@ namespace Twaddle.Common.UI
                 this.SelectedItem = item;
                 this.DrawItems();
 
-                if (fMenuCreator != null && Mouse.RecognizeGesture(this.Handle, new Point(e.X, e.Y)))
-                {
-                    this.ShowMenu(item, new Point(e.X, e.Y));
-                }
+                fHoldPoint = new Point(e.X, e.Y);
+                fHold.Enabled = fMenuCreator != null;
             }
         }
 
@@ -386,6 +391,7 @@ namespace Twaddle.Common.UI
                 if (!fDragging && Math.Abs(e.Y - fMouseDownY) > kDragThreshold)
                 {
                     fDragging = true;
+                    fHold.Enabled = false;
                     if (FlickStarted != null)
                     {
                         FlickStarted(this);
@@ -413,6 +419,7 @@ namespace Twaddle.Common.UI
         protected override void OnMouseUp(MouseEventArgs e)
         {
             base.OnMouseUp(e);
+            fHold.Enabled = false;
             if (fDragging)
             {
                 fDragging = false;
@@ -484,9 +491,14 @@ namespace Twaddle.Common.UI
             }
         }
 
-        private void ShowMenu(IStatusListControlItem item, Point point)
+        /// <summary>
+        /// The stylus stayed on the selected item long enough: its menu opens where it was put
+        /// down.
+        /// </summary>
+        private void fHold_Tick(object sender, EventArgs e)
         {
-            ICollection<MenuItem> items = fMenuCreator.Generate(this, item);
+            fHold.Enabled = false;
+            ICollection<MenuItem> items = fMenuCreator.Generate(this, fSelected);
             if (items != null && items.Count > 0)
             {
                 using (ContextMenu menu = new ContextMenu())
@@ -495,7 +507,7 @@ namespace Twaddle.Common.UI
                     {
                         menu.MenuItems.Add(menuItem);
                     }
-                    menu.Show(this, point);
+                    menu.Show(this, fHoldPoint);
                 }
             }
         }
@@ -534,6 +546,7 @@ namespace Twaddle.Common.UI
             if (disposing)
             {
                 fFlick.Dispose();
+                fHold.Dispose();
                 fUsernameFont.Dispose();
                 fDateFont.Dispose();
                 if (fBuffer != null)
