@@ -51,7 +51,7 @@ namespace Twaddle.Plugin.Basic.Menu
 
             TaggedMenuItem uItem = new TaggedMenuItem();
             // Copies the status's Text() value, the same text the other menu plugins use.
-            uItem.SetTag(kDataItem, status.Text());
+            uItem.SetTag(kDataItem, ExtensionMethods.Text(status));
             uItem.Text = "Copy";
             uItem.Click += new EventHandler(TextCopyClick);
             items.Add(new MenuItemInfo(MenuCategory.Clipboard, uItem));

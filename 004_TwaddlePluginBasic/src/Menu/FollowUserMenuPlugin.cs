@@ -47,7 +47,7 @@ namespace Twaddle.Plugin.Basic.Menu
 
     public ICollection<IMenuItemInfo> Items(IStatus status)
     {
-      return ExtractUserItems(status.User, status.Text());
+      return ExtractUserItems(status.User, ExtensionMethods.Text(status));
     }
 
     public ICollection<IMenuItemInfo> Items(IUser user)

@@ -40,7 +40,7 @@ namespace Twaddle.Plugin.Basic.Menu
         /// </summary>
         public ICollection<IMenuItemInfo> Items(IStatus status)
         {
-            return ExtractURLs(status.Text());
+            return ExtractURLs(ExtensionMethods.Text(status));
         }
 
         public ICollection<IMenuItemInfo> Items(IUser user)

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Threading;
 using Twaddle.Interface;
-using Twaddle.Common.Power;
+using static Twaddle.Common.Power;
 using OpenNETCF.WindowsCE.Notification;
 
 namespace Twaddle.Plugin.Basic.UserNotificationEventResponder

@@ -48,4 +48,69 @@ namespace Twaddle.Plugin.Basic.UserNotificationEventResponder.ImprovedNotificati
         NAVPREV = (-1003),
         NAVNEXT = (-1004),
     };
+
+    // - SHNP priority; INFORM shows the bubble
+    internal enum SHNP
+    {
+        INFORM = 0x1B1,
+    };
+
+    // - SHNUM flags naming the fields SHNotificationUpdate takes over
+    [Flags]
+    internal enum SHNUM
+    {
+        DURATION    = 0x0002,
+        ICON        = 0x0004,
+        HTML        = 0x0008,
+        TITLE       = 0x0010,
+        SOFTKEYS    = 0x0020,
+        SOFTKEYCMDS = 0x0100,
+        FLAGS       = 0x0200,
+    };
+
+    // - SHNOTIFICATIONDATA structure, with its two soft keys written out in place of the union
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    internal struct SHNOTIFICATIONDATA
+    {
+        public int cbStruct;
+        public int dwID;
+        public SHNP npPriority;
+        /// <summary>
+        /// In seconds.
+        /// </summary>
+        public int csDuration;
+        public IntPtr hicon;
+        public SHNF grfFlags;
+        public Guid clsid;
+        public IntPtr hwndSink;
+        [MarshalAs(UnmanagedType.LPWStr)]
+        public string pszHTML;
+        [MarshalAs(UnmanagedType.LPWStr)]
+        public string pszTitle;
+        public IntPtr lParam;
+        [MarshalAs(UnmanagedType.LPWStr)]
+        public string pszLeftTitle;
+        public IntPtr wpLeftCmd;
+        public int grfLeftFlags;
+        [MarshalAs(UnmanagedType.LPWStr)]
+        public string pszRightTitle;
+        public IntPtr wpRightCmd;
+        public int grfRightFlags;
+        [MarshalAs(UnmanagedType.LPWStr)]
+        public string pszTodaySK;
+        [MarshalAs(UnmanagedType.LPWStr)]
+        public string pszTodayExec;
+    };
+
+    internal static class NativeMethods
+    {
+        [DllImport("aygshell.dll")]
+        public static extern int SHNotificationAdd(ref SHNOTIFICATIONDATA data);
+
+        [DllImport("aygshell.dll")]
+        public static extern int SHNotificationUpdate(SHNUM grnumUpdateMask, ref SHNOTIFICATIONDATA data);
+
+        [DllImport("aygshell.dll")]
+        public static extern int SHNotificationRemove(ref Guid clsid, int dwID);
+    }
 }
