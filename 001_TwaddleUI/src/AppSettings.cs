@@ -110,29 +110,29 @@ namespace Twaddle.UI
             {
                 using (DatabaseLocker dbLock = new DatabaseLocker())
                 {
-                    using (IDbConnection cn = Utilities.Database.Connection())
+                    using (IDbConnection cn = Database.Connection())
                     {
                         // BEGIN IMMEDIATE takes the write lock at the start, so the delete and the
                         // inserts are applied together or not at all.
-                        Utilities.Database.ExecuteNonQuery(cn, false, @"BEGIN IMMEDIATE TRANSACTION");
-                        Utilities.Database.ExecuteNonQuery(
+                        Database.ExecuteNonQuery(cn, false, @"BEGIN IMMEDIATE TRANSACTION");
+                        Database.ExecuteNonQuery(
                             cn, false,
                             "delete from AppSettings where\tName != @SchemaVersion ",
-                            new Utilities.Database.QueryParameter("@SchemaVersion", "SchemaVersion", DbType.String));
+                            new Database.QueryParameter("@SchemaVersion", "SchemaVersion", DbType.String));
                         foreach (string key in fSettings.Keys)
                         {
                             object value = fSettings[key];
                             // Each value is stored as ToString() together with its runtime type
                             // name. Load converts only Int32, Int64 and Boolean back; every other
                             // type returns as a string.
-                            Utilities.Database.ExecuteNonQuery(
+                            Database.ExecuteNonQuery(
                                 cn, false,
                                 "insert into AppSettings (\t\tName, \t\tType, \t\tValue) select\t@Name, \t\t@Type, \t\t@Value ",
-                                new Utilities.Database.QueryParameter("@Name", key, DbType.String),
-                                new Utilities.Database.QueryParameter("@Type", value.GetType().Name, DbType.String),
-                                new Utilities.Database.QueryParameter("@Value", value.ToString(), DbType.String));
+                                new Database.QueryParameter("@Name", key, DbType.String),
+                                new Database.QueryParameter("@Type", value.GetType().Name, DbType.String),
+                                new Database.QueryParameter("@Value", value.ToString(), DbType.String));
                         }
-                        Utilities.Database.ExecuteNonQuery(cn, false, @"COMMIT TRANSACTION");
+                        Database.ExecuteNonQuery(cn, false, @"COMMIT TRANSACTION");
                     }
                 }
             }
@@ -160,13 +160,13 @@ namespace Twaddle.UI
                 fSettings.Clear();
                 using (DatabaseLocker dbLock = new DatabaseLocker())
                 {
-                    using (IDbConnection cn = Utilities.Database.Connection())
+                    using (IDbConnection cn = Database.Connection())
                     {
-                        Utilities.Database.ExecuteNonQuery(cn, false, @"BEGIN TRANSACTION;");
-                        using (IDataReader reader = Utilities.Database.ExecuteQuery(
+                        Database.ExecuteNonQuery(cn, false, @"BEGIN TRANSACTION;");
+                        using (IDataReader reader = Database.ExecuteQuery(
                             cn, false,
                             "select\t[Name], \t\t[Type], \t\t[Value] from\tAppSettings where\tName != @SchemaVersion",
-                            new Utilities.Database.QueryParameter("@SchemaVersion", "SchemaVersion", DbType.String)))
+                            new Database.QueryParameter("@SchemaVersion", "SchemaVersion", DbType.String)))
                         {
                             if (reader != null)
                             {
@@ -195,7 +195,7 @@ namespace Twaddle.UI
                                 }
                             }
                         }
-                        Utilities.Database.ExecuteNonQuery(cn, false, @"COMMIT;");
+                        Database.ExecuteNonQuery(cn, false, @"COMMIT;");
                     }
                 }
             }
@@ -235,15 +235,18 @@ namespace Twaddle.UI
         #region Internal Class
 
         /// <summary>
-        /// Passes every call through to the static store. Its own SettingsChanged event is never
-        /// raised here.
+        /// Passes every call through to the static store, its SettingsChanged event included.
         /// </summary>
         public class AppSettingsBridge
             : IAppSettings
         {
             #region Event Handlers
 
-            public event AppSettingsHandlers.SettingsChangedHandler SettingsChanged;
+            public event AppSettingsHandlers.SettingsChangedHandler SettingsChanged
+            {
+                add { AppSettings.SettingsChanged += new SettingsChangedHandler(value); }
+                remove { AppSettings.SettingsChanged -= new SettingsChangedHandler(value); }
+            }
 
             #endregion
 

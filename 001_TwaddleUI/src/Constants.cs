@@ -1,4 +1,5 @@
 using System.Reflection;
+using ScrollSpeedSettings = Twaddle.Constants.Settings.Client.ScrollSpeedSettings;
 
 namespace Twaddle.UI
 {
@@ -11,7 +12,7 @@ namespace Twaddle.UI
 				Assembly a = Assembly.GetExecutingAssembly();
 				AssemblyName n = a.GetName();
 				
-				Path = System.IO.Path.GetDirectoryName(n.CodeBase);
+				Path = System.IO.Path.GetDirectoryName(new System.Uri(n.CodeBase).LocalPath);
 				PluginPath = System.IO.Path.Combine(Path, "Plugins");
 				Version = n.Version;
 			}
@@ -29,8 +30,8 @@ namespace Twaddle.UI
                 /// These strings are the names under which values are stored in settings. Renaming
                 /// one orphans the value users already saved.
                 /// </summary>
-                public const string StatusesToDisplay = "StatusesToDisplay";
-                public const int StatusesToDisplayDefault = 20;
+                public const string StatusesToDisplay = Twaddle.Constants.StatusToDisplay;
+                public const int StatusesToDisplayDefault = Twaddle.Constants.Default.StatusToDisplay;
 
                 public const string ScaleImages = "ScaleImages";
                 public const bool ScaleImagesDefault = true;
@@ -43,15 +44,6 @@ namespace Twaddle.UI
 
 				public const string ScrollSpeed = "ScrollSpeed";
 				public const ScrollSpeedSettings ScrollSpeedDefault = ScrollSpeedSettings.Medium;
-
-				public enum ScrollSpeedSettings
-				{
-					VerySlow,
-					Slow,
-					Medium,
-					Fast,
-					VeryFast
-				}
 
 				/// <summary>
 				/// Maps a speed choice to a multiplier. For example, Slow gives 0.5, half the

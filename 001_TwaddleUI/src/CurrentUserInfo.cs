@@ -101,8 +101,8 @@ namespace Twaddle.UI
                 string authToken  = AppSettings.Get<string>("AuthToken");
                 string authSecret = AppSettings.Get<string>("AuthSecret");
 
-                // With no stored credentials, the request is only signalled: neither the success
-                // nor the failure handler is called.
+                // With no stored credentials, the request is signalled and reported as failed, so
+                // a caller waiting on the handlers is released.
                 if (!String.IsNullOrEmpty(authToken) &&
                     !String.IsNullOrEmpty(authSecret))
                 {
@@ -121,6 +121,7 @@ namespace Twaddle.UI
                 {
                     // just signal that we're done and return the NULLs
                     info.Signal();
+                    info.Failure();
                 }
             }
             else

@@ -1,6 +1,6 @@
 using System;
 using Twaddle.Interface;
-using Twaddle.UI.Utilities;
+using Twaddle.Common.UI.Utilities;
 
 namespace Twaddle.UI
 {

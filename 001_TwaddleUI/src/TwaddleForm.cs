@@ -135,7 +135,7 @@ namespace Twaddle.UI
               IFormControlPlugin instance = plugin.CreateInstance<IFormControlPlugin>();
 
               MiniDI.IDependencyInjector injector = null;
-              IDependencyResolver resolver = MiniDI.Container.ResolverFor(plugin, instance, out injector);
+              IDependencyResolver resolver = MiniDI.Container.ResolverFor(plugin, instance, ref injector);
               IFormControl control = instance.InstantiateFormControl(resolver);
               // This registers the created control with the plugin's own injector, so later
               // resolutions of the wrapper in that plugin's scope return this instance.
@@ -486,7 +486,7 @@ namespace Twaddle.UI
         IAppSettings resolver = MiniDI.Container.Resolver.Resolve<IAppSettings>();
          using (ContextMenu menu = new ContextMenu())
          {
-            using (Bitmap bitmap = new Bitmap(1, 1, PixelFormat.Format16bppRgb565))
+            using (Bitmap bitmap = new Bitmap(1, 1, PixelFormat.Format32bppRgb))
             {
                using (Graphics g = Graphics.FromImage(bitmap))
                {
@@ -658,7 +658,7 @@ namespace Twaddle.UI
 
       private void RecreateScale()
       {
-         using (Bitmap bitmap = new Bitmap(1, 1, PixelFormat.Format16bppRgb565))
+         using (Bitmap bitmap = new Bitmap(1, 1, PixelFormat.Format32bppRgb))
          {
            using (Graphics g = Graphics.FromImage(bitmap))
            {

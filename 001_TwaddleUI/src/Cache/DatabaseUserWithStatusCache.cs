@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using Twaddle.Common.Database;
 using Twaddle.Common.Twitter.Types;
 using Twaddle.Common.Utilities;
 using Twaddle.Interface.Twitter;

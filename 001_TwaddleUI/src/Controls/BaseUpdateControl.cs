@@ -11,7 +11,6 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 using Twaddle.Common.UI;
 using Twaddle.Interface;
-using Twaddle.UI.DataProviders;
 using Twaddle.UI.Utilities;
 
 namespace Twaddle.UI.Controls
@@ -140,7 +139,7 @@ namespace Twaddle.UI.Controls
                 
                 ucListBox.ClearItems();
                 ucListBox.AddItems(items);
-                ucListBox.SortItems(new ListControlItem.StatusListControlItemComparer(), true);
+                ucListBox.SortItems(new Common.UI.ListControlItem.StatusListControlItemComparer(), true);
                 
                 ucListBox.ReflowItems();
                 
@@ -472,7 +471,7 @@ namespace Twaddle.UI.Controls
         private void RecreateScale()
         {
             // A 1x1 bitmap is used only to get a Graphics object that reports the screen DPI.
-            using (Bitmap bm = new Bitmap(1, 1, PixelFormat.Format16bppRgb565))
+            using (Bitmap bm = new Bitmap(1, 1, PixelFormat.Format32bppRgb))
             {
                 using (Graphics graphics = Graphics.FromImage(bm))
                 {

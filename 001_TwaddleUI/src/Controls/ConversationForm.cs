@@ -15,7 +15,7 @@ using Twaddle.Interface;
 using Twaddle.Interface.Twitter;
 
 using Twaddle.UI.Cache;
-using Twaddle.UI.Database;
+using static Twaddle.UI.Database;
 
 using IImage = OpenNETCF.Drawing.Imaging.IImage;
 
@@ -220,7 +220,7 @@ namespace Twaddle.UI.Controls
                     // Now get the parent status, if set.
                     if (fRoot.InReplyToStatusId != null)
                     {
-                        IStatus parent = fResolver.Resolve<ICache<long, IStatus>>().Fetch(fRoot.InReplyToStatusId.Value);
+                        IStatus parent = fResolver.Resolve<Interface.ICache<long, IStatus>>().Fetch(fRoot.InReplyToStatusId.Value);
 
                         if (parent == null)
                         {
@@ -355,7 +355,7 @@ namespace Twaddle.UI.Controls
             {
                 // A status without its user is swapped for the cached copy, which is expected to
                 // have one, because the screen name is read right away.
-                status = fResolver.Resolve<ICache<long, IStatus>>().Fetch(status.Id);
+                status = fResolver.Resolve<Interface.ICache<long, IStatus>>().Fetch(status.Id);
             }
 
             // Create an initial visual item out of the current status.
@@ -464,7 +464,7 @@ namespace Twaddle.UI.Controls
 
                 if (item != null)
                 {
-                    IStatus status = fResolver.Resolve<ICache<long, IStatus>>().Fetch(item.Tag.Key);
+                    IStatus status = fResolver.Resolve<Interface.ICache<long, IStatus>>().Fetch(item.Tag.Key);
 
                     ICollection<MenuItem> contextMenu = fResolver.Resolve<IMenuItemFactory>().Items(MenuLocation.Status, status);
                     if (contextMenu != null)
@@ -831,7 +831,7 @@ namespace Twaddle.UI.Controls
                 // This takes the global container instead of fResolver, so menus built here use
                 // whatever resolver that container holds.
                 IDependencyResolver resolver = MiniDI.Container.Resolver;
-                IStatus status = resolver.Resolve<ICache<long, IStatus>>().Fetch(node.Tag.Key);
+                IStatus status = resolver.Resolve<Interface.ICache<long, IStatus>>().Fetch(node.Tag.Key);
 
                 if (node != null)
                 {

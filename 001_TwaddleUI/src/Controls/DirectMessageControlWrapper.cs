@@ -141,11 +141,11 @@ namespace Twaddle.UI.Controls
 				string replyText = Status.Text(replyStatus);
 				// The quoted item is attributed to the recipient user, not to the status author
 				// field.
-				item = new StatusListControlItem(this, this, this, user.Id, user.ScreenName, Text.ReplaceHTMLEntities(replyText), replyStatus.CreatedAt, Status.DetermineAttributes(replyStatus));
+				item = new StatusListControlItem(this, this, this, user.Id, user.ScreenName, Common.Utilities.Text.ReplaceHTMLEntities(replyText), replyStatus.CreatedAt, Status.DetermineAttributes(replyStatus));
 				item.Tag = new StatusListControlItemInfo(replyStatus.Id, replyStatus.CreatedAt);
 				MenuCreator = new DirectMessageMenuCreator(Resolver, MenuLocation.Status, true);
 			} else {
-				item = new StatusListControlItem(this, this, this, user.Id, user.ScreenName, Text.ReplaceHTMLEntities(replyMessage.Text), replyMessage.CreatedAt, DirectMessage.DetermineAttributes(replyMessage, true));
+				item = new StatusListControlItem(this, this, this, user.Id, user.ScreenName, Common.Utilities.Text.ReplaceHTMLEntities(replyMessage.Text), replyMessage.CreatedAt, DirectMessage.DetermineAttributes(replyMessage, true));
 				item.Tag = new StatusListControlItemInfo(replyMessage.Id, replyMessage.CreatedAt);
 				// MenuLocation.Status is used for both branches. The false flag makes the menu
 				// resolve the key as a direct message.

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using Twaddle.Interface;
 using Twaddle.UI.MiniDI.Attributes;
 using System.IO;
-using Twaddle.Common.Power;
+using static Twaddle.Common.Power;
 
 namespace Twaddle.UI.Controls
 {
@@ -51,7 +51,7 @@ namespace Twaddle.UI.Controls
 			lblAuthor.Text += string.Format(" - v{0}.{1}.{2}.{3}", v.Major, v.Minor, v.Build, v.Revision);
 
 			SetText("Initialising...");
-			fBitmap = new Bitmap(Path.Combine(Constants.Application.Path, @"content\progress.png"));
+			fBitmap = new Bitmap(Path.Combine(Constants.Application.Path, @"Content/progress.png"));
 
 			fProgressRect = new Rectangle(Width / 2 - fBitmapSize.Width / 2, lblAuthor.Bottom, fBitmapSize.Width, fBitmapSize.Height);
 
@@ -167,7 +167,7 @@ namespace Twaddle.UI.Controls
 				if (string.IsNullOrEmpty(AppSettings.Get<string>(Constants.Settings.Account.AuthToken, string.Empty)))
 				{
 					// No auth token - assume this is the first time user has run us
-					using(Settings s2 = new Settings(true))
+					using(UI.Settings s2 = new UI.Settings(true))
 					{
 						s2.ShowDialog();
 						s2.Close();
@@ -179,7 +179,7 @@ namespace Twaddle.UI.Controls
 					{
 						Show();
 						BringToFront();
-						Utilities.GUI.MakeWindowActive(this);
+						Common.UI.Utilities.GUI.MakeWindowActive(this);
 					}));
 				}
 
@@ -214,7 +214,7 @@ namespace Twaddle.UI.Controls
 				SetText("Launching event responder plugins...");
 				Events.EventResponderManager.Init(fForm, fForm);
 
-				Utilities.GUI.MakeWindowActive(this);
+				Common.UI.Utilities.GUI.MakeWindowActive(this);
 
 				SetText("Creating menu generation plugins...");
 				Utilities.MenuItemFactory.Init(fForm, fForm);

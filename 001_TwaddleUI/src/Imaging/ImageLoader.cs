@@ -103,8 +103,10 @@ namespace Twaddle.UI.Imaging
 
         private void Dispose(bool disposing)
         {
-            // The factory is released on both the explicit and the finalizer path.
-            Marshal.ReleaseComObject(this.fImageFactory);
+            // The factory is released on both the explicit and the finalizer path, when it is a COM
+            // object.
+            if (Marshal.IsComObject(this.fImageFactory))
+                Marshal.ReleaseComObject(this.fImageFactory);
         }
     }
 }

@@ -101,21 +101,21 @@ namespace Twaddle.UI.MiniDI
 			));
 			// Each cache is a singleton so all callers share one dictionary. A miss falls through
 			// to the MissFactory's Fetch.
-			fInstance.Inject<ICache<long, IStatus>>(new SingletonBuilder<ICache<long, IStatus>>(new DelegateBuilder<ICache<long, IStatus>>(
+			fInstance.Inject<Interface.ICache<long, IStatus>>(new SingletonBuilder<Interface.ICache<long, IStatus>>(new DelegateBuilder<Interface.ICache<long, IStatus>>(
 				delegate(IDependencyResolver resolver, string name)
 				{	return new DictionaryCache<long, IStatus>(new Status.MissFactory(resolver.Resolve<IDatabaseFactory>()).Fetch);	}			
 			)));
-			fInstance.Inject<ICache<long, IDirectMessage>>(new SingletonBuilder<ICache<long, IDirectMessage>>(new DelegateBuilder<ICache<long, IDirectMessage>>(
+			fInstance.Inject<Interface.ICache<long, IDirectMessage>>(new SingletonBuilder<Interface.ICache<long, IDirectMessage>>(new DelegateBuilder<Interface.ICache<long, IDirectMessage>>(
 				delegate(IDependencyResolver resolver, string name)
 				{	return new DictionaryCache<long, IDirectMessage>(new DirectMessage.MissFactory(resolver.Resolve<IDatabaseFactory>()).Fetch);	}			
 			)));
 			// These user caches get the resolver rather than only the database factory, so their
 			// miss path can resolve further services.
-			fInstance.Inject<ICache<long, IUser>>(new SingletonBuilder<ICache<long, IUser>>(new DelegateBuilder<ICache<long, IUser>>(
+			fInstance.Inject<Interface.ICache<long, IUser>>(new SingletonBuilder<Interface.ICache<long, IUser>>(new DelegateBuilder<Interface.ICache<long, IUser>>(
 				delegate(IDependencyResolver resolver, string name)
 				{	return new DictionaryCache<long, IUser>(new User.MissFactory(resolver).Fetch);	}			
 			)));
-			fInstance.Inject<ICache<long, IUserWithStatus>>(new SingletonBuilder<ICache<long, IUserWithStatus>>(new DelegateBuilder<ICache<long, IUserWithStatus>>(
+			fInstance.Inject<Interface.ICache<long, IUserWithStatus>>(new SingletonBuilder<Interface.ICache<long, IUserWithStatus>>(new DelegateBuilder<Interface.ICache<long, IUserWithStatus>>(
 				delegate(IDependencyResolver resolver, string name)
 				{	return new DictionaryCache<long, IUserWithStatus>(new User.WithStatusMissFactory(resolver).Fetch);	}			
 			)));

@@ -10,11 +10,13 @@ namespace Twaddle.UI.MiniDI
     /// produce the instance.
     /// </summary>
     public class MemoryDependencyContainer :
-        IDependencyInjector
+        IDependencyInjector, IDependencyResolver
     {
         #region Variable Declarations
         
         private List<DependencyInfo> fDependencyInfo = 
+            new List<DependencyInfo>();
+        private List<DependencyInfo> fInherited = 
             new List<DependencyInfo>();
         
         #endregion
@@ -79,6 +81,10 @@ namespace Twaddle.UI.MiniDI
             DependencyInfo info = 
                 new DependencyInfo(typeof(TDependency), name);
                 
+            // a clone's own registration replaces the one it inherited
+            if (fInherited.Remove(info))
+                fDependencyInfo.Remove(info);
+
             // make sure that we don't already have this dependency
             if (fDependencyInfo.Contains(info))
             {
@@ -94,7 +100,7 @@ namespace Twaddle.UI.MiniDI
 
         /// <summary>
         /// Clones share the same DependencyInfo objects as the source. Injecting into a clone
-        /// afterwards does not affect the source's list.
+        /// afterwards does not affect the source's list, and replaces what the clone inherited.
         /// </summary>
         public object Clone()
         {
@@ -119,6 +125,7 @@ namespace Twaddle.UI.MiniDI
             {
                 fDependencyInfo.Add(di);
             }
+            fInherited.AddRange(fDependencyInfo);
         }
 
         private class DependencyInfoPredicate

@@ -155,9 +155,8 @@ namespace Twaddle.UI.PeriodicUpdater
                             // Due tasks are copied under the lock and run outside it, so the
                             // settings callback isn't blocked for the whole run.
                             toFire = fTasks.FindAll(new AsyncTaskReadyFinder().Match);
-                            if (toFire.Count == 0)
+                            if (toFire.Count == 0 && fTasks.Count > 0)
                             {
-                                // Indexing fTasks[0] assumes at least one task is registered.
                                 logger.WriteMessage("Fired but no matching tasks - Next task at {0}", fTasks[0].NextUpdate.ToString("yyyy-MM-dd HH:mm:ss"));
                             }
                         }

@@ -9,7 +9,7 @@ namespace Twaddle.UI.Utilities
     /// Application-wide message filter that raises MouseDown and MouseUp for left-button messages
     /// sent straight to watched controls, before the controls handle them.
     /// </summary>
-    public class MouseUpDownFilter : IMessageFilter
+    public class MouseUpDownFilter : System.Windows.Forms.IMessageFilter
     {
         private const int WM_LBUTTONDOWN = 0x0201;
         private const int WM_LBUTTONUP = 0x0202;
@@ -48,7 +48,7 @@ namespace Twaddle.UI.Utilities
             }
         }
 
-        public bool PreFilterMessage(ref Message m)
+        public bool PreFilterMessage(ref System.Windows.Forms.Message m)
         {
             // Any other message passes through untouched.
             if (m.Msg != WM_LBUTTONUP && m.Msg != WM_LBUTTONDOWN)

@@ -16,6 +16,8 @@ namespace Twaddle.UI.Utilities
 
 		public string Resolve(string path, PathBase pathBase)
 		{
+			path = path.Replace('\\', Path.DirectorySeparatorChar);
+
 			// Any other PathBase value returns the path unchanged.
 			switch (pathBase)
 			{

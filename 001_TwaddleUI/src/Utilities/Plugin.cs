@@ -48,13 +48,13 @@ namespace Twaddle.UI.Utilities
         public Type Type { get { return fType; } }
 
         /// <summary>
-        /// Directory of the assembly's CodeBase, which on the device is a file path.
+        /// Directory of the assembly's CodeBase, taken as a local file path.
         /// </summary>
         public string Path
         {
             get
             {
-                return System.IO.Path.GetDirectoryName(fAssembly.GetName().CodeBase);
+                return System.IO.Path.GetDirectoryName(new Uri(fAssembly.GetName().CodeBase).LocalPath);
             }
         }
 

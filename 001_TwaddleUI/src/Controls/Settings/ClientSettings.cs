@@ -30,7 +30,7 @@ namespace Twaddle.UI.Controls.Settings
 			cbExitMenuItem.Checked = AppSettings.Get<bool>("ShowExitMenuItem", true);
 			// The combo index is the enum's numeric value, so the item order below must match the
 			// ScrollSpeedSettings order.
-			ddlScrollSpeed.SelectedIndex = (int)AppSettings.Get<Constants.Settings.Client.ScrollSpeedSettings>("ScrollSpeed", Constants.Settings.Client.ScrollSpeedSettings.Medium);
+			ddlScrollSpeed.SelectedIndex = (int)AppSettings.Get<Twaddle.Constants.Settings.Client.ScrollSpeedSettings>("ScrollSpeed", Twaddle.Constants.Settings.Client.ScrollSpeedSettings.Medium);
 		}
 
 		public void Save()

@@ -1,0 +1,91 @@
+using System.Collections.Generic;
+using Twaddle.Interface;
+
+namespace Twaddle.UI.Cache
+{
+	/// <summary>
+	/// Holds every value it is given for the life of the program. A miss asks the fetch delegate
+	/// and keeps what it returns; tokens and batches are accepted but ignored.
+	/// </summary>
+	public class DictionaryCache<K, V> : Twaddle.Interface.ICache<K, V>
+		where V : class
+	{
+		private Dictionary<K, V> fStore = new Dictionary<K, V>();
+		private object fLock = new object();
+		private CacheMissFetchDelegate<K, V> fMissDelegate;
+
+		public DictionaryCache(CacheMissFetchDelegate<K, V> missDelegate)
+		{
+			fMissDelegate = missDelegate;
+		}
+
+		public void Add(K key, V value)
+		{
+			lock (fLock)
+			{
+				fStore[key] = value;
+			}
+		}
+
+		public bool Contains(K key)
+		{
+			lock (fLock)
+			{
+				return fStore.ContainsKey(key);
+			}
+		}
+
+		/// <summary>
+		/// A null from the delegate is not kept, so the next Fetch of that key asks again.
+		/// </summary>
+		public V Fetch(K key)
+		{
+			V result = null;
+			lock (fLock)
+			{
+				if (!fStore.TryGetValue(key, out result))
+				{
+					result = fMissDelegate(key);
+					if (result != null)
+					{
+						fStore[key] = result;
+					}
+				}
+			}
+			return result;
+		}
+
+		public void Insert(K key, V value)
+		{
+			this.Add(key, value);
+		}
+
+		public void Add(K key, V value, object token)
+		{
+			this.Add(key, value);
+		}
+
+		public bool Contains(K key, object token)
+		{
+			return this.Contains(key);
+		}
+
+		public V Fetch(K key, object token)
+		{
+			return this.Fetch(key);
+		}
+
+		public object BeginBatch()
+		{
+			return null;
+		}
+
+		public void AbortBatch(object token)
+		{
+		}
+
+		public void EndBatch(object token)
+		{
+		}
+	}
+}
