@@ -403,7 +403,7 @@ namespace Twaddle.UI
 
 						// Only Locked is worth retrying, because another statement may release it.
 						// Every other error ends the loop with -1.
-						if (ex.ErrorCode == SQLiteErrorCode.Locked && i < 3)
+						if (ex.ResultCode == SQLiteErrorCode.Locked && i < 3)
 						{
 							retry = true;
 							i++;

@@ -116,9 +116,9 @@ namespace Twaddle.UI.Cache
 							// the last row read would win.
 							while(r.Read())
 							{
-								ret = new UserWithStatus(User.FromReader(r, "User"));
+								ret = new UserWithStatus(Common.Utilities.User.FromReader(r, "User"));
 								if (ret != null)
-									ret.SetStatus(Status.FromReader(r, "Status"));
+									ret.SetStatus(Common.Utilities.Status.FromReader(r, "Status"));
 							}
 						}
 					}

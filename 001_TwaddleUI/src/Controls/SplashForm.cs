@@ -157,7 +157,7 @@ namespace Twaddle.UI.Controls
 
 				SetText("Initialising background tasks...");
 				CommandQueue.Manager.Init();
-				Events.SourceManager.Init();
+				UI.Events.SourceManager.Init();
 
 				SetText("Loading plugins...");
 				Utilities.PluginFinder.Init();
@@ -212,7 +212,7 @@ namespace Twaddle.UI.Controls
 				fForm.SetupPlugins();
 
 				SetText("Launching event responder plugins...");
-				Events.EventResponderManager.Init(fForm, fForm);
+				UI.Events.EventResponderManager.Init(fForm, fForm);
 
 				Common.UI.Utilities.GUI.MakeWindowActive(this);
 

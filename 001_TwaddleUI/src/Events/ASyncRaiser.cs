@@ -7,7 +7,6 @@ using Twaddle.Interface.Twitter;
 using static Twaddle.Interface.EventHandlers;
 using Twaddle.UI.Utilities;
 using Twaddle.UI.MiniDI;
-using Twaddle.Interface.UI;
 
 namespace Twaddle.UI.Events
 {

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 
 using OpenNETCF.Drawing;
 
-using Twaddle.Common.Plugins;
 using Twaddle.Interface;
 using Twaddle.UI.Utilities;
 
