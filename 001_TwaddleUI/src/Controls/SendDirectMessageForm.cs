@@ -132,7 +132,7 @@ namespace Twaddle.UI.Controls
             // The built-in control fills the message first, then each plugin in load order. The
             // handler receives the fully populated message.
             var p = new PendingDirectMessage();
-            p.ToUserId = fUser.Id;
+            p.ToUserId = (fPending != null) ? fPending.ToUserId : fUser.Id;
             if(fReplyMessage != null)
                 p.InReplyToMessageId = fReplyMessage.Id;
             if(fReplyStatus != null)
