@@ -176,8 +176,13 @@ namespace Twaddle.UI.Controls
 			return fItems[index];
 		}
 
-		public void RemoveItemAt(int index)
+		public bool RemoveItemAt(int index)
 		{
+			if (index < 0 || index >= fItems.Count)
+			{
+				return false;
+			}
+
 			IIconBarItem item = fItems[index];
 			fItems.RemoveAt(index);
 			fPulsing.Remove(item);
@@ -186,6 +191,7 @@ namespace Twaddle.UI.Controls
 				fSelected = null;
 			}
 			ReflowItems();
+			return true;
 		}
 
 		public bool Contains(Predicate<IIconBarItem> match)

@@ -98,7 +98,7 @@ namespace Twaddle.UI.Utilities
 				return;
 			}
 
-			pending.Status = PendingStatus.AttemptingSend;
+			pending.Status = PendingStatus.Sending;
 			Raiser.OnPendingTweetUpdated(null, new List<IPendingTweet>(new IPendingTweet[] { pending }));
 
 			Queue<IStatus, IPendingTweet>(pending.Id, pending, delegate(out IStatus result)
