@@ -84,10 +84,10 @@ namespace Twaddle.UI
          Twaddle.Interface.IDependencyResolver resolver = Twaddle.UI.MiniDI.Container.Resolver;
          using (var factory = resolver.Resolve<Twaddle.Interface.IImageFactory>())
          {
-           this.fIconItemPost = new IconBarItem(resolver, factory.TransparentImage("IconBar\\post.png", Twaddle.Interface.PathBase.Application));
-           this.fIconItemSettings = new IconBarItem(resolver, factory.TransparentImage("IconBar\\settings.png", Twaddle.Interface.PathBase.Application));
-           this.ucIconBar.Background = new Bitmap(factory.Image("IconBar\\background.png", Twaddle.Interface.PathBase.Application));
-           this.ucIconBar.ExpanderImage = new Bitmap(factory.Image("IconBar\\expander.png", Twaddle.Interface.PathBase.Application));
+           this.fIconItemPost = new IconBarItem(resolver, factory.TransparentImage("IconBar\\post.png", Twaddle.Interface.PathBase.ApplicationWorkingDirectory));
+           this.fIconItemSettings = new IconBarItem(resolver, factory.TransparentImage("IconBar\\settings.png", Twaddle.Interface.PathBase.ApplicationWorkingDirectory));
+           this.ucIconBar.Background = new Bitmap(factory.Image("IconBar\\background.png", Twaddle.Interface.PathBase.ApplicationWorkingDirectory));
+           this.ucIconBar.ExpanderImage = new Bitmap(factory.Image("IconBar\\expander.png", Twaddle.Interface.PathBase.ApplicationWorkingDirectory));
          }
          this.ucIconBar.AddItem(fIconItemPost);
          this.ucIconBar.AddItem(fIconItemSettings);
@@ -135,7 +135,7 @@ namespace Twaddle.UI
               IFormControlPlugin instance = plugin.CreateInstance<IFormControlPlugin>();
 
               MiniDI.IDependencyInjector injector = null;
-              IDependencyResolver resolver = MiniDI.Container.ResolverFor(plugin, instance, out injector);
+              IDependencyResolver resolver = MiniDI.Container.ResolverFor(plugin, instance, ref injector);
               IFormControl control = instance.InstantiateFormControl(resolver);
               // This registers the created control with the plugin's own injector, so later
               // resolutions of the wrapper in that plugin's scope return this instance.
@@ -486,7 +486,7 @@ namespace Twaddle.UI
         IAppSettings resolver = MiniDI.Container.Resolver.Resolve<IAppSettings>();
          using (ContextMenu menu = new ContextMenu())
          {
-            using (Bitmap bitmap = new Bitmap(1, 1, PixelFormat.Format16bppRgb565))
+            using (Bitmap bitmap = new Bitmap(1, 1, PixelFormat.Format32bppRgb))
             {
                using (Graphics g = Graphics.FromImage(bitmap))
                {
@@ -658,7 +658,7 @@ namespace Twaddle.UI
 
       private void RecreateScale()
       {
-         using (Bitmap bitmap = new Bitmap(1, 1, PixelFormat.Format16bppRgb565))
+         using (Bitmap bitmap = new Bitmap(1, 1, PixelFormat.Format32bppRgb))
          {
            using (Graphics g = Graphics.FromImage(bitmap))
            {

@@ -11,7 +11,6 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 using Twaddle.Common.UI;
 using Twaddle.Interface;
-using Twaddle.UI.DataProviders;
 using Twaddle.UI.Utilities;
 
 namespace Twaddle.UI.Controls
@@ -140,7 +139,7 @@ namespace Twaddle.UI.Controls
                 
                 ucListBox.ClearItems();
                 ucListBox.AddItems(items);
-                ucListBox.SortItems(new ListControlItem.StatusListControlItemComparer(), true);
+                ucListBox.SortItems(new Common.UI.ListControlItem.StatusListControlItemComparer(), true);
                 
                 ucListBox.ReflowItems();
                 
@@ -155,7 +154,7 @@ namespace Twaddle.UI.Controls
                     DateTime firstItemDate = ((StatusListControlItem)ucListBox.ItemAt(0)).Date;
                     
                     int timeTextLength;
-                    fRedraw.Interval = Time.RedrawInterval(firstItemDate, out timeTextLength);
+                    fRedraw.Interval = Common.UI.Utilities.Time.RedrawInterval(firstItemDate, out timeTextLength);
                     fRedraw.Enabled = true;
                 }
                 
@@ -472,7 +471,7 @@ namespace Twaddle.UI.Controls
         private void RecreateScale()
         {
             // A 1x1 bitmap is used only to get a Graphics object that reports the screen DPI.
-            using (Bitmap bm = new Bitmap(1, 1, PixelFormat.Format16bppRgb565))
+            using (Bitmap bm = new Bitmap(1, 1, PixelFormat.Format32bppRgb))
             {
                 using (Graphics graphics = Graphics.FromImage(bm))
                 {
@@ -639,12 +638,12 @@ namespace Twaddle.UI.Controls
         /// </summary>
         public Image GetIcon(long key)
         {
-            return fImageFactory.Image(string.Format("AvatarCache/{0}", key), PathBase.PublicData);
+            return fImageFactory.Image(string.Format("AvatarCache/{0}", key), PathBase.ApplicationWorkingDirectory);
         }
         
         public IImage GetAttributeIcon(string id)
         {
-            return fImageFactory.TransparentImage(id, PathBase.ResourceData);
+            return fImageFactory.TransparentImage(id, PathBase.ContentDirectory);
         }
         
         public bool CallerMustDisposeIcon

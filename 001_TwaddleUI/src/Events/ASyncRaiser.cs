@@ -4,10 +4,9 @@ using Twaddle.Interface;
 using OpenNETCF.ComponentModel;
 using OpenNETCF;
 using Twaddle.Interface.Twitter;
-using Twaddle.Interface.EventHandlers;
+using static Twaddle.Interface.EventHandlers;
 using Twaddle.UI.Utilities;
 using Twaddle.UI.MiniDI;
-using Twaddle.Interface.UI;
 
 namespace Twaddle.UI.Events
 {

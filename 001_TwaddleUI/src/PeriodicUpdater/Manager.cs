@@ -145,9 +145,9 @@ namespace Twaddle.UI.PeriodicUpdater
             ILogger logger = MiniDI.Container.Resolver.Resolve<ILogger>();
             using (Common.Power.UnattendedMode unattendedMode = new Common.Power.UnattendedMode())
             {
-                using (Common.Power.DevicePowerRequirement disk = new Common.Power.DevicePowerRequirement("IPD0:", Common.Power.DevicePowerRequirement.PowerLevel.On, true))
+                using (Common.Power.DevicePowerRequirement disk = new Common.Power.DevicePowerRequirement("IPD0:", Common.Power.DevicePowerRequirement.PowerLevel.FullPower, true))
                 {
-                    using (Common.Power.DevicePowerRequirement tcp = new Common.Power.DevicePowerRequirement("TCP0:", Common.Power.DevicePowerRequirement.PowerLevel.On, true))
+                    using (Common.Power.DevicePowerRequirement tcp = new Common.Power.DevicePowerRequirement("TCP0:", Common.Power.DevicePowerRequirement.PowerLevel.FullPower, true))
                     {
                         List<AsyncTask> toFire;
                         lock (fTasks)
@@ -155,9 +155,8 @@ namespace Twaddle.UI.PeriodicUpdater
                             // Due tasks are copied under the lock and run outside it, so the
                             // settings callback isn't blocked for the whole run.
                             toFire = fTasks.FindAll(new AsyncTaskReadyFinder().Match);
-                            if (toFire.Count == 0)
+                            if (toFire.Count == 0 && fTasks.Count > 0)
                             {
-                                // Indexing fTasks[0] assumes at least one task is registered.
                                 logger.WriteMessage("Fired but no matching tasks - Next task at {0}", fTasks[0].NextUpdate.ToString("yyyy-MM-dd HH:mm:ss"));
                             }
                         }
