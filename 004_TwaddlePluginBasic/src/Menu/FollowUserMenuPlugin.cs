@@ -8,7 +8,6 @@ using Twaddle.Interface;
 using Twaddle.Interface.Twitter;
 using Twaddle.Plugin.Basic.Menu.Commands;
 using Twaddle.Common.Utilities;
-using Twaddle.Common.Network;
 using Twaddle.Common;
 
 namespace Twaddle.Plugin.Basic.Menu
