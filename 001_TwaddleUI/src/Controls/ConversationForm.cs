@@ -15,7 +15,7 @@ using Twaddle.Interface;
 using Twaddle.Interface.Twitter;
 
 using Twaddle.UI.Cache;
-using Twaddle.UI.Database;
+using static Twaddle.UI.Database;
 
 using IImage = OpenNETCF.Drawing.Imaging.IImage;
 

@@ -8,7 +8,6 @@ using Twaddle.Interface;
 using Twaddle.Interface.Twitter;
 using Twaddle.Plugin.Basic.Menu.Commands;
 using Twaddle.Common.Utilities;
-using Twaddle.Common.Network;
 using Twaddle.Common;
 
 namespace Twaddle.Plugin.Basic.Menu
@@ -47,7 +46,7 @@ namespace Twaddle.Plugin.Basic.Menu
 
     public ICollection<IMenuItemInfo> Items(IStatus status)
     {
-      return ExtractUserItems(status.User, status.Text());
+      return ExtractUserItems(status.User, ExtensionMethods.Text(status));
     }
 
     public ICollection<IMenuItemInfo> Items(IUser user)
