@@ -1,7 +1,9 @@
 using System;
 
-namespace Twaddle.UI.OAuth.Crypto.Internal.NativeMethods
+namespace Twaddle.UI.OAuth.Crypto.Internal
 {
+    internal static partial class NativeMethods
+    {
     #region Native Structures and enumerations
 
     public struct CRYPTOAPI_BLOB
@@ -42,4 +44,5 @@ namespace Twaddle.UI.OAuth.Crypto.Internal.NativeMethods
     }
 
     #endregion
+}
 }
