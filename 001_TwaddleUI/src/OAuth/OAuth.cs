@@ -38,7 +38,7 @@ namespace Twaddle.UI.OAuth
 		/// </summary>
 		public string Request(Uri url, HTTPVerb verb, string token, string secret, Dictionary<string, string> parameters, IHttpRequestContent content)
 		{
-			string method = Method(verb);
+			string method = verb.ToString();
 			List<IOAuthParameter> bodyParameters = new List<IOAuthParameter>();
 			if (content != null && method == "GET")
 			{
@@ -64,10 +64,10 @@ namespace Twaddle.UI.OAuth
 		/// OAuth Echo: the form goes to url, carrying a signed GET of authServiceProvider for that
 		/// service to check the user with.
 		/// </summary>
-		public string Echo(Uri url, Uri authServiceProvider, HTTPVerb verb, string token, string secret, Dictionary<string, string> parameters, IMultipartFormHttpRequestContent content)
+		public string Echo(Uri url, Uri authServiceProvider, HTTPVerb verb, string token, string secret, Dictionary<string, string> parameters, IHttpRequestContent content)
 		{
 			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
-			request.Method = Method(verb);
+			request.Method = verb.ToString();
 			request.Headers.Add("X-Auth-Service-Provider", authServiceProvider.AbsoluteUri);
 			request.Headers.Add("X-Verify-Credentials-Authorization", Authorization(authServiceProvider, "GET", token, secret, parameters, new List<IOAuthParameter>()));
 			return Send(request, content);
@@ -100,11 +100,6 @@ namespace Twaddle.UI.OAuth
 		}
 
 		#endregion
-
-		private static string Method(HTTPVerb verb)
-		{
-			return verb == HTTPVerb.POST || verb == HTTPVerb.HTTP_POST ? "POST" : "GET";
-		}
 
 		/// <summary>
 		/// The OAuth header value. The signature base string covers the oauth_ parameters, the
