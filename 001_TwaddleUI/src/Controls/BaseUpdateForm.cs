@@ -39,6 +39,8 @@ namespace Twaddle.UI.Controls
 			SIP.EnabledChanged += new EventHandler(SIP_EnabledChanged);
 			ucIconBar.SelectedItemChanged += new Twaddle.Interface.IIconBarHandler.SelectedItemChangedHandler(IconBar_SelectedItemChanged);
 			fHideLabelTimer.Tick += new EventHandler(fHideLabelTimer_Tick);
+			// A control takes the focus only once the form has a window, so the tab is activated again then.
+			Load += delegate { IconBarChanged(ucIconBar.SelectedItem); };
 
 			fHideLabelTimer.Enabled = false;
 

@@ -212,14 +212,13 @@ namespace Twaddle.UI.Controls
 		{
 			Arrange();
 
+			// The background image may be transparent, so the bar is cleared under it. The image is
+			// stretched across the bar and repeated for each row of its height.
 			Graphics gfx = e.Graphics;
-			if (fBackground != null)
+			gfx.Clear(BackColor);
+			for (int y = 0; fBackground != null && y < ClientSize.Height; y += fBackground.Height)
 			{
-				gfx.DrawImage(fBackground, ClientRectangle, new Rectangle(0, 0, fBackground.Width, fBackground.Height), GraphicsUnit.Pixel);
-			}
-			else
-			{
-				gfx.Clear(BackColor);
+				gfx.DrawImage(fBackground, new Rectangle(0, y, ClientSize.Width, fBackground.Height), new Rectangle(0, 0, fBackground.Width, fBackground.Height), GraphicsUnit.Pixel);
 			}
 
 			IIconBarItem selected = SelectedItem;
@@ -275,6 +274,9 @@ namespace Twaddle.UI.Controls
 			base.OnMouseUp(e);
 			int index = HitTest(e.X, e.Y);
 			fHover = null;
+			// The handlers may open a modal form, which must not start with the bar holding the
+			// mouse.
+			Capture = false;
 
 			if (index != fPressed)
 			{

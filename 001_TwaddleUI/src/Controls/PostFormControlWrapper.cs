@@ -35,7 +35,7 @@ namespace Twaddle.UI.Controls
             {
                 // The factory is disposed when the getter returns, and only the image it made is
                 // handed out.
-                using (IImageFactory ifac = Container.Resolver.Resolve<IImageFactory>())
+                using (IImageFactory ifac = MiniDI.Container.Resolver.Resolve<IImageFactory>())
                 {
                     return ifac.TransparentImage(@"IconBar\post.png", PathBase.ApplicationWorkingDirectory);
                 }
