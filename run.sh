@@ -8,6 +8,8 @@ python3 "$root/stubs/server/server.py" "$port" >"$log" &
 server=$!
 trap 'kill $server 2>/dev/null' EXIT
 for i in $(seq 50); do grep -q '^certificate: ' "$log" && break; sleep 0.2; done
+# Mono's own certificate store, kept apart so that only this server's certificate is trusted for its names.
+export XDG_CONFIG_HOME="$root/stubs/server/config"
 cert-sync --quiet --user "$(sed -n 's/^certificate: //p' "$log")" >/dev/null
 export http_proxy=http://127.0.0.1:$port https_proxy=http://127.0.0.1:$port MONO_IOMAP=all
 cd "$root/build"
