@@ -41,7 +41,7 @@ namespace Twaddle.UI.Controls
 		#region Properties
 
 		/// <summary>
-		/// The bar owns the image and disposes it.
+		/// The bar owns this image and the expander image, and disposes them.
 		/// </summary>
 		public Image Background
 		{
