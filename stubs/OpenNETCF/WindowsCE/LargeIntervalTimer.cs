@@ -46,7 +46,9 @@ namespace OpenNETCF.WindowsCE
 				fEnabled = value;
 				if (value)
 				{
-					fTimer.Change(fInterval, fOneShot ? Timeout.InfiniteTimeSpan : fInterval);
+					// An interval that is already past fires at once.
+					TimeSpan interval = fInterval > TimeSpan.Zero ? fInterval : TimeSpan.Zero;
+					fTimer.Change(interval, fOneShot || interval == TimeSpan.Zero ? Timeout.InfiniteTimeSpan : interval);
 				}
 				else
 				{
