@@ -113,6 +113,7 @@ namespace Twaddle.UI.Controls
                 {
                     Parent.Invalidate(Parent.RectangleToClient(screenRectangle));
                 }
+                Invalidate();
             }
         }
     }
