@@ -17,13 +17,6 @@ namespace Twaddle.Tests.OAuth
 	[Collection("Program")]
 	public class AccountTests
 	{
-		private ProgramFixture fProgram;
-
-		public AccountTests(ProgramFixture program)
-		{
-			fProgram = program;
-		}
-
 		private static T Find<T>(Control parent, Predicate<T> match) where T : Control
 		{
 			foreach (Control child in parent.Controls)
