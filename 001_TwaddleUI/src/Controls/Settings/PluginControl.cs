@@ -10,7 +10,8 @@ namespace Twaddle.UI.Controls.Settings
 {
 	/// <summary>
 	/// Settings page for one kind of plugin: a check box per plugin found, ticked when enabled.
-	/// With a builder, each plugin also gets a button that opens its configuration.
+	/// With a builder, or where the plugin has a configuration of its own, each plugin also gets a
+	/// button that opens its configuration.
 	/// </summary>
 	internal class PluginControl<TPlugin> : UserControl
 		where TPlugin : IPlugin
@@ -39,17 +40,18 @@ namespace Twaddle.UI.Controls.Settings
 			int y = lblTitle.Bottom;
 			foreach (Plugin info in PluginFinder.Plugins<TPlugin>())
 			{
+				bool configurable = fBuilder != null || info.CreateInstance<TPlugin>().Configuration(fSettings) != null;
 				CheckBox enable = new CheckBox();
 				enable.Text = info.Name;
 				enable.Tag = info;
 				enable.Checked = fSettings.Get<bool>(Constants.Settings.Plugins.EnableKey(info), true);
 				enable.Location = new Point(4, y);
-				enable.Size = new Size(Width - 8 - ((fBuilder != null) ? kButtonWidth : 0), kRowHeight - 2);
+				enable.Size = new Size(Width - 8 - (configurable ? kButtonWidth : 0), kRowHeight - 2);
 				enable.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
 				Controls.Add(enable);
 				fEnable.Add(enable);
 
-				if (fBuilder != null)
+				if (configurable)
 				{
 					Button configure = new Button();
 					configure.Text = "...";
@@ -83,7 +85,7 @@ namespace Twaddle.UI.Controls.Settings
 		{
 			Plugin info = (Plugin)((Control)sender).Tag;
 			TPlugin plugin = info.CreateInstance<TPlugin>();
-			IPluginConfiguration configuration = fBuilder.Configuration(info, plugin, fSettings);
+			IPluginConfiguration configuration = (fBuilder != null) ? fBuilder.Configuration(info, plugin, fSettings) : plugin.Configuration(fSettings);
 
 			using (PluginConfigurationForm form = new PluginConfigurationForm(plugin, configuration, fSettings))
 			{
