@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Forms;
+using Twaddle.Tests.Support;
+using Twaddle.UI;
+using Twaddle.UI.Controls.Settings;
+using Xunit;
+using ScrollSpeedSettings = Twaddle.Constants.Settings.Client.ScrollSpeedSettings;
+using static Twaddle.Tests.Settings.SettingsForm;
+
+namespace Twaddle.Tests.Settings
+{
+	[Collection("Program")]
+	public class ClientSettingsTests : IDisposable
+	{
+		public ClientSettingsTests(ProgramFixture program)
+		{
+		}
+
+		/// <summary>
+		/// Puts the client settings back to the program's defaults for the tests that follow.
+		/// </summary>
+		public void Dispose()
+		{
+			AppSettings.Set("StatusesToDisplay", 20);
+			AppSettings.Set("ScaleImages", true);
+			AppSettings.Set("PostDelay", 10);
+			AppSettings.Set("ShowExitMenuItem", true);
+			AppSettings.Set("ScrollSpeed", (int)ScrollSpeedSettings.Medium);
+			AppSettings.Save();
+		}
+
+		[Fact]
+		public void SaveStoresTheClientSettingsAndTheNextStartReadsThemBack()
+		{
+			List<string> changed = new List<string>();
+			AppSettings.SettingsChangedHandler listener = (key, type, oldValue) => changed.Add(key);
+			AppSettings.SettingsChanged += listener;
+			using (UI.Settings form = new UI.Settings(false))
+			{
+				Find<NumericUpDown>(form, "nudStatusesToDisplay").Value = 37;
+				Find<CheckBox>(form, "cbScaleImage").Checked = false;
+				Find<NumericUpDown>(form, "nudDelayBeforePosting").Value = 4;
+				Find<CheckBox>(form, "cbExitMenuItem").Checked = false;
+				Find<ComboBox>(form, "ddlScrollSpeed").SelectedIndex = (int)ScrollSpeedSettings.Fast;
+				Click(form, "Save");
+			}
+			AppSettings.SettingsChanged -= listener;
+
+			// The main form rescales and rebuilds its menu on these two changes.
+			Assert.Contains("ScaleImages", changed);
+			Assert.Contains("ShowExitMenuItem", changed);
+			Assert.Equal("37", Stored("StatusesToDisplay"));
+			Assert.Equal("False", Stored("ShowExitMenuItem"));
+
+			AppSettings.Load();
+			Assert.Equal(37, AppSettings.Get<int>("StatusesToDisplay"));
+			Assert.False(AppSettings.Get<bool>("ScaleImages"));
+			Assert.Equal(4, AppSettings.Get<int>("PostDelay"));
+			Assert.Equal(ScrollSpeedSettings.Fast, AppSettings.Get<ScrollSpeedSettings>("ScrollSpeed"));
+			using (ClientSettings page = new ClientSettings())
+			{
+				Assert.Equal(37, Find<NumericUpDown>(page, "nudStatusesToDisplay").Value);
+				Assert.False(Find<CheckBox>(page, "cbExitMenuItem").Checked);
+				Assert.Equal((int)ScrollSpeedSettings.Fast, Find<ComboBox>(page, "ddlScrollSpeed").SelectedIndex);
+			}
+		}
+
+		[Fact]
+		public void CancelKeepsTheOldValues()
+		{
+			AppSettings.Save();
+			int statuses = AppSettings.Get<int>("StatusesToDisplay", 20);
+			string stored = Stored("StatusesToDisplay");
+			using (UI.Settings form = new UI.Settings(false))
+			{
+				Find<NumericUpDown>(form, "nudStatusesToDisplay").Value = statuses + 1;
+				Find<CheckBox>(form, "cbExitMenuItem").Checked = false;
+				Click(form, "Cancel");
+			}
+
+			Assert.Equal(statuses, AppSettings.Get<int>("StatusesToDisplay", 20));
+			Assert.True(AppSettings.Get<bool>("ShowExitMenuItem", true));
+			Assert.Equal(stored, Stored("StatusesToDisplay"));
+		}
+
+		[Fact]
+		public void StatusesToDisplayIsHeldBetween0And250()
+		{
+			using (UI.Settings form = new UI.Settings(false))
+			{
+				Find<NumericUpDown>(form, "nudStatusesToDisplay").Text = "300";
+				Click(form, "Save");
+			}
+			Assert.Equal("250", Stored("StatusesToDisplay"));
+		}
+
+		/// <summary>
+		/// Where the start-up folder cannot be written (as on this machine under the start script)
+		/// the link is not made, and the rest of the settings are saved all the same; the page shows
+		/// whether the link exists.
+		/// </summary>
+		[Fact]
+		public void AutostartSaveCompletesAndTheBoxFollowsTheLink()
+		{
+			const string link = "\\Windows\\Startup\\Twaddle.lnk";
+			using (UI.Settings form = new UI.Settings(false))
+			{
+				Find<CheckBox>(form, "cbAutoStart").Checked = true;
+				Find<NumericUpDown>(form, "nudDelayBeforePosting").Value = 7;
+				Click(form, "Save");
+			}
+			Assert.Equal("7", Stored("PostDelay"));
+			using (SystemSettings page = new SystemSettings())
+			{
+				Assert.Equal(File.Exists(link), Find<CheckBox>(page, "cbAutoStart").Checked);
+			}
+
+			using (UI.Settings form = new UI.Settings(false))
+			{
+				Find<CheckBox>(form, "cbAutoStart").Checked = false;
+				Click(form, "Save");
+			}
+			Assert.False(File.Exists(link));
+		}
+	}
+}

@@ -1,0 +1,159 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Twaddle.Interface;
+using Twaddle.Tests.Support;
+using Twaddle.UI;
+using Twaddle.UI.Controls.Settings;
+using Twaddle.UI.PeriodicUpdater;
+using Twaddle.UI.Utilities;
+using Xunit;
+using PluginInfo = Twaddle.UI.Utilities.Plugin;
+using static Twaddle.Tests.Settings.SettingsForm;
+
+namespace Twaddle.Tests.Settings
+{
+	[Collection("Program")]
+	public class PluginSettingsTests : IDisposable
+	{
+		private const string kFriends = "Twaddle.Plugin.Basic.FriendsTask";
+		private const string kMentions = "Twaddle.Plugin.Basic.MentionsTask";
+		private const string kHome = "Twaddle.Plugin.Basic.HomeTimelineTask";
+		private const string kNotification = "Twaddle.Plugin.Basic.UserNotificationEventResponder";
+
+		private IAppSettings fSettings;
+
+		public PluginSettingsTests(ProgramFixture program)
+		{
+			fSettings = program.Resolver.Resolve<IAppSettings>();
+		}
+
+		public void Dispose()
+		{
+			fSettings.Set(UI.Constants.Settings.Plugins.EnableKey(Task(kFriends)), true);
+			fSettings.Save();
+		}
+
+		[Fact]
+		public void PeriodicUpdaterRunsTheEnabledTasksAtTheirIntervalsAndAChangeReschedules()
+		{
+			using (UI.Settings form = new UI.Settings(false))
+			{
+				Row<CheckBox>(form, kFriends).Checked = false;
+				Click(form, "Save");
+			}
+			Configure(kMentions, 45, "Save");
+			Assert.Equal("False", Stored("PluginEnable_" + kFriends));
+
+			Manager.RegisterTasks();
+			try
+			{
+				Assert.Null(Registered(kFriends));
+				Assert.Equal(45, Registered(kMentions).Interval);
+				Assert.Equal(Task(kHome).CreateInstance<ITaskPlugin>().DefaultInterval, Registered(kHome).Interval);
+
+				Configure(kMentions, 7, "Save");
+				AsyncTask mentions = Registered(kMentions);
+				Assert.Equal(7, mentions.Interval);
+				Assert.InRange(mentions.NextUpdate, DateTime.Now.AddMinutes(6), DateTime.Now.AddMinutes(7));
+
+				Configure(kMentions, 9, "Cancel");
+				Assert.Equal(7, Registered(kMentions).Interval);
+			}
+			finally
+			{
+				// The registered tasks at interval 0 (never due), so none fires in the background
+				// during the tests that follow.
+				foreach (PluginInfo info in PluginFinder.Plugins<ITaskPlugin>())
+				{
+					fSettings.Set(UI.Constants.Settings.Plugins.Task.IntervalKey(info), 0);
+				}
+			}
+		}
+
+		[Fact]
+		public void AMenuPluginsLocationSurvivesARestart()
+		{
+			PluginInfo info = PluginFinder.Plugins<IMenuPlugin>().First();
+			IMenuPlugin plugin = info.CreateInstance<IMenuPlugin>();
+			MenuConfigurationWrapper configuration = (MenuConfigurationWrapper)new MenuPluginControlBuilder().Configuration(info, plugin, fSettings);
+			using (PluginConfigurationForm form = new PluginConfigurationForm(plugin, configuration, fSettings))
+			{
+				Find<ComboBox>(configuration, "cbLocation").SelectedIndex = 1;
+				Click(form, "Save");
+			}
+			fSettings.Save();
+			fSettings.Load();
+
+			Assert.True(UI.Constants.Settings.Plugins.MenuItem.ShowForLocation(plugin, MenuLocation.SoftKey));
+			Assert.False(UI.Constants.Settings.Plugins.MenuItem.ShowForLocation(plugin, MenuLocation.Context));
+			fSettings.Set(UI.Constants.Settings.Plugins.MenuItem.LocationKey(info), (int)plugin.DefaultLocation);
+		}
+
+		[Fact]
+		public void TheEventsPageOpensTheNotificationPluginsOwnPage()
+		{
+			using (UI.Settings form = new UI.Settings(false))
+			{
+				Assert.NotNull(Row<Button>(form, kNotification));
+				Assert.Null(Row<Button>(form, "Twaddle.Plugin.Basic.AvatarDownloaderEventResponder"));
+			}
+
+			bool vibrate = fSettings.Get<bool>("UserNotification_Mention_Vibrate", true);
+			IEventResponderPlugin plugin = PluginFinder.Plugins<IEventResponderPlugin>().First(p => p.Id == kNotification).CreateInstance<IEventResponderPlugin>();
+			IPluginConfiguration configuration = plugin.Configuration(fSettings);
+			using (PluginConfigurationForm form = new PluginConfigurationForm(plugin, configuration, fSettings))
+			{
+				Find<CheckBox>(configuration.Interface, "cbMentionVibrate").Checked = !vibrate;
+				Click(form, "Save");
+			}
+			Assert.Equal(!vibrate, fSettings.Get<bool>("UserNotification_Mention_Vibrate", true));
+		}
+
+		private static PluginInfo Task(string id)
+		{
+			return PluginFinder.Plugins<ITaskPlugin>().First(p => p.Id == id);
+		}
+
+		/// <summary>
+		/// The enable box or the "..." button of a plug-in on its settings page.
+		/// </summary>
+		private static T Row<T>(Control root, string id) where T : Control
+		{
+			foreach (Control control in root.Controls)
+			{
+				PluginInfo info = control.Tag as PluginInfo;
+				if (control is T && info != null && info.Id == id)
+					return (T)control;
+				T found = Row<T>(control, id);
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// The task's own page, as its "..." button on the Tasks page opens it.
+		/// </summary>
+		private void Configure(string id, int interval, string button)
+		{
+			PluginInfo info = Task(id);
+			ITaskPlugin plugin = info.CreateInstance<ITaskPlugin>();
+			IPluginConfiguration configuration = new TaskPluginControlBuilder().Configuration(info, plugin, fSettings);
+			using (PluginConfigurationForm form = new PluginConfigurationForm(plugin, configuration, fSettings))
+			{
+				Find<NumericUpDown>(configuration.Interface, "nudRefreshInterval").Value = interval;
+				Click(form, button);
+			}
+		}
+
+		private static AsyncTask Registered(string id)
+		{
+			IEnumerable tasks = (IEnumerable)typeof(Manager).GetField("fTasks", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			return tasks.Cast<AsyncTask>().FirstOrDefault(t => t.Name == UI.Constants.Settings.Plugins.Task.IntervalKey(Task(id)));
+		}
+	}
+}

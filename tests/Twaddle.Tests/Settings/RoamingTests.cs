@@ -1,0 +1,59 @@
+using System;
+using System.Reflection;
+using System.Runtime.Serialization;
+using Microsoft.WindowsMobile.Status;
+using Twaddle.Interface;
+using Twaddle.Tests.Support;
+using Twaddle.UI;
+using Xunit;
+
+namespace Twaddle.Tests.Settings
+{
+	/// <summary>
+	/// The stand-in phone never changes its roaming state by itself, so the main form's own handler
+	/// of that change is called as the phone would call it (on a form that is not shown, as the
+	/// handler uses nothing of the form).
+	/// </summary>
+	[Collection("Program")]
+	public class RoamingTests : IDisposable
+	{
+		private TwaddleForm fForm;
+
+		public RoamingTests(ProgramFixture program)
+		{
+			fForm = (TwaddleForm)FormatterServices.GetUninitializedObject(typeof(TwaddleForm));
+			GC.SuppressFinalize(fForm);
+		}
+
+		public void Dispose()
+		{
+			AppSettings.Set("NoDataWhenRoaming", false);
+			RoamingChanged(0);
+		}
+
+		[Fact]
+		public void RoamingWithNoDataWhenRoamingHoldsNetworkCommandsUntilItEnds()
+		{
+			AppSettings.Set("NoDataWhenRoaming", true);
+			RoamingChanged(1);
+			ProbeCommand network = ProbeCommand.Queue(true);
+			Assert.True(ProbeCommand.Queue(false).Done.WaitOne(10000));
+			Assert.False(network.Done.WaitOne(500));
+
+			RoamingChanged(0);
+			Assert.True(network.Done.WaitOne(10000));
+
+			AppSettings.Set("NoDataWhenRoaming", false);
+			RoamingChanged(1);
+			Assert.True(ProbeCommand.Queue(true).Done.WaitOne(10000));
+		}
+
+		private void RoamingChanged(int roaming)
+		{
+			ChangeEventArgs args = (ChangeEventArgs)Activator.CreateInstance(typeof(ChangeEventArgs),
+				BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { roaming }, null);
+			typeof(TwaddleForm).GetMethod("RoamingChanged", BindingFlags.NonPublic | BindingFlags.Instance)
+				.Invoke(fForm, new object[] { null, args });
+		}
+	}
+}
