@@ -51,7 +51,7 @@ namespace Twaddle.UI
 				"Direct Message Plugins");
 			fPendingItemPlugin = new PluginControl<IPendingItemProcessorPlugin>(
 				fSettings,
-				"Pending ItemModifiers");
+				"Pending Item Modifiers");
 
 			// There is no point in having a cancel menu from the start
 			// so remove the two menu items.
