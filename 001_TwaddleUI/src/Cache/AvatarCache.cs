@@ -301,7 +301,7 @@ namespace Twaddle.UI.Cache
                             // squeezed horizontally.
                             if (temp.Height > kMaxAvatarHeight || temp.Width > kMaxAvatarWidth)
                             {
-                                using (Bitmap smallBitmap = new Bitmap(kMaxAvatarWidth, kMaxAvatarHeight, PixelFormat.Format16bppRgb565))
+                                using (Bitmap smallBitmap = new Bitmap(kMaxAvatarWidth, kMaxAvatarHeight, PixelFormat.Format24bppRgb))
                                 {
                                     using (Graphics graphics = Graphics.FromImage(smallBitmap))
                                     {
