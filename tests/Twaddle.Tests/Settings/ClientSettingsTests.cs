@@ -112,6 +112,10 @@ namespace Twaddle.Tests.Settings
 				Click(form, "Save");
 			}
 			Assert.Equal("7", Stored("PostDelay"));
+			if (File.Exists(link))
+			{
+				Assert.Matches("^[0-9]+#/.*/Twaddle.exe$", File.ReadAllText(link).Trim());
+			}
 			using (SystemSettings page = new SystemSettings())
 			{
 				Assert.Equal(File.Exists(link), Find<CheckBox>(page, "cbAutoStart").Checked);

@@ -42,9 +42,9 @@ namespace Twaddle.UI.Controls.Settings
 
 			if (File.Exists(kLink) == false && cbAutoStart.Checked == true)
 			{
-				// The target is the executing assembly's CodeBase path; the return value is
+				// The target is the local path of the executing assembly's CodeBase; the return value is
 				// ignored, so a failed create goes unreported.
-				CreateLink(Assembly.GetExecutingAssembly().GetName().CodeBase, kLink, string.Empty);
+				CreateLink(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath, kLink, string.Empty);
 			}
 		}
 
