@@ -97,14 +97,16 @@ namespace Twaddle.Tests.Settings
 		}
 
 		/// <summary>
-		/// Where the start-up folder cannot be written (as on this machine under the start script)
-		/// the link is not made, and the rest of the settings are saved all the same; the page shows
-		/// whether the link exists.
+		/// Under the start script the device's start-up folder does not exist: the link is not made
+		/// and the rest is saved all the same. Here (no path mapping) the path is a file in the working
+		/// folder and the link is written there. Either way the page shows whether the link exists.
 		/// </summary>
 		[Fact]
 		public void AutostartSaveCompletesAndTheBoxFollowsTheLink()
 		{
 			const string link = "\\Windows\\Startup\\Twaddle.lnk";
+			if (File.Exists(link))
+				File.Delete(link);
 			using (UI.Settings form = new UI.Settings(false))
 			{
 				Find<CheckBox>(form, "cbAutoStart").Checked = true;
