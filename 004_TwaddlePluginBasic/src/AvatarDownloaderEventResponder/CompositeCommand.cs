@@ -39,12 +39,10 @@ namespace Twaddle.Plugin.Basic.AvatarDownloaderEventResponder
 		}
 
 		/// <summary>
-		/// Returns false if any child failed; the other children still run.
+		/// A child that fails is left out of the result; the other children still run.
 		/// </summary>
 		public bool Perform(out List<T> result)
 		{
-			bool allSuccess = true;
-
 			result = new List<T>();
 
 			foreach (ICommand<T> child in fChildren)
@@ -54,13 +52,9 @@ namespace Twaddle.Plugin.Basic.AvatarDownloaderEventResponder
 				{
 					result.Add(item);
 				}
-				else
-				{
-					allSuccess = false;
-				}
 			}
 
-			return allSuccess;
+			return true;
 		}
 
 		public bool RequiresNetwork

@@ -39,13 +39,11 @@ namespace Twaddle.Plugin.Basic.AvatarDownloaderEventResponder
         }
 
         /// <summary>
-        /// Returns false if any single download failed, but every request, failed ones too, is
-        /// still added to result.
+        /// Every request, failed ones too, is added to result, so the downloads that worked are
+        /// handed on even when others failed.
         /// </summary>
         public bool Perform(out List<DownloadInfo> result)
         {
-            bool allSuccess = true;
-
             result = new List<DownloadInfo>();
 
             GetImage getImageCommand;
@@ -59,14 +57,10 @@ namespace Twaddle.Plugin.Basic.AvatarDownloaderEventResponder
                 // it.
                 req.Success = getImageCommand.Perform(out data);
                 req.Data = data;
-                if (!req.Success)
-                {
-                    allSuccess = false;
-                }
                 result.Add(req);
             }
 
-            return allSuccess;
+            return true;
         }
 
         public bool RequiresNetwork
