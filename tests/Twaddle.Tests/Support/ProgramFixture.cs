@@ -52,6 +52,22 @@ namespace Twaddle.Tests.Support
 			get { return Twaddle.UI.MiniDI.Container.Resolver; }
 		}
 
+		/// <summary>
+		/// A request signed as one of the seeded users, through the program's own sign-in and OAuth;
+		/// parameters come as name, value pairs.
+		/// </summary>
+		public string RequestAs(string user, string password, HTTPVerb verb, string url, params string[] parameters)
+		{
+			TokenDetails token;
+			new XAuthCommand(user, password).Perform(out token);
+			IHttpRequestContent content = Resolver.Resolve<IHttpRequestContent>();
+			for (int i = 0; i < parameters.Length; i += 2)
+			{
+				content.AddParameter(parameters[i], parameters[i + 1]);
+			}
+			return Resolver.Resolve<IOAuth>().Request(new Uri(url), verb, token.Token, token.Secret, null, content);
+		}
+
 		public void Dispose()
 		{
 			Twaddle.UI.CommandQueue.Manager.Finalise();

@@ -1,0 +1,208 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Threading;
+using Twaddle.Interface;
+using Twaddle.Tests.Support;
+using Twaddle.UI;
+using Twaddle.UI.PeriodicUpdater;
+using Xunit;
+
+namespace Twaddle.Tests.Timelines
+{
+	/// <summary>
+	/// Each view fed by its task: the task's Command fetches from the stand-in server, the task
+	/// stores what is new and raises its event, and the view's preload reads the database.
+	/// </summary>
+	[Collection("Program")]
+	public class TimelineTests
+	{
+		private const string kBasic = "Twaddle.Plugin.Basic.";
+		private const string kUpdate = "http://api.twitter.com/1/statuses/update.xml";
+		private const string kNewMessage = "http://api.twitter.com/1/direct_messages/new.xml";
+
+		private ProgramFixture fProgram;
+
+		public TimelineTests(ProgramFixture program)
+		{
+			fProgram = program;
+		}
+
+		private string Post(string user, string password, string text, params string[] parameters)
+		{
+			List<string> all = new List<string> { "status", text };
+			all.AddRange(parameters);
+			fProgram.RequestAs(user, password, HTTPVerb.POST, kUpdate, all.ToArray());
+			return text;
+		}
+
+		/// <summary>
+		/// Posts a second after anything before it, so the status sorts strictly newest (dates are
+		/// in whole seconds).
+		/// </summary>
+		private string Newest(string user, string password, string text)
+		{
+			Thread.Sleep(1100);
+			return Post(user, password, text);
+		}
+
+		private string Message(string user, string password, string to, string text)
+		{
+			fProgram.RequestAs(user, password, HTTPVerb.POST, kNewMessage, "screen_name", to, "text", text);
+			return text;
+		}
+
+		private static ITask Task(string name)
+		{
+			return Plugins.TaskPlugin(kBasic + name).InstantiateTask();
+		}
+
+		/// <summary>
+		/// Runs the task, then shows what a view started afterwards preloads from the database.
+		/// </summary>
+		private static List<string> Preloaded(string task, string view, string list = null)
+		{
+			Plugins.Run(Task(task));
+			return Plugins.Shown(Plugins.Preloaded(Plugins.View(kBasic + view)), list);
+		}
+
+		[Fact]
+		public void TimelineShowsTheUsersAndFriendsStatusesNewestFirst()
+		{
+			string own = Post("alice", "wonderland", "Timeline own " + Guid.NewGuid());
+			string friends = Newest("bob", "builder42", "Timeline friend " + Guid.NewGuid());
+
+			List<string> shown = Preloaded("HomeTimelineTask", "HomeTimelineFormControl");
+			Assert.Equal(friends, shown[0]);
+			Assert.Contains(own, shown);
+		}
+
+		[Fact]
+		public void RefreshAddsANewStatusAndASecondRefreshNothing()
+		{
+			IFormControl view = Plugins.Preloaded(Plugins.View(kBasic + "HomeTimelineFormControl"));
+			string text = Newest("carol", "singsong", "Refresh " + Guid.NewGuid());
+			Plugins.Run(view.RefreshTask());
+			Assert.Equal(text, Plugins.Shown(view)[0]);
+
+			int raised = 0;
+			EventHandlers.StatusesRetrievedHandler count = (source, statuses) => ++raised;
+			IEventSource events = fProgram.Resolver.Resolve<IEventSource>();
+			events.StatusesRetrieved += count;
+			try
+			{
+				Plugins.Run(view.RefreshTask());
+			}
+			finally
+			{
+				events.StatusesRetrieved -= count;
+			}
+			Assert.Equal(0, raised);
+			Assert.Equal(text, Plugins.Shown(view)[0]);
+		}
+
+		[Fact]
+		public void RepliesShowOnlyStatusesMentioningTheUser()
+		{
+			string mention = Post("carol", "singsong", "@alice Replies " + Guid.NewGuid());
+			string other = Post("carol", "singsong", "Not for her " + Guid.NewGuid());
+
+			List<string> shown = Preloaded("MentionsTask", "MentionsFormControl");
+			Assert.Contains(mention, shown);
+			Assert.DoesNotContain(other, shown);
+		}
+
+		[Fact]
+		public void YourTweetsShowOnlyTheUsersOwnStatuses()
+		{
+			string own = Post("alice", "wonderland", "Your tweet " + Guid.NewGuid());
+			string friends = Post("bob", "builder42", "Not yours " + Guid.NewGuid());
+
+			List<string> shown = Preloaded("CurrentUserTimelineTask", "CurrentUserTimelineFormControl");
+			Assert.Contains(own, shown);
+			Assert.DoesNotContain(friends, shown);
+		}
+
+		[Fact]
+		public void DirectMessagesShowReceivedAndSentAndTheOptionsMenuSwitchesBetweenThem()
+		{
+			string received = Message("bob", "builder42", "alice", "To alice " + Guid.NewGuid());
+			string sent = Message("alice", "wonderland", "carol", "From alice " + Guid.NewGuid());
+			Plugins.Run(Task("ReceivedDirectMessagesTask"));
+			Plugins.Run(Task("SendDirectMessagesTask"));
+
+			IFormControl view = Plugins.Preloaded(Plugins.View(kBasic + "DirectMessagesFormControl"));
+			Assert.Contains(received, Plugins.Shown(view, "ucReceivedDMs"));
+			Assert.Contains(sent, Plugins.Shown(view, "ucSentDMs"));
+			Assert.DoesNotContain(sent, Plugins.Shown(view, "ucReceivedDMs"));
+
+			Assert.Equal("Received DMs", view.DisplayName);
+			foreach (System.Windows.Forms.MenuItem item in view.RightSoftKeyMenuItems())
+			{
+				if (item.Text == "Sent")
+				{
+					item.PerformClick();
+				}
+			}
+			Assert.Equal("Sent DMs", view.DisplayName);
+			string next = Message("alice", "wonderland", "bob", "Refreshed " + Guid.NewGuid());
+			Plugins.Run(view.RefreshTask());
+			Assert.Contains(next, Plugins.Shown(view, "ucSentDMs"));
+		}
+
+		[Fact]
+		public void FriendsShowTheLastStatusOfEachFollowedUser()
+		{
+			string older = Post("bob", "builder42", "Older " + Guid.NewGuid());
+			string last = Post("bob", "builder42", "Latest " + Guid.NewGuid());
+
+			List<string> shown = Preloaded("FriendsTask", "FriendsFormControl");
+			Assert.Contains(last, shown);
+			Assert.DoesNotContain(older, shown);
+		}
+
+		[Fact]
+		public void RetweetsToMeShowRetweetsByFollowedUsers()
+		{
+			List<string> shown = Preloaded("RetweetsToMe", "RetweetsFormControl");
+			Assert.Contains("RT @alice: Reading about OAuth signatures on the train", shown);
+			Assert.Contains("RT @bob: Finished the shed roof at last http://example.org/shed", shown);
+		}
+
+		[Fact]
+		public void ViewsShowAsManyItemsAsStatusesToDisplay()
+		{
+			string last = Newest("bob", "builder42", "Last " + Guid.NewGuid());
+			Plugins.Run(Task("HomeTimelineTask"));
+			AppSettings.Set("StatusesToDisplay", 1);
+			try
+			{
+				Assert.Equal(new[] { last }, Plugins.Shown(Plugins.Preloaded(Plugins.View(kBasic + "HomeTimelineFormControl"))));
+			}
+			finally
+			{
+				AppSettings.Set("StatusesToDisplay", 20);
+			}
+		}
+
+		[Fact]
+		public void PeriodicTaskRunsOnTheQueueAndIsDueAgainAfterItsInterval()
+		{
+			string key = Twaddle.UI.Constants.Settings.Plugins.Task.IntervalKey(Plugins.Info<ITaskPlugin>(kBasic + "MentionsTask"));
+			AppSettings.Set(key, 5);
+			AsyncTask task = new AsyncTask(key, Task("MentionsTask"), AppSettings.Get<int>(key, 15));
+			Assert.False(new AsyncTaskReadyFinder().Match(task));
+
+			string mention = Post("carol", "singsong", "@alice Periodic " + Guid.NewGuid());
+			task.Perform();
+			task.Wait();
+			Plugins.Drain();
+			Assert.Contains(mention, Plugins.Shown(Plugins.Preloaded(Plugins.View(kBasic + "MentionsFormControl"))));
+
+			task.Reschedule();
+			Assert.InRange(task.NextUpdate, DateTime.Now.AddMinutes(4.9), DateTime.Now.AddMinutes(5));
+		}
+	}
+}
