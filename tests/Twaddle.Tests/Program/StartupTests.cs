@@ -20,7 +20,7 @@ namespace Twaddle.Tests.Program
 		{
 			Assert.True(File.Exists(fProgram.DatabaseFile));
 			Assert.True(fProgram.FirstRun);
-			Assert.Equal(0L, Database.ExecuteScalar<long>("select count(*) from Status"));
+			Assert.Equal(0L, fProgram.StoredStatuses);
 		}
 
 		[Fact]

@@ -34,6 +34,7 @@ namespace Twaddle.Tests.Support
 			Twaddle.UI.Events.SourceManager.Init();
 			Twaddle.UI.Utilities.PluginFinder.Init();
 			FirstRun = string.IsNullOrEmpty(AppSettings.Get<string>(Twaddle.UI.Constants.Settings.Account.AuthToken, string.Empty));
+			StoredStatuses = Database.ExecuteScalar<long>("select count(*) from Status");
 
 			TokenDetails token;
 			new XAuthCommand(kUser, kPassword).Perform(out token);
@@ -46,6 +47,7 @@ namespace Twaddle.Tests.Support
 		public TestHost Host { get; private set; }
 		public string DatabaseFile { get; private set; }
 		public bool FirstRun { get; private set; }
+		public long StoredStatuses { get; private set; }
 
 		public IDependencyResolver Resolver
 		{
