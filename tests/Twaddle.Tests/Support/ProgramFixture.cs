@@ -34,6 +34,7 @@ namespace Twaddle.Tests.Support
 			Twaddle.UI.Events.SourceManager.Init();
 			Twaddle.UI.Utilities.PluginFinder.Init();
 			FirstRun = string.IsNullOrEmpty(AppSettings.Get<string>(Twaddle.UI.Constants.Settings.Account.AuthToken, string.Empty));
+			StoredStatuses = Database.ExecuteScalar<long>("select count(*) from Status");
 
 			TokenDetails token;
 			new XAuthCommand(kUser, kPassword).Perform(out token);
@@ -46,10 +47,27 @@ namespace Twaddle.Tests.Support
 		public TestHost Host { get; private set; }
 		public string DatabaseFile { get; private set; }
 		public bool FirstRun { get; private set; }
+		public long StoredStatuses { get; private set; }
 
 		public IDependencyResolver Resolver
 		{
 			get { return Twaddle.UI.MiniDI.Container.Resolver; }
+		}
+
+		/// <summary>
+		/// A request signed as one of the seeded users, through the program's own sign-in and OAuth;
+		/// parameters come as name, value pairs.
+		/// </summary>
+		public string RequestAs(string user, string password, HTTPVerb verb, string url, params string[] parameters)
+		{
+			TokenDetails token;
+			new XAuthCommand(user, password).Perform(out token);
+			IHttpRequestContent content = Resolver.Resolve<IHttpRequestContent>();
+			for (int i = 0; i < parameters.Length; i += 2)
+			{
+				content.AddParameter(parameters[i], parameters[i + 1]);
+			}
+			return Resolver.Resolve<IOAuth>().Request(new Uri(url), verb, token.Token, token.Secret, null, content);
 		}
 
 		public void Dispose()
