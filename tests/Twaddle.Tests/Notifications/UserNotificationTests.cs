@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using Microsoft.WindowsCE.Forms;
 using Twaddle.Interface;
@@ -42,15 +41,12 @@ namespace Twaddle.Tests.Notifications
 			fProgram = program;
 			if (sPlugin == null)
 			{
-				PluginInfo info = PluginFinder.Plugins<IEventResponderPlugin>().First(p => p.Id == kPlugin);
-				sPlugin = info.CreateInstance<IEventResponderPlugin>();
-				sPlugin.Initialise(UI.MiniDI.Container.ResolverFor(info, sPlugin));
+				sPlugin = Plugins.Responder(kPlugin);
 			}
 			Dispose();
-			RunTask(kHome);
-			RunTask(kMentions);
-			RunTask(kReceivedDMs);
-			CommandQueueDrain.Wait();
+			Fetch(kHome);
+			Fetch(kMentions);
+			Fetch(kReceivedDMs);
 			Answer(Popup(sPlugin), "DismissAll");
 		}
 
@@ -72,7 +68,7 @@ namespace Twaddle.Tests.Notifications
 			Set("Mention", true, true, false);
 			IStatus status = Post("bob", "builder42", "@alice look " + Guid.NewGuid().ToString("N"));
 
-			string device = DeviceOutput(delegate { RunTask(kHome); });
+			string device = DeviceOutput(delegate { Fetch(kHome); });
 			object popup = Popup(sPlugin);
 			Assert.Contains("Led: SetLedStatus(1, On)", device);
 			Assert.True(Notified("NotifiedStatus", "StatusId", status.Id));
@@ -82,8 +78,7 @@ namespace Twaddle.Tests.Notifications
 
 			// The same status comes again as a mention: it was notified already.
 			Answer(popup, "DismissAll");
-			RunTask(kMentions);
-			CommandQueueDrain.Wait();
+			Fetch(kMentions);
 			Assert.False((bool)Property(popup, "Visible"));
 		}
 
@@ -92,15 +87,14 @@ namespace Twaddle.Tests.Notifications
 		{
 			Set("Timeline", true, false, false);
 			IStatus fromBob = Post("bob", "builder42", "quiet " + Guid.NewGuid().ToString("N"));
-			string device = DeviceOutput(delegate { RunTask(kHome); });
+			string device = DeviceOutput(delegate { Fetch(kHome); });
 			Assert.False((bool)Property(Popup(sPlugin), "Visible"));
 			Assert.False(Notified("NotifiedStatus", "StatusId", fromBob.Id));
 			Assert.DoesNotContain("Led:", device);
 
 			Set("Timeline", true, true, false);
 			IStatus mine = Post(ProgramFixture.kUser, ProgramFixture.kPassword, "mine " + Guid.NewGuid().ToString("N"));
-			RunTask(kHome);
-			CommandQueueDrain.Wait();
+			Fetch(kHome);
 			Assert.True(Notified("NotifiedStatus", "StatusId", mine.Id));
 			Assert.False((bool)Property(Popup(sPlugin), "Visible"));
 		}
@@ -111,8 +105,7 @@ namespace Twaddle.Tests.Notifications
 			fProgram.Resolver.Resolve<IAppSettings>().Set("UserNotification_Message_Popup", true);
 			fProgram.Resolver.Resolve<IAppSettings>().Set("UserNotification_Message_PopupActive", true);
 			IDirectMessage message = Send("bob", "builder42", "ladder " + Guid.NewGuid().ToString("N"));
-			RunTask(kReceivedDMs);
-			CommandQueueDrain.Wait();
+			Fetch(kReceivedDMs);
 			object popup = Popup(sPlugin);
 			Assert.True(Notified("NotifiedDirectMessage", "DirectMessageId", message.Id));
 			Assert.StartsWith("Twaddle - Message - ", (string)Property(popup, "Caption"));
@@ -120,14 +113,14 @@ namespace Twaddle.Tests.Notifications
 
 			Answer(popup, "DismissAll");
 			fProgram.Resolver.Resolve<IEventSink>().OnReceivedDirectMessagesRetrieved(new List<IDirectMessage> { message });
-			CommandQueueDrain.Wait();
+			Plugins.Drain();
 			Assert.False((bool)Property(popup, "Visible"));
 		}
 
 		[Fact]
 		public void ThePopupsSoftKeysAndLinksActOnTheItemShown()
 		{
-			PluginInfo info = PluginFinder.Plugins<IEventResponderPlugin>().First(p => p.Id == kPlugin);
+			PluginInfo info = Plugins.Info<IEventResponderPlugin>(kPlugin);
 			UI.MiniDI.IDependencyInjector injector = null;
 			IDependencyResolver resolver = UI.MiniDI.Container.ResolverFor(info, info.CreateInstance<IPlugin>(), ref injector);
 			Forms forms = new Forms();
@@ -177,17 +170,17 @@ namespace Twaddle.Tests.Notifications
 			settings.Set("UserNotification_" + kind + "_Vibrate", vibrate);
 		}
 
-		private static void RunTask(string id)
+		/// <summary>
+		/// A task as Refresh runs it, then what the listeners of its events queued (the vibrating).
+		/// </summary>
+		private static void Fetch(string id)
 		{
-			PluginInfo info = PluginFinder.Plugins<ITaskPlugin>().First(p => p.Id == id);
-			ITaskPlugin plugin = info.CreateInstance<ITaskPlugin>();
-			plugin.Initialise(UI.MiniDI.Container.ResolverFor(info, plugin));
-			plugin.InstantiateTask().Perform();
+			Plugins.Run(Plugins.TaskPlugin(id).InstantiateTask());
+			Plugins.Drain();
 		}
 
 		/// <summary>
-		/// Runs the action and waits for what it queued; returns what the device stand-ins written
-		/// in managed code (the LED) wrote meanwhile.
+		/// What the device stand-ins written in managed code (the LED) write while the action runs.
 		/// </summary>
 		private static string DeviceOutput(Action action)
 		{
@@ -197,7 +190,6 @@ namespace Twaddle.Tests.Notifications
 			try
 			{
 				action();
-				CommandQueueDrain.Wait();
 			}
 			finally
 			{

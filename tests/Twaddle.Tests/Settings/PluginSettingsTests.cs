@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -33,7 +32,7 @@ namespace Twaddle.Tests.Settings
 
 		public void Dispose()
 		{
-			fSettings.Set(UI.Constants.Settings.Plugins.EnableKey(Task(kFriends)), true);
+			fSettings.Set(UI.Constants.Settings.Plugins.EnableKey(Plugins.Info<ITaskPlugin>(kFriends)), true);
 			fSettings.Save();
 		}
 
@@ -53,7 +52,7 @@ namespace Twaddle.Tests.Settings
 			{
 				Assert.Null(Registered(kFriends));
 				Assert.Equal(45, Registered(kMentions).Interval);
-				Assert.Equal(Task(kHome).CreateInstance<ITaskPlugin>().DefaultInterval, Registered(kHome).Interval);
+				Assert.Equal(Plugins.Info<ITaskPlugin>(kHome).CreateInstance<ITaskPlugin>().DefaultInterval, Registered(kHome).Interval);
 
 				Configure(kMentions, 7, "Save");
 				AsyncTask mentions = Registered(kMentions);
@@ -103,7 +102,7 @@ namespace Twaddle.Tests.Settings
 			}
 
 			bool vibrate = fSettings.Get<bool>("UserNotification_Mention_Vibrate", true);
-			IEventResponderPlugin plugin = PluginFinder.Plugins<IEventResponderPlugin>().First(p => p.Id == kNotification).CreateInstance<IEventResponderPlugin>();
+			IEventResponderPlugin plugin = Plugins.Info<IEventResponderPlugin>(kNotification).CreateInstance<IEventResponderPlugin>();
 			IPluginConfiguration configuration = plugin.Configuration(fSettings);
 			using (PluginConfigurationForm form = new PluginConfigurationForm(plugin, configuration, fSettings))
 			{
@@ -111,11 +110,6 @@ namespace Twaddle.Tests.Settings
 				Click(form, "Save");
 			}
 			Assert.Equal(!vibrate, fSettings.Get<bool>("UserNotification_Mention_Vibrate", true));
-		}
-
-		private static PluginInfo Task(string id)
-		{
-			return PluginFinder.Plugins<ITaskPlugin>().First(p => p.Id == id);
 		}
 
 		/// <summary>
@@ -140,7 +134,7 @@ namespace Twaddle.Tests.Settings
 		/// </summary>
 		private void Configure(string id, int interval, string button)
 		{
-			PluginInfo info = Task(id);
+			PluginInfo info = Plugins.Info<ITaskPlugin>(id);
 			ITaskPlugin plugin = info.CreateInstance<ITaskPlugin>();
 			IPluginConfiguration configuration = new TaskPluginControlBuilder().Configuration(info, plugin, fSettings);
 			using (PluginConfigurationForm form = new PluginConfigurationForm(plugin, configuration, fSettings))
@@ -153,7 +147,7 @@ namespace Twaddle.Tests.Settings
 		private static AsyncTask Registered(string id)
 		{
 			IEnumerable tasks = (IEnumerable)typeof(Manager).GetField("fTasks", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-			return tasks.Cast<AsyncTask>().FirstOrDefault(t => t.Name == UI.Constants.Settings.Plugins.Task.IntervalKey(Task(id)));
+			return tasks.Cast<AsyncTask>().FirstOrDefault(t => t.Name == UI.Constants.Settings.Plugins.Task.IntervalKey(Plugins.Info<ITaskPlugin>(id)));
 		}
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Threading;
 using Microsoft.WindowsMobile.Status;
 using Twaddle.Interface;
 using Twaddle.Tests.Support;
@@ -54,6 +55,37 @@ namespace Twaddle.Tests.Settings
 				BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { roaming }, null);
 			typeof(TwaddleForm).GetMethod("RoamingChanged", BindingFlags.NonPublic | BindingFlags.Instance)
 				.Invoke(fForm, new object[] { null, args });
+		}
+
+		/// <summary>
+		/// A command that only tells when it has run.
+		/// </summary>
+		private class ProbeCommand : ICommand<int>
+		{
+			public readonly ManualResetEvent Done = new ManualResetEvent(false);
+			private bool fRequiresNetwork;
+
+			private ProbeCommand(bool requiresNetwork)
+			{
+				fRequiresNetwork = requiresNetwork;
+			}
+
+			public static ProbeCommand Queue(bool requiresNetwork)
+			{
+				ProbeCommand probe = new ProbeCommand(requiresNetwork);
+				Twaddle.UI.CommandQueue.Manager.Queue(probe);
+				return probe;
+			}
+
+			public string Id { get { return "Probe"; } }
+			public bool RequiresNetwork { get { return fRequiresNetwork; } }
+
+			public bool Perform(out int result)
+			{
+				result = 0;
+				Done.Set();
+				return true;
+			}
 		}
 	}
 }
