@@ -8,7 +8,7 @@ using Twaddle.UI.Controls;
 using Twaddle.UI.Utilities;
 using Xunit;
 
-namespace Twaddle.Tests.Plugins
+namespace Twaddle.Tests.PluginLoading
 {
 	[Collection("Program")]
 	public class PluginFinderTests

@@ -7,9 +7,9 @@ using Twaddle.UI;
 using Twaddle.UI.Controls.Settings;
 using Xunit;
 using ScrollSpeedSettings = Twaddle.Constants.Settings.Client.ScrollSpeedSettings;
-using static Twaddle.Tests.Settings.SettingsForm;
+using static Twaddle.Tests.Configuration.SettingsForm;
 
-namespace Twaddle.Tests.Settings
+namespace Twaddle.Tests.Configuration
 {
 	[Collection("Program")]
 	public class ClientSettingsTests : IDisposable

@@ -11,9 +11,9 @@ using Twaddle.UI.PeriodicUpdater;
 using Twaddle.UI.Utilities;
 using Xunit;
 using PluginInfo = Twaddle.UI.Utilities.Plugin;
-using static Twaddle.Tests.Settings.SettingsForm;
+using static Twaddle.Tests.Configuration.SettingsForm;
 
-namespace Twaddle.Tests.Settings
+namespace Twaddle.Tests.Configuration
 {
 	[Collection("Program")]
 	public class PluginSettingsTests : IDisposable

@@ -8,7 +8,7 @@ using Twaddle.Tests.Support;
 using Twaddle.UI;
 using Xunit;
 
-namespace Twaddle.Tests.Settings
+namespace Twaddle.Tests.Configuration
 {
 	/// <summary>
 	/// The stand-in phone never changes its roaming state by itself, so the main form's own handler

@@ -2,7 +2,7 @@ using System.Data;
 using System.Windows.Forms;
 using Twaddle.UI;
 
-namespace Twaddle.Tests.Settings
+namespace Twaddle.Tests.Configuration
 {
 	/// <summary>
 	/// Drives the program's settings forms as a user does: finds a control by its designer name and
