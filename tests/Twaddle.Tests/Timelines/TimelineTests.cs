@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
-using System.Drawing.Imaging;
-using System.IO;
 using System.Threading;
 using Twaddle.Interface;
 using Twaddle.Tests.Support;
@@ -103,26 +100,20 @@ namespace Twaddle.Tests.Timelines
 			Assert.Equal(text, Plugins.Shown(view)[0]);
 		}
 
-		[Fact]
-		public void RepliesShowOnlyStatusesMentioningTheUser()
+		/// <summary>
+		/// @Replies show only statuses that mention the user, Your Tweets only the user's own.
+		/// </summary>
+		[Theory]
+		[InlineData("MentionsTask", "MentionsFormControl", "carol", "singsong", "@alice ", "carol", "singsong")]
+		[InlineData("CurrentUserTimelineTask", "CurrentUserTimelineFormControl", "alice", "wonderland", "", "bob", "builder42")]
+		public void ViewShowsOnlyItsOwnKindOfStatus(string task, string view, string user, string password, string prefix, string otherUser, string otherPassword)
 		{
-			string mention = Post("carol", "singsong", "@alice Replies " + Guid.NewGuid());
-			string other = Post("carol", "singsong", "Not for her " + Guid.NewGuid());
+			string shown = Post(user, password, prefix + "Shown " + Guid.NewGuid());
+			string other = Post(otherUser, otherPassword, "Not shown " + Guid.NewGuid());
 
-			List<string> shown = Preloaded("MentionsTask", "MentionsFormControl");
-			Assert.Contains(mention, shown);
-			Assert.DoesNotContain(other, shown);
-		}
-
-		[Fact]
-		public void YourTweetsShowOnlyTheUsersOwnStatuses()
-		{
-			string own = Post("alice", "wonderland", "Your tweet " + Guid.NewGuid());
-			string friends = Post("bob", "builder42", "Not yours " + Guid.NewGuid());
-
-			List<string> shown = Preloaded("CurrentUserTimelineTask", "CurrentUserTimelineFormControl");
-			Assert.Contains(own, shown);
-			Assert.DoesNotContain(friends, shown);
+			List<string> list = Preloaded(task, view);
+			Assert.Contains(shown, list);
+			Assert.DoesNotContain(other, list);
 		}
 
 		[Fact]
