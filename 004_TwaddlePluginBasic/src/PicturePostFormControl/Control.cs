@@ -103,7 +103,7 @@ namespace Twaddle.Plugin.Basic.PicturePostFormControl
 			using (OpenFileDialog dialog = new OpenFileDialog())
 			{
 				dialog.InitialDirectory = kMyPictures;
-				dialog.Filter = "All Files (*.*)|*.*|All Images (*.jpg,*.png,*.bmp,*.gif)|*.jpg,*.png,*.bmp,*.gif";
+				dialog.Filter = "All Files (*.*)|*.*|All Images (*.jpg,*.png,*.bmp,*.gif)|*.jpg;*.png;*.bmp;*.gif";
 				// Index 2 selects the second filter entry, the images filter, because filter
 				// indexes start at 1.
 				dialog.FilterIndex = 2;
