@@ -1,0 +1,233 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Threading;
+using System.Windows.Forms;
+using Twaddle.Interface;
+using Twaddle.Interface.Twitter;
+using Twaddle.Tests.Support;
+using Twaddle.UI.Controls;
+using Twaddle.UI.Utilities;
+using Xunit;
+
+namespace Twaddle.Tests.Posting
+{
+	/// <summary>
+	/// Tweets and direct messages from the compose forms through the pending queue: its
+	/// processors (is.gd, TwitPic), the send to the stand-in server and the events the views show.
+	/// </summary>
+	[Collection("Program")]
+	public class PostingTests
+	{
+		private const string kMenu = "Twaddle.Plugin.Basic.Menu.";
+		private const string kTwitter = "http://api.twitter.com/1/";
+
+		private ProgramFixture fProgram;
+		private Queue fQueue = new Queue();
+
+		public PostingTests(ProgramFixture program)
+		{
+			fProgram = program;
+		}
+
+		private IStatus PostAs(string user, string password, string text)
+		{
+			return Compose.Parse<IStatus>(fProgram.RequestAs(user, password, HTTPVerb.POST, kTwitter + "statuses/update.xml", "status", text));
+		}
+
+		private static IPendingItemProcessorPlugin Processor(string id)
+		{
+			Twaddle.UI.Utilities.Plugin info = Plugins.Info<IPendingItemProcessorPlugin>(id);
+			IPendingItemProcessorPlugin processor = info.CreateInstance<IPendingItemProcessorPlugin>();
+			processor.Initialise(Twaddle.UI.MiniDI.Container.ResolverFor(info, processor));
+			return processor;
+		}
+
+		[Fact]
+		public void PostFormTweetWaitsForItsTimeThenIsSentWithItsLinkShortened()
+		{
+			string text = "Post " + Guid.NewGuid() + " http://example.org/a/long/path/to/" + Guid.NewGuid();
+			using (PendingEvents events = new PendingEvents())
+			{
+				fQueue.Delay = 2;
+				Compose.Post(() => fProgram.Resolver.Resolve<IPostForm>().Show(), fQueue, box => box.Content = text);
+				DateTime due = fQueue.Tweet.SendAt;
+
+				IStatus sent = events.Status(fQueue.Tweet.Id);
+				Assert.True(DateTime.Now >= due);
+				Assert.Equal(new[] { "Created", "Updated", "Sent" }, events.Of(fQueue.Tweet.Id));
+				Assert.StartsWith(text.Substring(0, text.IndexOf("http")) + "http://is.gd/", sent.Text);
+				Assert.Null(sent.InReplyToStatusId);
+				Assert.Equal(ProgramFixture.kUser, sent.User.ScreenName);
+			}
+		}
+
+		[Fact]
+		public void ReplyAndReplyAllPrefillTheMentionsAndSendInReplyToTheStatus()
+		{
+			IStatus status = PostAs("bob", "builder42", "@alice @carol Replies " + Guid.NewGuid());
+			using (PendingEvents events = new PendingEvents())
+			{
+				BaseUpdateControl box = Compose.Post(Compose.Entry(kMenu + "ReplyMenuPlugin", m => m.Items(status), "Reply...").PerformClick,
+					fQueue, b => b.Content += "reply");
+				Assert.Equal("@bob: reply", box.Content);
+				Assert.Equal(status.Id, events.Status(fQueue.Tweet.Id).InReplyToStatusId);
+
+				Compose.Post(Compose.Entry(kMenu + "ReplyAllMenuPlugin", m => m.Items(status), "Reply All...").PerformClick,
+					fQueue, b => b.Content += "all");
+				IStatus all = events.Status(fQueue.Tweet.Id);
+				Assert.Equal("@carol @bob all", all.Text);
+				Assert.Equal(status.Id, all.InReplyToStatusId);
+			}
+		}
+
+		[Fact]
+		public void PendingTweetCancelledFromItsMenuIsNotSentAndEditedIsSentInItsPlace()
+		{
+			IStatus status = PostAs("carol", "singsong", "Edit me " + Guid.NewGuid());
+			using (PendingEvents events = new PendingEvents())
+			{
+				PendingTweet cancelled = new PendingTweet { Content = "Cancelled " + Guid.NewGuid(), SendAt = DateTime.Now.AddSeconds(1) };
+				PendingItemManager.Instance.AddItem(cancelled);
+				Compose.Entry(kMenu + "PendingItemMenuPlugin", m => m.Items(cancelled), "Cancel").PerformClick();
+
+				PendingTweet edited = new PendingTweet { Content = "Draft", InReplyToId = status.Id, SendAt = DateTime.Now.AddMinutes(1) };
+				PendingItemManager.Instance.AddItem(edited);
+				BaseUpdateControl box = Compose.Post(Compose.Entry(kMenu + "PendingItemMenuPlugin", m => m.Items(edited), "Edit...").PerformClick,
+					fQueue, b => b.Content += " edited");
+				Assert.Equal("Draft edited", box.Content);
+
+				IStatus sent = events.Status(fQueue.Tweet.Id);
+				Assert.Equal(status.Id, sent.InReplyToStatusId);
+				Thread.Sleep(1500);
+				Assert.Equal(new[] { "Created", "Cancelled" }, events.Of(cancelled.Id));
+				Assert.Equal(new[] { "Created", "Cancelled" }, events.Of(edited.Id));
+				string timeline = fProgram.RequestAs("alice", "wonderland", HTTPVerb.GET, kTwitter + "statuses/user_timeline.xml");
+				Assert.DoesNotContain(cancelled.Content, timeline);
+				Assert.DoesNotContain(">Draft<", timeline);
+			}
+		}
+
+		[Fact]
+		public void SendMessageReachesTheAuthorsInboxAndAFailedMessageIsResentFromItsMenu()
+		{
+			IStatus status = PostAs("bob", "builder42", "Message me " + Guid.NewGuid());
+			Assert.Null(Compose.Entry(kMenu + "SendMessageMenuPlugin", m => m.Items(PostAs("alice", "wonderland", "Own " + Guid.NewGuid())), "Send Message..."));
+			using (PendingEvents events = new PendingEvents())
+			{
+				string text = "Hello bob " + Guid.NewGuid();
+				Compose.Post(Compose.Entry(kMenu + "SendMessageMenuPlugin", m => m.Items(status), "Send Message...").PerformClick,
+					fQueue, b => b.Content = text);
+				Assert.Equal(status.Id, fQueue.Message.InReplyToStatusId);
+				IDirectMessage sent = events.DirectMessage(fQueue.Message.Id);
+				Assert.Equal("bob", sent.Recipient.ScreenName);
+				Assert.Contains(text, fProgram.RequestAs("bob", "builder42", HTTPVerb.GET, kTwitter + "direct_messages.xml"));
+
+				IDirectMessage received = Compose.Parse<IDirectMessage>(fProgram.RequestAs("bob", "builder42", HTTPVerb.POST,
+					kTwitter + "direct_messages/new.xml", "screen_name", "alice", "text", "Question " + Guid.NewGuid()));
+				Compose.Post(Compose.Entry(kMenu + "SendMessageMenuPlugin", m => m.Items(received), "Send Message...").PerformClick,
+					fQueue, b => b.Content = "Answer");
+				Assert.Equal(received.Id, fQueue.Message.InReplyToMessageId);
+				Assert.Equal(15002, events.DirectMessage(fQueue.Message.Id).Recipient.Id);
+
+				// The server refuses a message to carol while she does not follow alice.
+				fProgram.RequestAs("carol", "singsong", HTTPVerb.POST, kTwitter + "friendships/destroy.xml", "screen_name", "alice");
+				PendingDirectMessage refused = new PendingDirectMessage { Content = "Hello carol " + Guid.NewGuid(), ToUserId = 15003 };
+				try
+				{
+					PendingItemManager.Instance.AddItem(refused);
+					events.WaitFor(refused.Id, "Failed");
+					Assert.Equal(PendingStatus.Failed, refused.Status);
+				}
+				finally
+				{
+					fProgram.RequestAs("carol", "singsong", HTTPVerb.POST, kTwitter + "friendships/create.xml", "screen_name", "alice");
+				}
+				Compose.Entry(kMenu + "PendingItemMenuPlugin", m => m.Items(refused), "Resend").PerformClick();
+				Assert.Equal(refused.Content, events.DirectMessage(refused.Id).Text);
+				Assert.Contains(refused.Content, fProgram.RequestAs("carol", "singsong", HTTPVerb.GET, kTwitter + "direct_messages.xml"));
+			}
+		}
+
+		[Fact]
+		public void EmptyTweetOrMissingPictureFailsAndNothingIsPosted()
+		{
+			using (PendingEvents events = new PendingEvents())
+			{
+				PendingTweet empty = new PendingTweet { Content = string.Empty };
+				PendingTweet missing = new PendingTweet { Content = "Missing " + Guid.NewGuid() };
+				missing.AddData("PicturePath", Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png"));
+				PendingItemManager.Instance.AddItem(empty);
+				PendingItemManager.Instance.AddItem(missing);
+				events.WaitFor(empty.Id, "Failed");
+				events.WaitFor(missing.Id, "Failed");
+				Assert.Equal(PendingStatus.Failed, missing.Status);
+				Assert.NotNull(Compose.Entry(kMenu + "PendingItemMenuPlugin", m => m.Items(missing), "Resend"));
+				Assert.DoesNotContain(missing.Content, fProgram.RequestAs("alice", "wonderland", HTTPVerb.GET, kTwitter + "statuses/user_timeline.xml"));
+			}
+		}
+
+		[Fact]
+		public void PictureIsUploadedToTwitPicAndItsLinkAddedWhileOtherLinksStayLong()
+		{
+			string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
+			using (System.Drawing.Bitmap picture = new System.Drawing.Bitmap(4, 3))
+				picture.Save(file, System.Drawing.Imaging.ImageFormat.Png);
+			try
+			{
+				// The Pictures tab as the post form loads it, restoring a picture as when editing.
+				Twaddle.UI.Utilities.Plugin info = Plugins.Info<IPostFormControlPlugin>("Twaddle.Plugin.Basic.PicturePostFormControl");
+				IPostFormControlPlugin plugin = info.CreateInstance<IPostFormControlPlugin>();
+				IPostFormControl tab = plugin.InstantiateControl(Twaddle.UI.MiniDI.Container.ResolverFor(info, plugin));
+				Assert.Null(tab.PostFormControl.Controls["btnTakePhoto"]);
+				PendingTweet opened = new PendingTweet();
+				opened.AddData("PicturePath", file);
+				tab.Init(opened);
+
+				string text = "Picture " + Guid.NewGuid() + " http://example.org/a/long/path/to/" + Guid.NewGuid();
+				PendingTweet pending = new PendingTweet { Content = text };
+				tab.Submitted(pending);
+				using (PendingEvents events = new PendingEvents())
+				{
+					PendingItemManager.Instance.AddItem(pending);
+					IStatus sent = events.Status(pending.Id);
+					Assert.StartsWith(text + " http://twitpic.com/", sent.Text);
+					using (WebClient client = new WebClient())
+						Assert.Equal(File.ReadAllBytes(file), client.DownloadData(sent.Text.Substring(text.Length + 1)));
+				}
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+
+		[Fact]
+		public void ShortenerReplacesEveryCopyOfALinkKeepsOneIsGdRefusesAndSkipsItemsThatSaySo()
+		{
+			IPendingItemProcessorPlugin shortener = Processor("Twaddle.Plugin.Basic.AutoURLShortener.Plugin");
+			string link = "http://example.org/shorten/" + Guid.NewGuid();
+			string text = link + " twice " + link + " and http://localhost/refused";
+
+			PendingTweet tweet = new PendingTweet { Content = text };
+			shortener.PreProcess(tweet);
+			string[] words = tweet.Content.Split(' ');
+			Assert.StartsWith("http://is.gd/", words[0]);
+			Assert.Equal(new[] { words[0], "twice", words[0], "and", "http://localhost/refused" }, words);
+
+			PendingDirectMessage message = new PendingDirectMessage { Content = text };
+			shortener.PreProcess(message);
+			Assert.Equal(tweet.Content, message.Content);
+
+			PendingTweet keptTweet = new PendingTweet { Content = text };
+			keptTweet.AddData("DoNotShortenURLs", true);
+			PendingDirectMessage keptMessage = new PendingDirectMessage { Content = text };
+			keptMessage.AddData("DoNotShortenURLs", true);
+			shortener.PreProcess(keptTweet);
+			shortener.PreProcess(keptMessage);
+			Assert.Equal(text, keptTweet.Content);
+			Assert.Equal(text, keptMessage.Content);
+		}
+	}
+}
