@@ -64,6 +64,17 @@ namespace Twaddle.UI.MessageBox
 		#region Overrides
 
 		/// <summary>
+		/// Under Mono a box opened from an Options menu item finds the pointer still grabbed by the
+		/// main form, which would take the first tap; taking and releasing it hands taps to the box.
+		/// </summary>
+		protected override void OnShown(EventArgs e)
+		{
+			base.OnShown(e);
+			Capture = true;
+			Capture = false;
+		}
+
+		/// <summary>
 		/// The buttons are laid out on every paint: each measures itself at 0,0 and is then moved
 		/// into the row. For example, two 50 wide buttons on a 240 wide form start at x = 66.
 		/// </summary>

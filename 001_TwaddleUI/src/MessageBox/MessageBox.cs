@@ -20,12 +20,16 @@ namespace Twaddle.UI.MessageBox
         {
             // Stays empty if the form never sets a closing button id.
             string buttonPressed = string.Empty;
+            // Plugins ask from command callbacks; the box is made and shown on the UI thread.
+            fResolver.Resolve<IUIThread>().Execute(new AnonymousDelegate(() =>
+            {
             using (Form form = new Form(fResolver, this, title, content, buttons))
             {
                 form.ShowDialog();
 
                 buttonPressed = form.ClosingButtonId;
             }
+            }));
 
             return buttonPressed;
         }
