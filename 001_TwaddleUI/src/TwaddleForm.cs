@@ -551,6 +551,10 @@ namespace Twaddle.UI
             Point menuLoc = new Point(this.Right - (int)Math.Ceiling(width), this.Bottom - (SystemInformation.MenuHeight + 1 + totalHeight + (seps * 10)));
 
             menu.Show(this, menuLoc);
+            // Mono keeps the pointer grabbed by the form after a context menu opened from the
+            // menu bar, so the next tap would not reach the view; taking and releasing it ends that.
+            this.Capture = true;
+            this.Capture = false;
          }
       }
 
