@@ -390,6 +390,10 @@ namespace Twaddle.UI.Controls
             ucConversation.AddItem(conversationStatus);
             ucConversation.DrawItems();
 
+            // The walker's callbacks invoke on the list, which needs a window handle before the
+            // form is shown.
+            CreateHandle();
+
             // Kick off the walker, tell it to notify...
             ThreadedStatus root = new ThreadedStatus(status);
             resolver.Resolve<ICommandQueue>().Queue<ThreadedStatus, DataObject>(
