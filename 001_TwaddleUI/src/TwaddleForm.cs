@@ -545,10 +545,10 @@ namespace Twaddle.UI
             }
 
             // The menu is placed so its right edge meets the form's right edge and its bottom sits
-            // above the soft key bar. Each separator is given 10 pixels. For example, on a form
-            // ending at 320 with a 26 pixel menu bar, 60 pixels of items and one separator, the
-            // top is 320 - (26 + 1 + 60 + 10) = 223.
-            Point menuLoc = new Point(this.Right - (int)Math.Ceiling(width), this.Bottom - (SystemInformation.MenuHeight + 1 + totalHeight + (seps * 10)));
+            // above the soft key bar, in the form's client coordinates. Each separator is given 10
+            // pixels. For example, with a client area 320 high, a 26 pixel menu bar, 60 pixels of
+            // items and one separator, the top is 320 - (26 + 1 + 60 + 10) = 223.
+            Point menuLoc = new Point(this.ClientSize.Width - (int)Math.Ceiling(width), this.ClientSize.Height - (SystemInformation.MenuHeight + 1 + totalHeight + (seps * 10)));
 
             menu.Show(this, menuLoc);
             // Mono keeps the pointer grabbed by the form after a context menu opened from the
