@@ -479,9 +479,13 @@ namespace Twaddle.UI.Controls
                         }
 
                         // The menu is anchored at the form's right edge, two menu heights above
-                        // its bottom.
-                        Point touchLocation = new Point(Right, Bottom - (SystemInformation.MenuHeight * 2));
+                        // its bottom, in the form's client coordinates.
+                        Point touchLocation = new Point(ClientSize.Width, ClientSize.Height - (SystemInformation.MenuHeight * 2));
                         menu.Show(this, touchLocation);
+                        // Mono keeps the pointer grabbed by the form after a context menu opened
+                        // from the menu bar; taking and releasing it lets the next tap through.
+                        Capture = true;
+                        Capture = false;
                     }
                 }
             }
