@@ -40,6 +40,7 @@ namespace Twaddle.Tests.Common
 			Assert.Single(users);
 			Assert.Equal("Alice Archer", users[0].Name);
 			Assert.Equal(1003, users[0].Status.Id);
+			Assert.Equal("alice", users[0].Status.User.ScreenName);
 		}
 
 		[Fact]

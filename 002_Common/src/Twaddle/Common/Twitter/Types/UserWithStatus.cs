@@ -5,7 +5,7 @@ namespace Twaddle.Common.Twitter.Types
     
     /// <summary>
     /// A user together with the latest post, which the service nests as a status element without
-    /// its own user.
+    /// its own user: the post's user is this one.
     /// </summary>
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.42")]
     [System.SerializableAttribute()]
@@ -31,12 +31,16 @@ namespace Twaddle.Common.Twitter.Types
             set
             {
                 this.statusField = value;
+                if (value != null)
+                {
+                    value.SetUser(this);
+                }
             }
         }
 
         public void SetStatus(IStatus status)
         {
-            this.statusField = status == null ? null : new Status(status);
+            this.status = status == null ? null : new Status(status);
         }
 
         #region IUserWithStatus Members
