@@ -154,9 +154,9 @@ namespace Twaddle.Plugin.Basic.Menu
         private void OpenUrlClick(object sender, EventArgs e)
         {
             TaggedMenuItem lItem = sender as TaggedMenuItem;
-            // Opens the URL with the system default handler; the empty argument string is required
-            // by this Process.Start overload.
-            Process.Start(lItem.TypedTag<string>(kTagUrl), string.Empty);
+            // Opens the URL with the system default handler (xdg-open here: Mono's shell execute
+            // does not hand a URL on).
+            Process.Start("xdg-open", lItem.TypedTag<string>(kTagUrl));
         }
 
         private void CopyUrlClick(object sender, EventArgs e)

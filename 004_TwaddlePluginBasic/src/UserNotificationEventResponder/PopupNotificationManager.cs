@@ -420,7 +420,7 @@ namespace Twaddle.Plugin.Basic.UserNotificationEventResponder
 	                default:
 	                    if (e.Response.Substring(0, kCommandLaunchURL.Length) == kCommandLaunchURL)
 	                    {
-							Process.Start(e.Response.Remove(0, kCommandLaunchURL.Length+1), "");
+							Process.Start("xdg-open", e.Response.Remove(0, kCommandLaunchURL.Length+1));
 	                    }
 	                    else if(this.fNotification.Count > 0)
 	                    {
