@@ -31,14 +31,11 @@ def enc(s):
     return ''.join(chr(b) if b in UNRESERVED else '%%%02X' % b for b in s.encode('utf-8'))
 
 
-def signatures(consumer_secret, token_secret, method, url, params):
-    """Every signature a client may have made: parameters sorted by encoded or by plain name and value."""
+def signature(consumer_secret, token_secret, method, url, params):
+    """The signature of a request whose parameters are sorted by plain name and value, as OAuthParameterComparer does."""
     key = (enc(consumer_secret) + '&' + (enc(token_secret) if token_secret else '')).encode('ascii')
-    result = set()
-    for order in (sorted((enc(k), enc(v)) for k, v in params), [(enc(k), enc(v)) for k, v in sorted(params)]):
-        base = '&'.join((method.upper(), enc(url), enc('&'.join(k + '=' + v for k, v in order))))
-        result.add(base64.b64encode(hmac.new(key, base.encode('ascii'), hashlib.sha1).digest()).decode())
-    return result
+    base = '&'.join((method.upper(), enc(url), enc('&'.join(enc(k) + '=' + enc(v) for k, v in sorted(params)))))
+    return base64.b64encode(hmac.new(key, base.encode('ascii'), hashlib.sha1).digest()).decode()
 
 
 def oauth_header(value):
@@ -56,7 +53,7 @@ def authorise(header, method, url, params, token_needed=True):
     if token_needed and not user:
         return None
     signed = [(k, v) for k, v in o.items() if k not in ('oauth_signature', 'realm')] + params
-    if o.get('oauth_signature') not in signatures(DATA['consumer_secret'], user['secret'] if user else '', method, url, signed):
+    if o.get('oauth_signature') != signature(DATA['consumer_secret'], user['secret'] if user else '', method, url, signed):
         return None
     return user or {}
 
