@@ -75,6 +75,7 @@ namespace Twaddle.UI.Controls
         private Font fUsernameFont;
         private Font fDateFont;
         protected TextBox txtContent;
+        private Label lblRemaining;
         private Timer fRedraw;
         
         private float fScaleX;
@@ -466,6 +467,7 @@ namespace Twaddle.UI.Controls
         
         private void CalculateRemainingCharacters()
         {
+            lblRemaining.Text = (kMaxTextLength - txtContent.TextLength).ToString();
         }
         
         private void RecreateScale()
@@ -703,6 +705,7 @@ namespace Twaddle.UI.Controls
         {
             this.ucListBox = new StatusListBox();
             this.txtContent = new TextBox();
+            this.lblRemaining = new Label();
             this.SuspendLayout();
             // 
             // ucListBox
@@ -726,12 +729,20 @@ namespace Twaddle.UI.Controls
             this.txtContent.Size = new Size(240, 86);
             this.txtContent.TabIndex = 4;
             // 
+            // lblRemaining
+            // 
+            this.lblRemaining.Dock = DockStyle.Top;
+            this.lblRemaining.Name = "lblRemaining";
+            this.lblRemaining.Size = new Size(240, 16);
+            this.lblRemaining.TextAlign = ContentAlignment.TopRight;
+            // 
             // BaseUpdateControl
             // 
             this.AutoScaleDimensions = new SizeF(96F, 96F);
             this.AutoScaleMode = AutoScaleMode.Dpi;
             this.Controls.Add(this.txtContent);
             this.Controls.Add(this.ucListBox);
+            this.Controls.Add(this.lblRemaining);
             this.Name = "BaseUpdateControl";
             this.Size = new Size(240, 230);
             this.ResumeLayout(false);

@@ -64,14 +64,16 @@ namespace Twaddle.Tests.Posting
 		}
 
 		[Fact]
-		public void ReplyAndReplyAllPrefillTheMentionsAndSendInReplyToTheStatus()
+		public void ReplyAndReplyAllPrefillTheMentionsCountDownTheCharactersLeftAndSendInReplyToTheStatus()
 		{
 			IStatus status = PostAs("bob", "builder42", "@alice @carol Replies " + Guid.NewGuid());
+			string remaining = null;
 			using (PendingEvents events = new PendingEvents())
 			{
 				BaseUpdateControl box = Compose.Post(Compose.Entry(kMenu + "ReplyMenuPlugin", m => m.Items(status), "Reply...").PerformClick,
-					fQueue, b => b.Content += "reply");
+					fQueue, b => { b.Content += "reply"; remaining = b.Controls["lblRemaining"].Text; });
 				Assert.Equal("@bob: reply", box.Content);
+				Assert.Equal("129", remaining);
 				Assert.Equal(status.Id, events.Status(fQueue.Tweet.Id).InReplyToStatusId);
 
 				Compose.Post(Compose.Entry(kMenu + "ReplyAllMenuPlugin", m => m.Items(status), "Reply All...").PerformClick,
