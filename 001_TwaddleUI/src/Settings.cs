@@ -245,7 +245,8 @@ namespace Twaddle.UI
 		{
 			base.OnResize(e);
 			// Resizing is deferred to a pool thread so the input panel bounds can settle first; bm
-			// marshals the change back to the UI thread.
+			// marshals the change back to the UI thread. The panel takes the client area, which under
+			// Mono is smaller than the form by its border and menu.
 			ThreadPool.QueueUserWorkItem(bm);
 		}
 
@@ -343,9 +344,9 @@ namespace Twaddle.UI
 			this.Invoke(new AnonymousDelegate(()=>
 				{
 					if (SIP.Enabled)
-						pnlContainer.Size = new System.Drawing.Size(this.Width, this.Height - SIP.Bounds.Height);
+						pnlContainer.Size = new System.Drawing.Size(this.ClientSize.Width, this.ClientSize.Height - SIP.Bounds.Height);
 					else
-						pnlContainer.Size = new System.Drawing.Size(this.Width, this.Height);					
+						pnlContainer.Size = new System.Drawing.Size(this.ClientSize.Width, this.ClientSize.Height);					
 				}));
 		}
 

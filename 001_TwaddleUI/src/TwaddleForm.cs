@@ -553,8 +553,12 @@ namespace Twaddle.UI
             menu.Show(this, menuLoc);
             // Mono keeps the pointer grabbed by the form after a context menu opened from the
             // menu bar, so the next tap would not reach the view; taking and releasing it ends that.
-            this.Capture = true;
-            this.Capture = false;
+            // Exit has closed the form by the time Show returns, and then nothing is left to release.
+            if (!this.IsDisposed)
+            {
+               this.Capture = true;
+               this.Capture = false;
+            }
          }
       }
 

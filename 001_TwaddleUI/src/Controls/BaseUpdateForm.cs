@@ -307,12 +307,14 @@ namespace Twaddle.UI.Controls
 			// 
 			this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
+			// Attached before the client size is set, so that Mono does not take the menu's height
+			// from the client area.
+			this.Menu = this.menuMain;
 			this.AutoScroll = true;
 			this.ClientSize = new System.Drawing.Size(240, 268);
 			this.ControlBox = false;
 			this.Controls.Add(this.ucIconBar);
 			this.Controls.Add(this.pnlPluginContainer);
-			this.Menu = this.menuMain;
 			this.Name = "BaseUpdateForm";
 			this.Text = "Twaddle";
 			this.pnlPluginContainer.ResumeLayout(false);

@@ -38,6 +38,9 @@ namespace Twaddle.Plugin.Basic.PicturePostFormControl
 			// 
 			this.btnFile.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
 			this.btnFile.Location = new System.Drawing.Point(3, 3);
+			// Mono draws a caption only where a whole line of the font fits, and this 8 point
+			// face fits the 20 pixel button.
+			this.btnFile.Font = new System.Drawing.Font("Tahoma", 8F, System.Drawing.FontStyle.Regular);
 			this.btnFile.Name = "btnFile";
 			this.btnFile.Size = new System.Drawing.Size(234, 20);
 			this.btnFile.TabIndex = 0;
@@ -54,6 +57,7 @@ namespace Twaddle.Plugin.Basic.PicturePostFormControl
 			// 
 			this.btnTakePhoto.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
 			this.btnTakePhoto.Location = new System.Drawing.Point(4, 30);
+			this.btnTakePhoto.Font = new System.Drawing.Font("Tahoma", 8F, System.Drawing.FontStyle.Regular);
 			this.btnTakePhoto.Name = "btnTakePhoto";
 			this.btnTakePhoto.Size = new System.Drawing.Size(232, 20);
 			this.btnTakePhoto.TabIndex = 2;
@@ -63,6 +67,7 @@ namespace Twaddle.Plugin.Basic.PicturePostFormControl
 			// 
 			this.btnClear.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
 			this.btnClear.Location = new System.Drawing.Point(164, 207);
+			this.btnClear.Font = new System.Drawing.Font("Tahoma", 8F, System.Drawing.FontStyle.Regular);
 			this.btnClear.Name = "btnClear";
 			this.btnClear.Size = new System.Drawing.Size(72, 20);
 			this.btnClear.TabIndex = 3;

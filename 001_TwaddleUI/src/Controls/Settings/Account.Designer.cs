@@ -62,6 +62,9 @@ namespace Twaddle.UI.Controls.Settings
             // 
             this.btnClear.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
             this.btnClear.Location = new System.Drawing.Point(145, 177);
+            // Mono draws a caption only where a whole line of the font fits, and this 8 point
+            // face fits the 20 pixel button.
+            this.btnClear.Font = new System.Drawing.Font("Tahoma", 8F, System.Drawing.FontStyle.Regular);
             this.btnClear.Name = "btnClear";
             this.btnClear.Size = new System.Drawing.Size(71, 20);
             this.btnClear.TabIndex = 4;
@@ -88,6 +91,7 @@ namespace Twaddle.UI.Controls.Settings
             // 
             this.btnSubmit.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
             this.btnSubmit.Location = new System.Drawing.Point(145, 78);
+            this.btnSubmit.Font = new System.Drawing.Font("Tahoma", 8F, System.Drawing.FontStyle.Regular);
             this.btnSubmit.Name = "btnSubmit";
             this.btnSubmit.Size = new System.Drawing.Size(71, 21);
             this.btnSubmit.TabIndex = 2;
