@@ -16,7 +16,6 @@ namespace Twaddle.Common.Relationship.Database
         private IDatabaseFactory fDBFactory;
         private bool fPreload;
         private List<long> fNotified;
-        private string fTable;
 
         /// <summary>
         /// Passing -1 disables preloading, so every Exists call queries the database.
@@ -27,17 +26,8 @@ namespace Twaddle.Common.Relationship.Database
         }
 
         public NotifiedStatus(IDatabaseFactory dbFactory, int preloadCount)
-            : this(dbFactory, preloadCount, "NotifiedStatus")
-        {
-        }
-
-        /// <summary>
-        /// For another table of the same shape, a single StatusId column, such as RetweetToMe.
-        /// </summary>
-        protected NotifiedStatus(IDatabaseFactory dbFactory, int preloadCount, string table)
         {
             fDBFactory = dbFactory;
-            fTable = table;
             // Zero or a negative count skips preloading; only a positive count builds the
             // in-memory list.
             if (preloadCount > 0)
@@ -55,7 +45,7 @@ namespace Twaddle.Common.Relationship.Database
                                 "select " +
                                 "   StatusId " +
                                 "from " +
-                                "   " + fTable + " " +
+                                "   NotifiedStatus " +
                                 "order by " +
                                 "    StatusId desc " +
                                 "limit " +
@@ -100,7 +90,7 @@ namespace Twaddle.Common.Relationship.Database
                                 "select " +
                                 "   'true' as [Exists] " +
                                 "from " +
-                                "   " + fTable + " " +
+                                "   NotifiedStatus " +
                                 "where " +
                                 "   StatusId = @StatusId",
                                 fDBFactory.CreateParameter("@StatusId", item.Id, DbType.Int64)))
@@ -143,7 +133,7 @@ namespace Twaddle.Common.Relationship.Database
                     // transaction avoids a commit per row.
                     fDBFactory.ExecuteNonQuery(conn, false, "BEGIN IMMEDIATE TRANSACTION");
 
-                    using (ITypedDbCommand cmd = fDBFactory.PrepareCommand(conn, "insert into " + fTable + " ( " +
+                    using (ITypedDbCommand cmd = fDBFactory.PrepareCommand(conn, "insert into NotifiedStatus ( " +
                             "      StatusId " +
                             ") select " +
                             "@StatusId ", fDBFactory.CreateParameter("@StatusId", DbType.Int64)))
