@@ -229,15 +229,11 @@ def verify_credentials(me, q, m):
 def timeline(me, q, m):
     name, uid = m.group(1), me['id']
     friends = {b for a, b in FOLLOWS if a == uid} | {uid}
-    rts = q.get('include_rts', '').lower() in ('1', 'true', 't')
     mention = re.compile(r'@%s\b' % re.escape(me['screen_name']), re.I)
     chosen = {
         'home_timeline': lambda s: s['user'] in friends,
-        'friends_timeline': lambda s: s['user'] in friends and (rts or not s['rt']),
         'mentions': lambda s: not s['rt'] and mention.search(s['text']),
         'retweeted_to_me': lambda s: s['rt'] and s['user'] in friends - {uid},
-        'retweeted_by_me': lambda s: s['rt'] and s['user'] == uid,
-        'retweets_of_me': lambda s: s['user'] == uid and any(r['rt'] == s['id'] for r in STATUSES.values()),
     }[name]
     shown = [s for s in STATUSES.values() if chosen(s) and (uid, s['user']) not in BLOCKS]
     return array('statuses', [status_xml(s, me) for s in page(shown, q)])
@@ -280,11 +276,8 @@ def status_destroy(me, q, m):
 
 
 def friends(me, q, m):
-    u = need_user(q, m.group(2), me)
-    if m.group(1) == 'friends':
-        ids = [b for a, b in sorted(FOLLOWS) if a == u['id']]
-    else:
-        ids = [a for a, b in sorted(FOLLOWS) if b == u['id']]
+    u = need_user(q, m.group(1), me)
+    ids = [b for a, b in sorted(FOLLOWS) if a == u['id']]
     return array('users', [user_xml(USERS[i], me, True) for i in ids])
 
 
@@ -326,13 +319,6 @@ def friendship_show(me, q, m):
     return '<relationship>\n%s\n%s\n</relationship>' % (side('source', source, target), side('target', target, source))
 
 
-def friendship_exists(me, q, m):
-    a, b = BY_NAME.get(q.get('user_a', '').lower()), BY_NAME.get(q.get('user_b', '').lower())
-    if not a or not b:
-        raise Failure(404, 'Not found')
-    return el('friends', (a['id'], b['id']) in FOLLOWS)
-
-
 def block_exists(me, q, m):
     u = need_user(q, m.group(1))
     if (me['id'], u['id']) not in BLOCKS:
@@ -351,10 +337,6 @@ def block_destroy(me, q, m):
     u = need_user(q, m.group(1))
     BLOCKS.discard((me['id'], u['id']))
     return user_xml(u, me, True)
-
-
-def blocking(me, q, m):
-    return array('users', [user_xml(USERS[b], me, True) for a, b in sorted(BLOCKS) if a == me['id']])
 
 
 def report_spam(me, q, m):
@@ -389,21 +371,19 @@ def dm_destroy(me, q, m):
 ID = r'(?:/(\w+))?'
 ROUTES = [
     ('GET', r'/account/verify_credentials\.xml', verify_credentials),
-    ('GET', r'/statuses/(home_timeline|friends_timeline|mentions|retweeted_to_me|retweeted_by_me|retweets_of_me)\.xml', timeline),
+    ('GET', r'/statuses/(home_timeline|mentions|retweeted_to_me)\.xml', timeline),
     ('GET', r'/statuses/user_timeline%s\.xml' % ID, user_timeline),
     ('GET', r'/statuses/show%s\.xml' % ID, status_show),
     ('POST', r'/statuses/update\.xml', status_update),
     ('POST', r'/statuses/destroy%s\.xml' % ID, status_destroy),
-    ('GET', r'/statuses/(friends|followers)%s\.xml' % ID, friends),
+    ('GET', r'/statuses/friends%s\.xml' % ID, friends),
     ('GET', r'/users/show%s\.xml' % ID, users_show),
     ('POST', r'/friendships/create%s\.xml' % ID, friendship_create),
     ('POST', r'/friendships/destroy%s\.xml' % ID, friendship_destroy),
     ('GET', r'/friendships/show\.xml', friendship_show),
-    ('GET', r'/friendships/exists\.xml', friendship_exists),
     ('GET', r'/blocks/exists%s\.xml' % ID, block_exists),
     ('POST', r'/blocks/create%s\.xml' % ID, block_create),
     ('POST', r'/blocks/destroy%s\.xml' % ID, block_destroy),
-    ('GET', r'/blocks/blocking\.xml', blocking),
     ('POST', r'/report_spam\.xml', report_spam),
     ('GET', r'/direct_messages(/sent)?\.xml', dm_list),
     ('POST', r'/direct_messages/new\.xml', dm_new),
@@ -553,11 +533,8 @@ class Handler(BaseHTTPRequestHandler):
             if not re.match(r'(?i)(https?|ftp)://[^\s/]+\.', longurl):
                 return 400, 'Error: Please enter a valid URL to shorten', 'text/plain'
             if longurl not in SHORT:
-                SHORT[longurl] = base36(60000 + len(SHORT) // 2)
-                SHORT[SHORT[longurl]] = longurl
+                SHORT[longurl] = base36(60000 + len(SHORT))
             return 200, 'http://is.gd/' + SHORT[longurl], 'text/plain; charset=utf-8'
-        if host == 'is.gd' and path[1:] in SHORT:
-            return 301, '', 'text/plain', {'Location': SHORT[path[1:]]}
         m = re.fullmatch(r'/profile_images/(\d+)/[^/]*', path)
         if host == AVATAR_HOST and m and int(m.group(1)) in USERS:
             return 200, png(USERS[int(m.group(1))]['colour']), 'image/png'
@@ -580,13 +557,11 @@ class Handler(BaseHTTPRequestHandler):
                     return error(e.code, str(e))
         return error(404, 'Not found')
 
-    def send(self, code, body, ctype='application/xml; charset=utf-8', headers=None):
+    def send(self, code, body, ctype='application/xml; charset=utf-8'):
         data = body.encode('utf-8') if isinstance(body, str) else body
         self.send_response(code)
         self.send_header('Content-Type', ctype)
         self.send_header('Content-Length', str(len(data)))
-        for k, v in (headers or {}).items():
-            self.send_header(k, v)
         self.end_headers()
         if self.command != 'HEAD':
             self.wfile.write(data)
