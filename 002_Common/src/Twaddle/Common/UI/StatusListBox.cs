@@ -442,31 +442,6 @@ namespace Twaddle.Common.UI
             }
         }
 
-        protected override bool IsInputKey(Keys keyData)
-        {
-            return keyData == Keys.Up || keyData == Keys.Down || base.IsInputKey(keyData);
-        }
-
-        /// <summary>
-        /// Up and Down move the selection and keep it in view.
-        /// </summary>
-        protected override void OnKeyDown(KeyEventArgs e)
-        {
-            int index = fItems.IndexOf(fSelected);
-            if (e.KeyCode == Keys.Up || e.KeyCode == Keys.Down)
-            {
-                index += (e.KeyCode == Keys.Up) ? -1 : 1;
-                IStatusListControlItem item = fItems.ItemAt(Math.Max(0, index));
-                if (item != null)
-                {
-                    this.ScrollToItem(item);
-                    this.DrawItems();
-                }
-                e.Handled = true;
-            }
-            base.OnKeyDown(e);
-        }
-
         private void fFlick_Tick(object sender, EventArgs e)
         {
             int old = fOffset;
