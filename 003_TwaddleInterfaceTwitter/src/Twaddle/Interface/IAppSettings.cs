@@ -18,6 +18,5 @@ namespace Twaddle.Interface
 		void Set<T>(string key, T value) where T : IEquatable<T>;
 		void Save();
 		void Load();
-		bool IsEmpty { get; }
 	}
 }

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
-using Twaddle.Interface.Twitter;
 
 namespace Twaddle.Interface
 {
@@ -10,13 +8,8 @@ namespace Twaddle.Interface
 	/// </summary>
 	public interface IAvatarRepository : IDependency
 	{
-		Bitmap ForUser(IUser user);
-		Bitmap ForUser(long userId);
-		string PathForUser(IUser user);
 		string PathForUser(long userId);
-		bool Exists(IUser user);
 		bool Exists(long userId);
-		void Store(IUser user, byte[] data);
 		void Store(long userId, byte[] data);
 	}
 
@@ -27,7 +20,6 @@ namespace Twaddle.Interface
 	{
 		string ByUserId(long userId);
 		Dictionary<long, Uri> AvatarURLs();
-		Dictionary<long, Uri> AvatarURLs(Predicate<long> match);
 		void UpdateURLs(Dictionary<long, string> urls);
 	}
 }

@@ -14,21 +14,11 @@ namespace Twaddle.Interface
 	}
 
 	/// <summary>
-	/// A keyed cache. The token overloads work inside a batch opened by BeginBatch.
+	/// A keyed cache.
 	/// </summary>
 	public interface ICache<K, V> : IDependency
 	{
-		void Add(K key, V value);
-		bool Contains(K key);
 		V Fetch(K key);
 		void Insert(K key, V value);
-
-		void Add(K key, V value, object token);
-		bool Contains(K key, object token);
-		V Fetch(K key, object token);
-
-		object BeginBatch();
-		void AbortBatch(object token);
-		void EndBatch(object token);
 	}
 }

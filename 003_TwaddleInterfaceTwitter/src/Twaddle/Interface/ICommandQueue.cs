@@ -14,6 +14,5 @@ namespace Twaddle.Interface
 		void Queue<TResult>(ICommand<TResult> command);
 		void Queue<TResult, TData>(ICommand<TResult> command, TData data, SuccessDelegate<TResult, TData> success, FailDelegate<TResult, TData> fail, ExceptionDelegate<TResult, TData> exception);
 		void Queue<TResult, TData>(ICommand<TResult> command, TData data, SuccessDelegate<TResult, TData> success);
-		void Queue<TResult, TData>(ICommand<TResult> command, TData data, FailDelegate<TResult, TData> fail);
 	}
 }

@@ -23,26 +23,11 @@ namespace Twaddle.Interface
 
 		void OnMentionsRetrieved(List<IStatus> mentions);
 		void OnRetweetsToMeRetrieved(List<IStatus> retweets);
-		void OnRetweetsByMeRetrieved(List<IStatus> retweets);
-		void OnRetweetsOfMeRetrieved(List<IStatus> retweets);
-
-		void OnPendingTweetCreated(IPendingTweet tweet);
-		void OnPendingTweetUpdated(List<IPendingTweet> tweets);
-		void OnPendingTweetCancelled(IPendingTweet cancelledTweet);
-		void OnPendingTweetSent(IPendingTweet tweet, IStatus result);
-		void OnPendingTweetFailed(IPendingTweet tweet);
-
-		void OnPendingDirectMessageCreated(IPendingDirectMessage message);
-		void OnPendingDirectMessageUpdated(List<IPendingDirectMessage> messages);
-		void OnPendingDirectMessageCancelled(IPendingDirectMessage cancelledMessage);
-		void OnPendingDirectMessageSent(IPendingDirectMessage message, IDirectMessage result);
-		void OnPendingDirectMessageFailed(IPendingDirectMessage message);
 
 		void OnUserBlocked(IUser user);
 		void OnUserUnblocked(IUser user);
 		void OnUserReportedForSpam(IUser user);
 
 		void OnAvatarsUpdated();
-		void OnCustomEvent(string name, object data);
 	}
 }

@@ -6,17 +6,11 @@ namespace Twaddle.Interface
 	{
 		event StatusesRetrievedHandler StatusesRetrieved;
 		event StatusesForUserRetrievedHandler StatusesForUserRetrieved;
-		event StatusDeletedHandler StatusDeleted;
 		event SentDirectMessagesRetrievedHandler SentDirectMessagesRetrieved;
 		event ReceivedDirectMessagesRetrievedHandler ReceivedDirectMessagesRetrieved;
-		event DirectMessageDeletedHandler DirectMessageDeleted;
 		event FriendsListRetrievedHandler FriendsListRetrieved;
-		event FriendFollowedHandler FriendFollowed;
-		event FriendUnfollowedHandler FriendUnfollowed;
 		event MentionsRetrievedHandler MentionsRetrieved;
 		event RetweetsToMeRetrievedHandler RetweetsToMeRetrieved;
-		event RetweetsByMeRetrievedHandler RetweetsByMeRetrieved;
-		event RetweetsOfMeRetrievedHandler RetweetsOfMeRetrieved;
 		event PendingTweetCreatedHandler PendingTweetCreated;
 		event PendingTweetUpdatedHandler PendingTweetUpdated;
 		event PendingTweetCancelledHandler PendingTweetCancelled;
@@ -27,10 +21,6 @@ namespace Twaddle.Interface
 		event PendingDirectMessageCancelledHandler PendingDirectMessageCancelled;
 		event PendingDirectMessageSentHandler PendingDirectMessageSent;
 		event PendingDirectMessageFailedHandler PendingDirectMessageFailed;
-		event OnUserBlockedHandler UserBlocked;
-		event OnUserUnblockedHandler UserUnblocked;
-		event OnUserReportedForSpamHandler UserReportedForSpam;
 		event AvatarsUpdatedHandler AvatarsUpdated;
-		event CustomEventHandler CustomEventRaised;
 	}
 }

@@ -4,6 +4,5 @@ namespace Twaddle.Interface
 	{
 		void Set();
 		void Reset();
-		void Wait();
 	}
 }

@@ -32,7 +32,7 @@ namespace Twaddle.Interface
 	}
 
 	/// <summary>
-	/// A direct message waiting to be sent. Plugins may attach named data to it.
+	/// A direct message waiting to be sent. Plugins may read named data attached to it.
 	/// </summary>
 	public interface IPendingDirectMessage
 	{
@@ -44,7 +44,6 @@ namespace Twaddle.Interface
 		DateTime SendAt { get; set; }
 		PendingStatus Status { get; set; }
 
-		void AddData<T>(string name, T data);
 		bool HasData<T>(string name);
 		T GetData<T>(string name);
 	}

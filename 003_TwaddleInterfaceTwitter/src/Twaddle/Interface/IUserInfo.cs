@@ -11,7 +11,6 @@ namespace Twaddle.Interface
 		string OAuthSecret { get; }
 		long Id { get; }
 		string ScreenName { get; }
-		string Name { get; }
 		IUser User { get; }
 	}
 }
