@@ -5,7 +5,7 @@ namespace Twaddle.UI.Cache
 {
 	/// <summary>
 	/// Holds every value it is given for the life of the program. A miss asks the fetch delegate
-	/// and keeps what it returns; tokens and batches are accepted but ignored.
+	/// and keeps what it returns.
 	/// </summary>
 	public class DictionaryCache<K, V> : Twaddle.Interface.ICache<K, V>
 		where V : class
@@ -17,22 +17,6 @@ namespace Twaddle.UI.Cache
 		public DictionaryCache(CacheMissFetchDelegate<K, V> missDelegate)
 		{
 			fMissDelegate = missDelegate;
-		}
-
-		public void Add(K key, V value)
-		{
-			lock (fLock)
-			{
-				fStore[key] = value;
-			}
-		}
-
-		public bool Contains(K key)
-		{
-			lock (fLock)
-			{
-				return fStore.ContainsKey(key);
-			}
 		}
 
 		/// <summary>
@@ -57,35 +41,10 @@ namespace Twaddle.UI.Cache
 
 		public void Insert(K key, V value)
 		{
-			this.Add(key, value);
-		}
-
-		public void Add(K key, V value, object token)
-		{
-			this.Add(key, value);
-		}
-
-		public bool Contains(K key, object token)
-		{
-			return this.Contains(key);
-		}
-
-		public V Fetch(K key, object token)
-		{
-			return this.Fetch(key);
-		}
-
-		public object BeginBatch()
-		{
-			return null;
-		}
-
-		public void AbortBatch(object token)
-		{
-		}
-
-		public void EndBatch(object token)
-		{
+			lock (fLock)
+			{
+				fStore[key] = value;
+			}
 		}
 	}
 }
