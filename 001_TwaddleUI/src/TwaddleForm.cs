@@ -185,6 +185,7 @@ namespace Twaddle.UI
 
          this.pnlContainer.ResumeLayout(true);
          this.ResumeLayout(true);
+         ApplyScrollSpeed(this.pnlContainer);
       }
 
       #region Form overrides
@@ -384,6 +385,9 @@ namespace Twaddle.UI
 
                this.CreateMenuForControl(this.fCurrentTwaddleControl);
                break;
+            case "ScrollSpeed":
+               ApplyScrollSpeed(this.pnlContainer);
+               break;
             case "NoDataWhenRoaming":
                {
                   // Network traffic is blocked only while the phone reports roaming (value 1) and
@@ -575,6 +579,23 @@ namespace Twaddle.UI
          if (this.ScaleChanged != null)
          {
             this.ScaleChanged(this);
+         }
+      }
+
+      /// <summary>
+      /// Hands the chosen scroll speed to every status list in the control, its own children
+      /// included.
+      /// </summary>
+      internal static void ApplyScrollSpeed(Control control)
+      {
+         Twaddle.Common.UI.IStatusListControl list = control as Twaddle.Common.UI.IStatusListControl;
+         if (list != null)
+         {
+            list.ScrollSpeedModifier = Constants.Settings.Client.ScrollSpeedModifier(AppSettings.Get<Twaddle.Constants.Settings.Client.ScrollSpeedSettings>(Constants.Settings.Client.ScrollSpeed, Constants.Settings.Client.ScrollSpeedDefault));
+         }
+         foreach (Control child in control.Controls)
+         {
+            ApplyScrollSpeed(child);
          }
       }
 

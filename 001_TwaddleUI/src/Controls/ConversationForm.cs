@@ -330,6 +330,7 @@ namespace Twaddle.UI.Controls
         public ConversationForm(IDependencyResolver resolver, ITwaddleFormControlHost host, IStatus status)
         {
             InitializeComponent();
+            TwaddleForm.ApplyScrollSpeed(ucConversation);
 
             // Hookup events.
             AppSettings.SettingsChanged += new AppSettings.SettingsChangedHandler(AppSettings_SettingsChanged);
@@ -449,6 +450,9 @@ namespace Twaddle.UI.Controls
                     // Update the conversation form.
                     ucConversation.ReflowItems();
                     ucConversation.DrawItems();
+                    break;
+                case "ScrollSpeed":
+                    TwaddleForm.ApplyScrollSpeed(ucConversation);
                     break;
             }
         }

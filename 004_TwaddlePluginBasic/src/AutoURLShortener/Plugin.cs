@@ -168,11 +168,12 @@ namespace Twaddle.Plugin.Basic.AutoURLShortener
         /// <returns>The updated text</returns>
         private string ReplaceURLs(string text)
         {
-            // Each search starts after the last replacement, so the short link just put in is not
-            // matched and shortened again.
+            // Each search starts after the last replacement, and a match that is a short link put
+            // in for an earlier copy is passed over, so no link is shortened twice.
             Regex regEx = Twaddle.Common.Utilities.Text.URLRegEx;
             int offset = 0;
             Match matchResults;
+            System.Collections.Generic.List<string> shortLinks = new System.Collections.Generic.List<string>();
 
             while ((matchResults = regEx.Match(text, offset)) != null)
             {
@@ -181,7 +182,14 @@ namespace Twaddle.Plugin.Basic.AutoURLShortener
                     break;
                 }
 
+                if (shortLinks.Contains(matchResults.Value))
+                {
+                    offset = matchResults.Index + matchResults.Length;
+                    continue;
+                }
+
                 string shorter = ShortenURL(matchResults.Value);
+                shortLinks.Add(shorter);
                 // Replace swaps every copy of the URL, not only the match, so repeated links are
                 // all shortened in one pass.
                 text = text.Replace(matchResults.Value, shorter);

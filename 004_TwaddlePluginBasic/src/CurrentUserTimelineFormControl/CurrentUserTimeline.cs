@@ -127,7 +127,6 @@ namespace Twaddle.Plugin.Basic.CurrentUserTimelineFormControl
                 {
                     case PendingItemInfo.State.Pending:
                     case PendingItemInfo.State.AttemptingSend:
-                    case PendingItemInfo.State.Waiting:
                         pending.Pulse(fRedrawPulseStep, kMaxRedrawPulse);
                         break;
                 }

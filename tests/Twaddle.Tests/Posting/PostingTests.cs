@@ -217,6 +217,9 @@ namespace Twaddle.Tests.Posting
 			string[] words = tweet.Content.Split(' ');
 			Assert.StartsWith("http://is.gd/", words[0]);
 			Assert.Equal(new[] { words[0], "twice", words[0], "and", "http://localhost/refused" }, words);
+			// The link's own short link, not the short link of its short link made by a second request.
+			using (WebClient client = new WebClient())
+				Assert.Equal(client.DownloadString("http://is.gd/api.php?longurl=" + Uri.EscapeDataString(link)), words[0]);
 
 			PendingDirectMessage message = new PendingDirectMessage { Content = text };
 			shortener.PreProcess(message);

@@ -12,17 +12,18 @@ namespace Twaddle.Common.UI
 		public enum State
 		{
 			Pending,
-			AttemptingSend,
-			Waiting,
-			WaitingReachable,
-			FailedSend,
 			Sending,
-			Failed,
-			Cancelling,
-			Cancelled,
 			Error,
+			Cancelled,
 			Processing,
-			Success
+			Success,
+			// The views name some states differently: each name below is the state drawn above.
+			Waiting = Pending,
+			AttemptingSend = Sending,
+			FailedSend = Error,
+			Failed = Error,
+			Cancelling = Cancelled,
+			WaitingReachable = Processing
 		}
 
 		private Guid fId;
