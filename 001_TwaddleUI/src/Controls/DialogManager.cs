@@ -23,7 +23,8 @@ namespace Twaddle.UI.Controls
 		/// </summary>
 		public static DialogResult ShowDialog(Form form, Func<DialogResult> show)
 		{
-			Form owner = Form.ActiveForm;
+			// With no window manager (Mono under Xvfb) no form is active: the first open form stands in.
+			Form owner = Form.ActiveForm ?? (Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null);
 
 			if (owner != null && owner.InvokeRequired)
 			{
