@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Drawing;
 using System.Net;
 using System.Reflection;
@@ -52,7 +53,6 @@ namespace Twaddle.Tests.Menus
 		public MenuTests(ProgramFixture program)
 		{
 			fProgram = program;
-			MenuItemFactory.Init(null, program.Host);
 		}
 
 		private IStatus Post(string user, string password, string text, params string[] parameters)
@@ -249,7 +249,7 @@ namespace Twaddle.Tests.Menus
 						}
 					}
 				};
-				timer.Start();
+				Plugins.OnUIThread(timer.Start);
 				Entry(Factory.Items(MenuLocation.Context, reply), "View Conversation...").PerformClick();
 			}
 			return shown;
@@ -264,11 +264,12 @@ namespace Twaddle.Tests.Menus
 		{
 			IStatus parent = Post("bob", "builder42", "Parent " + Guid.NewGuid());
 			IStatus reply = Post("carol", "singsong", "@bob Reply " + Guid.NewGuid(), "in_reply_to_status_id", parent.Id.ToString());
-			string count = "select count(*) from Status where Id = " + parent.Id;
-			Assert.Equal(0L, Twaddle.UI.Database.ExecuteScalar<long>(count));
+			Func<long> count = () => Twaddle.UI.Database.ExecuteScalar<long>("select count(*) from Status where Id = @Id",
+				new Twaddle.UI.Database.QueryParameter("@Id", parent.Id, DbType.Int64));
+			Assert.Equal(0L, count());
 
 			Assert.Equal(new[] { "0 " + parent.Text, "1 " + reply.Text }, Conversation(reply));
-			Assert.Equal(1L, Twaddle.UI.Database.ExecuteScalar<long>(count));
+			Assert.Equal(1L, count());
 			Assert.Equal(new[] { "0 " + parent.Text, "1 " + reply.Text }, Conversation(reply));
 		}
 
@@ -430,7 +431,7 @@ namespace Twaddle.Tests.Menus
 						}
 					}
 				};
-				timer.Start();
+				Plugins.OnUIThread(timer.Start);
 				using (IMessageBox box = Container.Resolver.Resolve<IMessageBox>())
 				{
 					Assert.Equal("No", box.Show("Follow User?", "Are you sure you wish to follow dave?", yes, no));

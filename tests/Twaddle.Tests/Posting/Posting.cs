@@ -193,7 +193,7 @@ namespace Twaddle.Tests.Posting
 						}
 					}
 				};
-				timer.Start();
+				Plugins.OnUIThread(timer.Start);
 				open();
 			}
 			Assert.NotNull(box);

@@ -1,7 +1,14 @@
+using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using Twaddle.Interface;
 using Twaddle.Tests.Support;
 using Twaddle.UI;
+using Twaddle.UI.Controls;
 using Xunit;
+using static Twaddle.Tests.Configuration.SettingsForm;
 
 namespace Twaddle.Tests.Program
 {
@@ -13,6 +20,15 @@ namespace Twaddle.Tests.Program
 		public StartupTests(ProgramFixture program)
 		{
 			fProgram = program;
+		}
+
+		private static void Tap(Control control, int x, int y)
+		{
+			MouseEventArgs tap = new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
+			foreach (string name in new[] { "OnMouseDown", "OnMouseUp" })
+			{
+				typeof(Control).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { tap });
+			}
 		}
 
 		[Fact]
@@ -28,6 +44,37 @@ namespace Twaddle.Tests.Program
 		{
 			Assert.Equal(ProgramFixture.kUser, CurrentUserInfo.ScreenName);
 			Assert.Equal(15001, CurrentUserInfo.Id);
+		}
+
+		/// <summary>
+		/// The main form's icon bar holds a tile per form plug-in, ahead of post and settings;
+		/// tapping each (the second row through the expander) shows its view and hides the others.
+		/// </summary>
+		[Fact]
+		public void EachFormPluginGetsATileThatSwitchesToItsView()
+		{
+			IconBar bar = Find<IconBar>(fProgram.Form, "ucIconBar");
+			List<IFormControl> views = new List<IFormControl>();
+			for (int i = 0; i < bar.CountItems(); i++)
+			{
+				RelatedIconBarItem<IFormControl> item = bar.ItemAt(i) as RelatedIconBarItem<IFormControl>;
+				if (item != null)
+				{
+					views.Add(item.Tag);
+				}
+			}
+			List<string> names = views.ConvertAll(v => v.DisplayName);
+			names.Sort();
+			Assert.Equal(new[] { "@Replies", "Friends", "Received DMs", "Retweets to me", "Timeline", "Your Tweets" }, names);
+
+			Size tile = bar.ItemAt(0).RequiredSize(bar, null, bar.ClientRectangle);
+			int columns = (bar.Width - bar.ExpanderImage.Width) / tile.Width;
+			fProgram.Form.Invoke(new MethodInvoker(() => Tap(bar, bar.Width - 1, 1)));
+			for (int i = views.Count - 1; i >= 0; i--)
+			{
+				fProgram.Form.Invoke(new MethodInvoker(() => Tap(bar, (i % columns) * tile.Width + 1, (i / columns) * tile.Height + 1)));
+				Assert.Equal(views.ConvertAll(v => v == views[i]), views.ConvertAll(v => v.UserControl.Visible));
+			}
 		}
 	}
 }

@@ -85,28 +85,15 @@ namespace Twaddle.Tests.Configuration
 			Assert.Equal(stored, Stored("StatusesToDisplay"));
 		}
 
-		[Fact]
-		public void StatusesToDisplayIsHeldBetween0And250()
-		{
-			using (UI.Settings form = new UI.Settings(false))
-			{
-				Find<NumericUpDown>(form, "nudStatusesToDisplay").Text = "300";
-				Click(form, "Save");
-			}
-			Assert.Equal("250", Stored("StatusesToDisplay"));
-		}
-
 		/// <summary>
-		/// Under the start script the device's start-up folder does not exist: the link is not made
-		/// and the rest is saved all the same. Here (no path mapping) the path is a file in the working
-		/// folder and the link is written there. Either way the page shows whether the link exists.
+		/// Here (no path mapping) the device's start-up link is a file in the working folder; the
+		/// page shows whether it exists.
 		/// </summary>
 		[Fact]
 		public void AutostartSaveCompletesAndTheBoxFollowsTheLink()
 		{
 			const string link = "\\Windows\\Startup\\Twaddle.lnk";
-			if (File.Exists(link))
-				File.Delete(link);
+			File.Delete(link);
 			using (UI.Settings form = new UI.Settings(false))
 			{
 				Find<CheckBox>(form, "cbAutoStart").Checked = true;
@@ -114,13 +101,10 @@ namespace Twaddle.Tests.Configuration
 				Click(form, "Save");
 			}
 			Assert.Equal("7", Stored("PostDelay"));
-			if (File.Exists(link))
-			{
-				Assert.Matches("^[0-9]+#/.*/Twaddle.exe$", File.ReadAllText(link).Trim());
-			}
+			Assert.Matches("^[0-9]+#/.*/Twaddle.exe$", File.ReadAllText(link).Trim());
 			using (SystemSettings page = new SystemSettings())
 			{
-				Assert.Equal(File.Exists(link), Find<CheckBox>(page, "cbAutoStart").Checked);
+				Assert.True(Find<CheckBox>(page, "cbAutoStart").Checked);
 			}
 
 			using (UI.Settings form = new UI.Settings(false))

@@ -47,6 +47,9 @@ namespace Twaddle.Tests.Configuration
 			Configure(kMentions, 45, "Save");
 			Assert.Equal("False", Stored("PluginEnable_" + kFriends));
 
+			// As the next start registers them, without the tasks of this start.
+			lock (Tasks)
+				Tasks.Clear();
 			Manager.RegisterTasks();
 			try
 			{
@@ -144,10 +147,14 @@ namespace Twaddle.Tests.Configuration
 			}
 		}
 
+		private static IList Tasks
+		{
+			get { return (IList)typeof(Manager).GetField("fTasks", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
+		}
+
 		private static AsyncTask Registered(string id)
 		{
-			IEnumerable tasks = (IEnumerable)typeof(Manager).GetField("fTasks", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-			return tasks.Cast<AsyncTask>().FirstOrDefault(t => t.Name == UI.Constants.Settings.Plugins.Task.IntervalKey(Plugins.Info<ITaskPlugin>(id)));
+			return Tasks.Cast<AsyncTask>().FirstOrDefault(t => t.Name == UI.Constants.Settings.Plugins.Task.IntervalKey(Plugins.Info<ITaskPlugin>(id)));
 		}
 	}
 }

@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Twaddle.Common.UI;
 using Twaddle.Interface;
+using Twaddle.UI.Events;
 using Twaddle.UI.MiniDI;
 using Twaddle.UI.Utilities;
 using Xunit;
@@ -12,8 +15,8 @@ namespace Twaddle.Tests.Support
 {
 	/// <summary>
 	/// The plug-ins as the program makes them (tasks as PeriodicUpdater.Manager.RegisterTasks,
-	/// views as TwaddleForm.SetupPlugins, event responders as EventResponderManager.Init), and
-	/// their work run on the program's command queue.
+	/// views as TwaddleForm.SetupPlugins, the event responders the start made), and their work
+	/// run on the program's command queue.
 	/// </summary>
 	public static class Plugins
 	{
@@ -39,12 +42,14 @@ namespace Twaddle.Tests.Support
 			return plugin;
 		}
 
+		/// <summary>
+		/// The event responder the start made, which answers the events raised.
+		/// </summary>
 		public static IEventResponderPlugin Responder(string id)
 		{
-			Twaddle.UI.Utilities.Plugin info = Info<IEventResponderPlugin>(id);
-			IEventResponderPlugin plugin = info.CreateInstance<IEventResponderPlugin>();
-			plugin.Initialise(Container.ResolverFor(info, plugin));
-			return plugin;
+			IEnumerable<IEventResponderPlugin> started = (IEnumerable<IEventResponderPlugin>)typeof(EventResponderManager)
+				.GetField("fPlugin", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			return started.First(plugin => plugin.GetType() == Info<IEventResponderPlugin>(id).Type);
 		}
 
 		public static IFormControl View(string id)
@@ -103,6 +108,15 @@ namespace Twaddle.Tests.Support
 		public static void Drain()
 		{
 			Run(new BackgroundDelegateCommand<int>(() => { }));
+		}
+
+		/// <summary>
+		/// Runs on the program's UI thread, where the forms it opens run: a timer started there
+		/// ticks while one of them is up.
+		/// </summary>
+		public static void OnUIThread(MethodInvoker action)
+		{
+			Container.Resolver.Resolve<IUIThread>().Execute(action);
 		}
 
 		/// <summary>

@@ -1,19 +1,21 @@
 using System;
-using System.Drawing;
 using System.IO;
-using OpenNETCF.Drawing.Imaging;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
 using Twaddle.Interface;
 using Twaddle.UI;
-using Twaddle.UI.Controls;
 using Twaddle.UI.Controls.Settings;
 using Xunit;
+using static Twaddle.Tests.Configuration.SettingsForm;
 
 namespace Twaddle.Tests.Support
 {
 	/// <summary>
-	/// The program's start as SplashForm.Startup runs it, against a fresh database beside the
-	/// program and the stand-in server, up to the account check; then signs in as alice. The
-	/// program's parts are static, so every test that needs them shares this one start.
+	/// The program's own start as Program.Main runs it, on a thread of its own, against a fresh
+	/// database beside the program and the stand-in server: the main form's constructor runs the
+	/// splash's Startup, whose account check opens the Account page, where alice signs in as a user
+	/// does. The program's parts are static, so every test that needs them shares this one start.
 	/// </summary>
 	public sealed class ProgramFixture : IDisposable
 	{
@@ -26,25 +28,61 @@ namespace Twaddle.Tests.Support
 			DatabaseFile = Path.Combine(Twaddle.UI.Constants.Application.Path, "Twaddle.db3");
 			File.Delete(DatabaseFile);
 
-			Host = new TestHost();
-			Twaddle.UI.MiniDI.Container.Init(Host, Host);
-			Database.Init();
-			AppSettings.InitialLoad();
-			Twaddle.UI.CommandQueue.Manager.Init();
-			Twaddle.UI.Events.SourceManager.Init();
-			Twaddle.UI.Utilities.PluginFinder.Init();
-			FirstRun = string.IsNullOrEmpty(AppSettings.Get<string>(Twaddle.UI.Constants.Settings.Account.AuthToken, string.Empty));
-			StoredStatuses = Database.ExecuteScalar<long>("select count(*) from Status");
-
-			TokenDetails token;
-			new XAuthCommand(kUser, kPassword).Perform(out token);
-			AppSettings.Set("AuthToken", token.Token);
-			AppSettings.Set("AuthSecret", token.Secret);
-			CurrentUserInfo.ReloadInfo();
+			Task signIn = Task.Run(new Action(SignIn));
+			TaskCompletionSource<TwaddleForm> started = new TaskCompletionSource<TwaddleForm>();
+			Thread program = new Thread(() =>
+			{
+				TwaddleForm form = new TwaddleForm();
+				started.SetResult(form);
+				Application.Run(form);
+			});
+			program.IsBackground = true;
+			program.SetApartmentState(ApartmentState.STA);
+			program.Start();
+			signIn.Wait();
+			Assert.True(started.Task.Wait(30000), "the start did not finish");
+			Form = started.Task.Result;
 		}
 
+		/// <summary>
+		/// Fills in the Account page once it shows, submits, and saves once it reads Success.
+		/// </summary>
+		private void SignIn()
+		{
+			Form settings = null;
+			Plugins.WaitFor(() => (settings = Open()) != null);
+			FirstRun = true;
+			StoredStatuses = Database.ExecuteScalar<long>("select count(*) from Status");
+			settings.Invoke(new MethodInvoker(() =>
+			{
+				Find<TextBox>(settings, "txtUsername").Text = kUser;
+				Find<TextBox>(settings, "txtPassword").Text = kPassword;
+				Find<Button>(settings, "btnSubmit").PerformClick();
+			}));
+			Plugins.WaitFor(() => Find<Label>(settings, "lblResult").Text == "Success");
+			settings.Invoke(new MethodInvoker(() => Click(settings, "Save")));
+		}
+
+		private static Form Open()
+		{
+			try
+			{
+				foreach (Form form in Application.OpenForms)
+				{
+					if (form is Twaddle.UI.Settings && form.Visible && form.IsHandleCreated)
+					{
+						return form;
+					}
+				}
+			}
+			catch (InvalidOperationException)
+			{
+			}
+			return null;
+		}
+
+		public TwaddleForm Form { get; private set; }
 		public StandInServer Server { get; private set; }
-		public TestHost Host { get; private set; }
 		public string DatabaseFile { get; private set; }
 		public bool FirstRun { get; private set; }
 		public long StoredStatuses { get; private set; }
@@ -72,7 +110,7 @@ namespace Twaddle.Tests.Support
 
 		public void Dispose()
 		{
-			Twaddle.UI.CommandQueue.Manager.Finalise();
+			Form.Invoke(new MethodInvoker(Form.Close));
 			Server.Dispose();
 		}
 	}
@@ -80,23 +118,5 @@ namespace Twaddle.Tests.Support
 	[CollectionDefinition("Program")]
 	public class ProgramCollection : ICollectionFixture<ProgramFixture>
 	{
-	}
-
-	/// <summary>
-	/// Stands where the main form is for the program's parts: scale 1, no icons, and the caller's
-	/// thread as the UI thread.
-	/// </summary>
-	public class TestHost : ITwaddleFormControlHost, IUIThread
-	{
-		public event GuiScaleInfoHandler.ScaleChangedHandler ScaleChanged { add { } remove { } }
-		public float ScaleX { get { return 1; } }
-		public float ScaleY { get { return 1; } }
-		public Image GetIcon(long key) { return null; }
-		public IImage GetAttributeIcon(string key) { return null; }
-		public bool CallerMustDisposeIcon { get { return false; } }
-		public void EnableRefresh(IFormControl control, bool enable) { }
-		public IPostFormHandler PostFormHandler { get { return new NopPostFormHandler(); } }
-		public ISendDirectMessageFormHandler SendDirectMessageHandler { get { return new NopSendDirectMessageFormHandler(); } }
-		public void Execute(Delegate method, params object[] args) { method.DynamicInvoke(args); }
 	}
 }

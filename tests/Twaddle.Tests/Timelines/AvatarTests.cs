@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -21,17 +22,11 @@ namespace Twaddle.Tests.Timelines
 	[Collection("Program")]
 	public class AvatarTests
 	{
-		private static IEventResponderPlugin sAvatars;
-
 		private ProgramFixture fProgram;
 
 		public AvatarTests(ProgramFixture program)
 		{
 			fProgram = program;
-			if (sAvatars == null)
-			{
-				sAvatars = Plugins.Responder("Twaddle.Plugin.Basic.AvatarDownloaderEventResponder");
-			}
 		}
 
 		private static string Status(long id, long userId, string avatar, long inReplyTo)
@@ -57,7 +52,8 @@ namespace Twaddle.Tests.Timelines
 
 		private static bool Known(string table, long id)
 		{
-			return Database.ExecuteScalar<long>("select count(*) from " + table + " where Id = " + id) > 0;
+			return Database.ExecuteScalar<long>("select count(*) from " + table + " where Id = @Id",
+				new Database.QueryParameter("@Id", id, DbType.Int64)) > 0;
 		}
 
 		[Fact]
