@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Net;
 using System.Threading;
 using System.Windows.Forms;
+using Twaddle.Common.UI;
 using Twaddle.Interface;
 using Twaddle.Interface.Twitter;
 using Twaddle.Tests.Support;
@@ -42,6 +44,19 @@ namespace Twaddle.Tests.Posting
 			IPendingItemProcessorPlugin processor = info.CreateInstance<IPendingItemProcessorPlugin>();
 			processor.Initialise(Twaddle.UI.MiniDI.Container.ResolverFor(info, processor));
 			return processor;
+		}
+
+		private static HashSet<Color> Drawn(Control list)
+		{
+			HashSet<Color> colours = new HashSet<Color>();
+			using (Bitmap drawn = new Bitmap(list.Width, list.Height))
+			{
+				Plugins.OnUIThread(() => list.DrawToBitmap(drawn, new Rectangle(Point.Empty, list.Size)));
+				for (int x = 0; x < drawn.Width; x += 4)
+					for (int y = 0; y < drawn.Height; y += 4)
+						colours.Add(drawn.GetPixel(x, y));
+			}
+			return colours;
 		}
 
 		[Fact]
@@ -165,6 +180,10 @@ namespace Twaddle.Tests.Posting
 				events.WaitFor(empty.Id, "Failed");
 				events.WaitFor(missing.Id, "Failed");
 				Assert.Equal(PendingStatus.Failed, missing.Status);
+				// Your Tweets draws the refused tweet in the drawing code's failed colour.
+				Control list = Array.Find(fProgram.Form.Controls.Find("ucTimeLine", true),
+					c => ((StatusListBox)c).FindFirst(new PendingStatusListControlItemFinder(empty.Id).MatchItem) != null);
+				Plugins.WaitFor(() => Drawn(list).Contains(Color.FromArgb(255, 198, 198)));
 				Assert.NotNull(Compose.Entry(kMenu + "PendingItemMenuPlugin", m => m.Items(missing), "Resend"));
 				Assert.DoesNotContain(missing.Content, fProgram.RequestAs("alice", "wonderland", HTTPVerb.GET, kTwitter + "statuses/user_timeline.xml"));
 			}

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
+using Twaddle.Common.UI;
 using Twaddle.Tests.Support;
 using Twaddle.UI;
 using Twaddle.UI.Controls.Settings;
@@ -14,8 +15,11 @@ namespace Twaddle.Tests.Configuration
 	[Collection("Program")]
 	public class ClientSettingsTests : IDisposable
 	{
+		private ProgramFixture fProgram;
+
 		public ClientSettingsTests(ProgramFixture program)
 		{
+			fProgram = program;
 		}
 
 		/// <summary>
@@ -52,6 +56,10 @@ namespace Twaddle.Tests.Configuration
 			Assert.Contains("ScaleImages", changed);
 			Assert.Contains("ShowExitMenuItem", changed);
 			Assert.Equal("37", Stored("StatusesToDisplay"));
+			// The main window hands the chosen speed to its views' lists.
+			Control[] lists = fProgram.Form.Controls.Find("ucTimeLine", true);
+			Assert.NotEmpty(lists);
+			Assert.All(lists, list => Assert.Equal(1.5f, ((StatusListBox)list).ScrollSpeedModifier));
 			Assert.Equal("False", Stored("ShowExitMenuItem"));
 
 			AppSettings.Load();
