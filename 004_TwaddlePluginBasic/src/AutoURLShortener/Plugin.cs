@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -173,7 +174,7 @@ namespace Twaddle.Plugin.Basic.AutoURLShortener
             Regex regEx = Twaddle.Common.Utilities.Text.URLRegEx;
             int offset = 0;
             Match matchResults;
-            System.Collections.Generic.List<string> shortLinks = new System.Collections.Generic.List<string>();
+            List<string> shortLinks = new List<string>();
 
             while ((matchResults = regEx.Match(text, offset)) != null)
             {
