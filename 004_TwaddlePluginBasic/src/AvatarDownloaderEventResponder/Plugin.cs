@@ -230,9 +230,7 @@ namespace Twaddle.Plugin.Basic.AvatarDownloaderEventResponder
 					IUserWithStatus inReplyToUser = fUserCache.Fetch(user.Status.InReplyToUserId.Value);
 					if (inReplyToUser != null)
 					{
-						// This check is made against the pending download map rather than the
-						// stored URLs, so a user not yet in it counts as needing an update.
-						if (AvatarUpdateRequired(inReplyToUser.Id, inReplyToUser.ProfileImageURL, ref downloadUrls))
+						if (AvatarUpdateRequired(inReplyToUser.Id, inReplyToUser.ProfileImageURL, ref existingUrls))
 						{
 							downloadUrls[inReplyToUser.Id] = inReplyToUser.ProfileImageURL;
 							// Returning here ends examination of this user; nothing follows in the
@@ -265,9 +263,7 @@ namespace Twaddle.Plugin.Basic.AvatarDownloaderEventResponder
 					IUserWithStatus inReplyToUser = fUserCache.Fetch(status.InReplyToUserId.Value);
 					if (inReplyToUser != null)
 					{
-						// Like the reply checks below, this tests against the pending map rather
-						// than the stored URLs.
-						if (AvatarUpdateRequired(inReplyToUser.Id, inReplyToUser.ProfileImageURL, ref downloadUrls))
+						if (AvatarUpdateRequired(inReplyToUser.Id, inReplyToUser.ProfileImageURL, ref existingUrls))
 						{
 							downloadUrls[inReplyToUser.Id] = inReplyToUser.ProfileImageURL;
 						}
@@ -286,7 +282,7 @@ namespace Twaddle.Plugin.Basic.AvatarDownloaderEventResponder
 					IStatus inReplyToStatus = fStatusCache.Fetch(status.InReplyToStatusId.Value);
 					if (inReplyToStatus != null)
 					{
-						if (AvatarUpdateRequired(inReplyToStatus.User.Id, inReplyToStatus.User.ProfileImageURL, ref downloadUrls))
+						if (AvatarUpdateRequired(inReplyToStatus.User.Id, inReplyToStatus.User.ProfileImageURL, ref existingUrls))
 						{
 							downloadUrls[inReplyToStatus.User.Id] = inReplyToStatus.User.ProfileImageURL;
 						}
@@ -303,7 +299,7 @@ namespace Twaddle.Plugin.Basic.AvatarDownloaderEventResponder
 				// reply targets are not followed.
 				if (status.RetweetedStatus != null)
 				{
-					if (AvatarUpdateRequired(status.RetweetedStatus.User.Id, status.RetweetedStatus.User.ProfileImageURL, ref downloadUrls))
+					if (AvatarUpdateRequired(status.RetweetedStatus.User.Id, status.RetweetedStatus.User.ProfileImageURL, ref existingUrls))
 					{
 						downloadUrls[status.RetweetedStatus.User.Id] = status.RetweetedStatus.User.ProfileImageURL;
 					}

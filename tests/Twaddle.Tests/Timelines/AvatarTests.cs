@@ -56,13 +56,25 @@ namespace Twaddle.Tests.Timelines
 				new Database.QueryParameter("@Id", id, DbType.Int64)) > 0;
 		}
 
+		/// <summary>
+		/// Waits for a batch's handler, the avatar download it may queue and the event that raises.
+		/// </summary>
+		private static void Settle()
+		{
+			for (int i = 0; i < 3; ++i)
+			{
+				Plugins.Drain();
+			}
+		}
+
 		[Fact]
-		public void NewUsersAvatarsAreStoredAndAnUnknownReplyTargetIsLookedUp()
+		public void NewUsersAvatarsAreStoredAnUnknownReplyTargetIsLookedUpAndStoredOnesAreNotFetchedAgain()
 		{
 			int updated = 0;
 			EventHandlers.AvatarsUpdatedHandler count = source => ++updated;
 			IEventSource events = fProgram.Resolver.Resolve<IEventSource>();
 			IAvatarURLRepository urls = fProgram.Resolver.Resolve<IAvatarURLRepository>();
+			string bob = "http://a0.twimg.com/profile_images/15002/bob_normal.png";
 			events.AvatarsUpdated += count;
 			try
 			{
@@ -70,17 +82,26 @@ namespace Twaddle.Tests.Timelines
 					"status", "@dave no thanks " + Guid.NewGuid(), "in_reply_to_status_id", "1005");
 				Plugins.Run(Plugins.TaskPlugin("Twaddle.Plugin.Basic.HomeTimelineTask").InstantiateTask());
 				Plugins.WaitFor(() => urls.ByUserId(15002) != string.Empty && urls.ByUserId(15004) != string.Empty);
+				Settle();
+				Assert.True(updated > 0);
+
+				updated = 0;
+				string retweet = Status(99000003, 15002, bob, 1005).Replace("</in_reply_to_status_id>", "</in_reply_to_status_id>" +
+					"<in_reply_to_user_id>15004</in_reply_to_user_id>" + Status(99000004, 15002, bob, 1005).Replace("status>", "retweeted_status>"));
+				fProgram.Resolver.Resolve<IEventSink>().OnStatusesUpdated(new List<IStatus>(
+					XmlSerialiserFactory.Get<IStatus[]>().Deserialise("<statuses>" + retweet + "</statuses>")));
+				Settle();
 			}
 			finally
 			{
 				events.AvatarsUpdated -= count;
 			}
 
-			Assert.Equal("http://a0.twimg.com/profile_images/15002/bob_normal.png", urls.ByUserId(15002));
+			Assert.Equal(bob, urls.ByUserId(15002));
 			Assert.True(Known("User", 15004));
 			Assert.True(Known("Status", 1005));
 			Assert.Equal(new Size(48, 48), StoredSize(15004));
-			Assert.True(updated > 0);
+			Assert.Equal(0, updated);
 		}
 
 		[Fact]
