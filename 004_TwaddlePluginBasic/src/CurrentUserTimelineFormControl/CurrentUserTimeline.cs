@@ -8,6 +8,7 @@ using Twaddle.Interface.Twitter;
 using Twaddle.Common;
 using Twaddle.Common.Utilities;
 using Twaddle.Common.Repository;
+using Twaddle.Common.Relationship;
 using Twaddle.Common.UI;
 using Twaddle.Common.UI.Utilities;
 
@@ -58,6 +59,7 @@ namespace Twaddle.Plugin.Basic.CurrentUserTimelineFormControl
             PeriodicRedraw += new PeriodicRedrawHandler(FriendsTimeline_PeriodicRedraw);
 
             EventSource.StatusesForUserRetrieved += new EventHandlers.StatusesForUserRetrievedHandler(StatusesForUserRetrieved);
+            EventSource.StatusDeleted += new EventHandlers.StatusDeletedHandler(StatusDeleted);
             EventSource.PendingTweetCreated += new EventHandlers.PendingTweetCreatedHandler(PendingTweetCreated);
             EventSource.PendingTweetCancelled += new EventHandlers.PendingTweetCancelledHandler(PendingTweetCancelled);
             EventSource.PendingTweetFailed += new EventHandlers.PendingTweetFailedHandler(PendingTweetFailed);
@@ -81,6 +83,12 @@ namespace Twaddle.Plugin.Basic.CurrentUserTimelineFormControl
                 TimeLineUpdate(ucTimeLine, statuses);
             }
 		}
+
+        private void StatusDeleted(IPlugin source, IStatus status)
+        {
+            RelationshipFactory.CurrentUserTimeLineStatusManager(Resolver.Resolve<IDatabaseFactory>()).Destroy(status);
+            RemoveItemFromTimeLine(ucTimeLine, status);
+        }
 
         private void ucTimeLine_FlickFinished(IStatusListControl sender)
         {

@@ -9,6 +9,7 @@ using Twaddle.Interface.Twitter;
 using Twaddle.Common.Utilities;
 using Twaddle.Common.UI;
 using Twaddle.Common;
+using Twaddle.Common.Repository;
 
 namespace Twaddle.Plugin.Basic.DirectMessagesFormControl
 {
@@ -128,6 +129,7 @@ namespace Twaddle.Plugin.Basic.DirectMessagesFormControl
 			
 			this.EventSource.ReceivedDirectMessagesRetrieved += new Twaddle.Interface.EventHandlers.ReceivedDirectMessagesRetrievedHandler(ReceivedDirectMessagesRetrieved);
 			EventSource.SentDirectMessagesRetrieved += new Twaddle.Interface.EventHandlers.SentDirectMessagesRetrievedHandler(SentDirectMessagesRetrieved);
+			EventSource.DirectMessageDeleted += new Twaddle.Interface.EventHandlers.DirectMessageDeletedHandler(DirectMessageDeleted);
 			EventSource.AvatarsUpdated += new Twaddle.Interface.EventHandlers.AvatarsUpdatedHandler(AvatarsUpdated);
 			EventSource.PendingDirectMessageCancelled += new Twaddle.Interface.EventHandlers.PendingDirectMessageCancelledHandler(PendingDirectMessageCancelled);
 			EventSource.PendingDirectMessageCreated += new Twaddle.Interface.EventHandlers.PendingDirectMessageCreatedHandler(PendingDirectMessageCreated);
@@ -154,6 +156,12 @@ namespace Twaddle.Plugin.Basic.DirectMessagesFormControl
 		private void ReceivedDirectMessagesRetrieved(IPlugin source, IList<IDirectMessage> messages)
 		{
   			TimeLineUpdate(fReceivedDMs, messages);
+		}
+		
+		private void DirectMessageDeleted(IPlugin source, IDirectMessage message)
+		{
+			RepositoryFactory.DirectMessageRepository(Resolver.Resolve<IDatabaseFactory>()).DeleteMessage(message.Id);
+			RemoveItemFromTimeLine(fSentDMs, message);
 		}
 		
 		private void PendingDirectMessageUpdated(IPlugin source, IList<IPendingDirectMessage> messages)

@@ -6,6 +6,7 @@ using Twaddle.Interface;
 using Twaddle.Interface.Twitter;
 using Twaddle.Common.Utilities;
 using Twaddle.Common.Repository;
+using Twaddle.Common.Relationship;
 
 namespace Twaddle.Plugin.Basic.HomeTimelineFormControl
 {
@@ -41,6 +42,7 @@ namespace Twaddle.Plugin.Basic.HomeTimelineFormControl
             EventSource.StatusesRetrieved += new EventHandlers.StatusesRetrievedHandler(StatusesRetrieved);
             EventSource.AvatarsUpdated += new EventHandlers.AvatarsUpdatedHandler(AvatarsUpdated);
             EventSource.PendingTweetSent += new EventHandlers.PendingTweetSentHandler(PendingTweetSent);
+            EventSource.StatusDeleted += new EventHandlers.StatusDeletedHandler(StatusDeleted);
         }
 
         public void SetInitialStatuses(List<IStatus> statuses)
@@ -63,6 +65,12 @@ namespace Twaddle.Plugin.Basic.HomeTimelineFormControl
             statuses.Add(result);
 
             TimeLineUpdate(ucTimeLine, statuses);
+        }
+
+        private void StatusDeleted(IPlugin source, IStatus status)
+        {
+            RelationshipFactory.FriendTimeLineStatusManager(Resolver.Resolve<IDatabaseFactory>()).Destroy(status);
+            RemoveItemFromTimeLine(ucTimeLine, status);
         }
 
         void ucTimeLine_FlickFinished(IStatusListControl sender)

@@ -163,20 +163,43 @@ namespace Twaddle.Tests.Menus
 				"View Conversation..." }, Texts(Factory.Items(MenuLocation.Both, other)));
 		}
 
+		/// <summary>
+		/// The views the task filled, as the main form's views are after a refresh.
+		/// </summary>
+		private static IFormControl Refreshed(string task, string view)
+		{
+			Plugins.Run(Plugins.TaskPlugin("Twaddle.Plugin.Basic." + task).InstantiateTask());
+			return Plugins.Preloaded(Plugins.View("Twaddle.Plugin.Basic." + view));
+		}
+
+		private static long Rows(string table, string column, long id)
+		{
+			return Twaddle.UI.Database.ExecuteScalar<long>("select count(*) from " + table + " where " + column + " = @Id",
+				new Twaddle.UI.Database.QueryParameter("@Id", id, DbType.Int64));
+		}
+
 		[Fact]
-		public void DeleteRemovesOwnStatusAndOwnDirectMessageFromTheServer()
+		public void DeleteRemovesOwnStatusAndOwnDirectMessageFromTheServerTheViewsAndTheDatabase()
 		{
 			IStatus status = Post("alice", "wonderland", "Delete me " + Guid.NewGuid());
+			IStatus kept = Post("alice", "wonderland", "Keep me " + Guid.NewGuid());
 			IDirectMessage sent = Message("alice", "wonderland", "bob", "Delete me " + Guid.NewGuid());
 			IDirectMessage received = Message("bob", "builder42", "alice", "Keep me " + Guid.NewGuid());
 			Assert.DoesNotContain("Delete", Texts(Factory.Items(MenuLocation.Both, received)));
+			IFormControl[] views = { Refreshed("CurrentUserTimelineTask", "CurrentUserTimelineFormControl"), Refreshed("HomeTimelineTask", "HomeTimelineFormControl") };
+			IFormControl messages = Refreshed("SendDirectMessagesTask", "DirectMessagesFormControl");
+			Assert.All(views, view => Assert.Contains(status.Text, Plugins.Shown(view)));
+			Assert.Contains(sent.Text, Plugins.Shown(messages, "ucSentDMs"));
 
 			Entry(Factory.Items(MenuLocation.Context, status), "Delete").PerformClick();
 			Entry(Factory.Items(MenuLocation.Context, sent), "Delete").PerformClick();
-			Plugins.Drain();
+			Plugins.WaitFor(() => !Plugins.Shown(messages, "ucSentDMs").Contains(sent.Text) &&
+				Array.TrueForAll(views, view => !Plugins.Shown(view).Contains(status.Text)));
 
 			Assert.False(Found(kApi + "statuses/show/" + status.Id + ".xml"));
 			Assert.DoesNotContain("<id>" + sent.Id + "</id>", fProgram.RequestAs("alice", "wonderland", HTTPVerb.GET, kApi + "direct_messages/sent.xml"));
+			Assert.All(views, view => Assert.Contains(kept.Text, Plugins.Shown(view)));
+			Assert.Equal(0, Rows("CurrentUserTimeLineStatus", "StatusId", status.Id) + Rows("FriendTimeLineStatus", "StatusId", status.Id) + Rows("DirectMessage", "Id", sent.Id));
 		}
 
 		[Fact]

@@ -6,8 +6,10 @@ namespace Twaddle.Interface
 	{
 		event StatusesRetrievedHandler StatusesRetrieved;
 		event StatusesForUserRetrievedHandler StatusesForUserRetrieved;
+		event StatusDeletedHandler StatusDeleted;
 		event SentDirectMessagesRetrievedHandler SentDirectMessagesRetrieved;
 		event ReceivedDirectMessagesRetrievedHandler ReceivedDirectMessagesRetrieved;
+		event DirectMessageDeletedHandler DirectMessageDeleted;
 		event FriendsListRetrievedHandler FriendsListRetrieved;
 		event MentionsRetrievedHandler MentionsRetrieved;
 		event RetweetsToMeRetrievedHandler RetweetsToMeRetrieved;

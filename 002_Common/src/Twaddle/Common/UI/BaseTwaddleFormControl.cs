@@ -158,6 +158,26 @@ namespace Twaddle.Common.UI
         }
 
         /// <summary>
+        /// Drops a deleted item from the list, found by the id and timestamp its tag carries.
+        /// </summary>
+        protected void RemoveItemFromTimeLine(StatusListBox target, T item)
+        {
+            if (target.InvokeRequired)
+            {
+                target.Invoke(new AnonymousDelegate(() => RemoveItemFromTimeLine(target, item)));
+                return;
+            }
+
+            IStatusListControlItem found = target.FindFirst(new ItemEqualityFinder<StatusListControlItemInfo>(
+                new StatusListControlItemInfo(IdForItem(item), TimeStampForItem(item))).Match);
+            if (found != null)
+            {
+                target.RemoveItem(found);
+            }
+            target.DrawItems();
+        }
+
+        /// <summary>
         /// Caps the list at the StatusesToDisplay setting, default 20, by repeatedly removing the
         /// item at that index until the count fits.
         /// </summary>
