@@ -268,6 +268,16 @@ namespace Twaddle.UI.Controls
             PerformLayout(false);
         }
         
+        /// <summary>
+        /// The list measures its items only once it has a window, so it is laid out again when the
+        /// form shows it.
+        /// </summary>
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            PerformLayout(false);
+        }
+        
         #region Event Handlers
         
         private void txtContent_TextChanged(object sender, EventArgs e)

@@ -83,12 +83,22 @@ namespace Twaddle.Tests.Posting
 		{
 			IStatus status = PostAs("bob", "builder42", "@alice @carol Replies " + Guid.NewGuid());
 			string remaining = null;
+			int shown = 0, required = 0;
 			using (PendingEvents events = new PendingEvents())
 			{
 				BaseUpdateControl box = Compose.Post(Compose.Entry(kMenu + "ReplyMenuPlugin", m => m.Items(status), "Reply...").PerformClick,
-					fQueue, b => { b.Content += "reply"; remaining = b.Controls["lblRemaining"].Text; });
+					fQueue, b =>
+					{
+						b.Content += "reply";
+						remaining = b.Controls["lblRemaining"].Text;
+						StatusListBox answered = (StatusListBox)b.Controls["ucListBox"];
+						shown = answered.Height;
+						required = answered.RequiredHeight();
+					});
 				Assert.Equal("@bob: reply", box.Content);
 				Assert.Equal("129", remaining);
+				Assert.True(shown > 0);
+				Assert.Equal(required, shown);
 				Assert.Equal(status.Id, events.Status(fQueue.Tweet.Id).InReplyToStatusId);
 
 				Compose.Post(Compose.Entry(kMenu + "ReplyAllMenuPlugin", m => m.Items(status), "Reply All...").PerformClick,
