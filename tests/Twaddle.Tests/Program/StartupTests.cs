@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Twaddle.Common.UI;
 using Twaddle.Interface;
 using Twaddle.Tests.Support;
 using Twaddle.UI;
@@ -49,9 +51,10 @@ namespace Twaddle.Tests.Program
 		/// <summary>
 		/// The main form's icon bar holds a tile per form plug-in, ahead of post and settings;
 		/// tapping each (the second row through the expander) shows its view and hides the others.
+		/// The views' lists, hidden ones too, hand what other threads bring them to the UI thread.
 		/// </summary>
 		[Fact]
-		public void EachFormPluginGetsATileThatSwitchesToItsView()
+		public void EachFormPluginGetsATileThatSwitchesToItsViewWhoseListsTakeDataOnTheUIThread()
 		{
 			IconBar bar = Find<IconBar>(fProgram.Form, "ucIconBar");
 			List<IFormControl> views = new List<IFormControl>();
@@ -66,6 +69,7 @@ namespace Twaddle.Tests.Program
 			List<string> names = views.ConvertAll(v => v.DisplayName);
 			names.Sort();
 			Assert.Equal(new[] { "@Replies", "Friends", "Received DMs", "Retweets to me", "Timeline", "Your Tweets" }, names);
+			Assert.All(views, view => Assert.All(view.UserControl.Controls.OfType<StatusListBox>(), list => Assert.True(list.InvokeRequired)));
 
 			Size tile = bar.ItemAt(0).RequiredSize(bar, null, bar.ClientRectangle);
 			int columns = (bar.Width - bar.ExpanderImage.Width) / tile.Width;

@@ -52,13 +52,17 @@ namespace Twaddle.Tests.Support
 			return started.First(plugin => plugin.GetType() == Info<IEventResponderPlugin>(id).Type);
 		}
 
+		/// <summary>
+		/// A view made on the program's UI thread, as SetupPlugins makes it.
+		/// </summary>
 		public static IFormControl View(string id)
 		{
 			Twaddle.UI.Utilities.Plugin info = Info<IFormControlPlugin>(id);
 			IFormControlPlugin plugin = info.CreateInstance<IFormControlPlugin>();
 			IDependencyInjector injector = null;
 			IDependencyResolver resolver = Container.ResolverFor(info, plugin, ref injector);
-			IFormControl control = plugin.InstantiateFormControl(resolver);
+			IFormControl control = null;
+			OnUIThread(() => control = plugin.InstantiateFormControl(resolver));
 			injector.Inject<IDependencyWrapper<IFormControl>>(new DelegateBuilder<IDependencyWrapper<IFormControl>>(
 				(localResolver, name) => new DependencyWrapper<IFormControl>(control)));
 			return control;

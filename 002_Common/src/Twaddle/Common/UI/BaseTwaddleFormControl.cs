@@ -64,6 +64,18 @@ namespace Twaddle.Common.UI
             fRedraw.Enabled = false;
         }
 
+        /// <summary>
+        /// The view's controls get their windows as they are added, as on the device. Under Mono a
+        /// hidden control has none until it is shown, and its InvokeRequired then answers false on
+        /// every thread, so a hidden view would lay out and measure text on the threads its data
+        /// arrives on, beside the UI thread's drawing.
+        /// </summary>
+        protected override void OnControlAdded(ControlEventArgs e)
+        {
+            base.OnControlAdded(e);
+            IntPtr handle = e.Control.Handle;
+        }
+
         protected IDependencyResolver Resolver { get { return fResolver; } }
         protected IAppSettings AppSettings { get { return fAppSettings; } }
         protected IFormControlHost Host { get { return fHost; } }
