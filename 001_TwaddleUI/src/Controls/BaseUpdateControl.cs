@@ -269,8 +269,8 @@ namespace Twaddle.UI.Controls
         }
         
         /// <summary>
-        /// The list measures its items only once it has a window, so it is laid out again when the
-        /// form shows it.
+        /// The layouts before the form is shown leave the list with no height, at which it measures
+        /// nothing, so it is laid out again when the form shows it.
         /// </summary>
         protected override void OnVisibleChanged(EventArgs e)
         {
