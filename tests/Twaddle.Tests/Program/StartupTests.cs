@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -33,6 +34,15 @@ namespace Twaddle.Tests.Program
 			}
 		}
 
+		/// <summary>
+		/// The window a control's window sits in, as Mono's windowing layer keeps it.
+		/// </summary>
+		private static IntPtr WindowParent(Control control)
+		{
+			return (IntPtr)typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI")
+				.GetMethod("GetParent", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { control.Handle, false });
+		}
+
 		[Fact]
 		public void FreshStartMakesTheDatabaseAndAsksForAnAccount()
 		{
@@ -51,7 +61,8 @@ namespace Twaddle.Tests.Program
 		/// <summary>
 		/// The main form's icon bar holds a tile per form plug-in, ahead of post and settings;
 		/// tapping each (the second row through the expander) shows its view and hides the others.
-		/// The views' lists, hidden ones too, hand what other threads bring them to the UI thread.
+		/// The views' lists, hidden ones too, sit inside their views' windows and hand what other
+		/// threads bring them to the UI thread.
 		/// </summary>
 		[Fact]
 		public void EachFormPluginGetsATileThatSwitchesToItsViewWhoseListsTakeDataOnTheUIThread()
@@ -69,7 +80,11 @@ namespace Twaddle.Tests.Program
 			List<string> names = views.ConvertAll(v => v.DisplayName);
 			names.Sort();
 			Assert.Equal(new[] { "@Replies", "Friends", "Received DMs", "Retweets to me", "Timeline", "Your Tweets" }, names);
-			Assert.All(views, view => Assert.All(view.UserControl.Controls.OfType<StatusListBox>(), list => Assert.True(list.InvokeRequired)));
+			Assert.All(views, view => Assert.All(view.UserControl.Controls.OfType<StatusListBox>(), list =>
+			{
+				Assert.True(list.InvokeRequired);
+				Assert.Equal(view.UserControl.Handle, WindowParent(list));
+			}));
 
 			Size tile = bar.ItemAt(0).RequiredSize(bar, null, bar.ClientRectangle);
 			int columns = (bar.Width - bar.ExpanderImage.Width) / tile.Width;

@@ -65,15 +65,17 @@ namespace Twaddle.Common.UI
         }
 
         /// <summary>
-        /// The view's controls get their windows as they are added, as on the device. Under Mono a
-        /// hidden control has none until it is shown, and its InvokeRequired then answers false on
-        /// every thread, so a hidden view would lay out and measure text on the threads its data
-        /// arrives on, beside the UI thread's drawing.
+        /// The view's controls get their windows as they are added, as on the device, each inside
+        /// the view's own window, which is made first. Under Mono a hidden control has none until it
+        /// is shown, and its InvokeRequired then answers false on every thread, so a hidden view
+        /// would lay out and measure text on the threads its data arrives on, beside the UI thread's
+        /// drawing; and a window made before its parent's stays outside the view.
         /// </summary>
         protected override void OnControlAdded(ControlEventArgs e)
         {
             base.OnControlAdded(e);
-            IntPtr handle = e.Control.Handle;
+            IntPtr handle = this.Handle;
+            handle = e.Control.Handle;
         }
 
         protected IDependencyResolver Resolver { get { return fResolver; } }
