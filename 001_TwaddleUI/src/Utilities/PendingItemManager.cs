@@ -112,8 +112,12 @@ namespace Twaddle.UI.Utilities
 			}, TweetSent, TweetFailed, TweetException);
 		}
 
+		/// <summary>
+		/// The views read a sent item back from the cache by its id, so it is put there first.
+		/// </summary>
 		private void TweetSent(ICommand<IStatus> command, IPendingTweet pending, IStatus result)
 		{
+			Container.Resolver.Resolve<ICache<long, IStatus>>().Insert(result.Id, result);
 			foreach (IPendingItemProcessorPlugin processor in Processors())
 			{
 				processor.PostProcess(pending, result);
@@ -156,6 +160,7 @@ namespace Twaddle.UI.Utilities
 
 		private void MessageSent(ICommand<IDirectMessage> command, IPendingDirectMessage pending, IDirectMessage result)
 		{
+			Container.Resolver.Resolve<ICache<long, IDirectMessage>>().Insert(result.Id, result);
 			foreach (IPendingItemProcessorPlugin processor in Processors())
 			{
 				processor.PostProcess(pending, result);

@@ -75,6 +75,19 @@ namespace Twaddle.Tests.Posting
 				Assert.StartsWith(text.Substring(0, text.IndexOf("http")) + "http://is.gd/", sent.Text);
 				Assert.Null(sent.InReplyToStatusId);
 				Assert.Equal(ProgramFixture.kUser, sent.User.ScreenName);
+
+				// Your Tweets and the Timeline show the sent tweet with its own menu at once.
+				Predicate<IStatusListControlItem> isSent = item => (item as StatusListControlItem)?.Tag?.Key == sent.Id;
+				List<StatusListBox> lists = null;
+				Plugins.WaitFor(() => (lists = new List<Control>(fProgram.Form.Controls.Find("ucTimeLine", true))
+					.ConvertAll(c => (StatusListBox)c).FindAll(list => list.Contains(isSent))).Count == 2);
+				Assert.All(lists, list =>
+				{
+					List<string> menu = new List<string>();
+					Plugins.OnUIThread(() => menu = new List<MenuItem>(list.MenuCreator.Generate(list, list.FindFirst(isSent))).ConvertAll(item => item.Text));
+					Assert.Contains("Copy", menu);
+					Assert.Contains("Delete", menu);
+				});
 			}
 		}
 
