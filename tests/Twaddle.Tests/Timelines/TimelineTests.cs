@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using Twaddle.Common.UI;
 using Twaddle.Interface;
 using Twaddle.Tests.Support;
 using Twaddle.UI;
@@ -141,6 +142,31 @@ namespace Twaddle.Tests.Timelines
 			string next = Message("alice", "wonderland", "bob", "Refreshed " + Guid.NewGuid());
 			Plugins.Run(view.RefreshTask());
 			Assert.Contains(next, Plugins.Shown(view, "ucSentDMs"));
+		}
+
+		/// <summary>
+		/// Messages that make Received DMs overflow, though they fit by themselves, are laid out
+		/// beside the scroll bar: measuring every item again at that width changes nothing.
+		/// </summary>
+		[Fact]
+		public void ReceivedMessagesThatMakeTheListOverflowAreLaidOutBesideTheScrollBar()
+		{
+			Plugins.Run(Task("ReceivedDirectMessagesTask"));
+			IFormControl view = Plugins.View(kBasic + "DirectMessagesFormControl");
+			StatusListBox list = (StatusListBox)view.UserControl.Controls["ucReceivedDMs"];
+			string[][] refreshes = { new[] { "Ladder?", "Saturday then.", "Ten is fine." }, new[] {
+				"Bring the ladder back on Saturday, with the long brush, the blue bucket and the two folding chairs we had for the quiz night",
+				"And if there is room in the car, the old shed door, the box of nails, a tin of green paint and whatever is left of the cake" } };
+			foreach (string[] messages in refreshes)
+			{
+				Array.ForEach(messages, text => Message("bob", "builder42", "alice", text));
+				Plugins.Run(Task("ReceivedDirectMessagesTask"));
+			}
+			int height = 0, measured = 0;
+			Plugins.OnUIThread(() => { height = list.RequiredHeight(); list.ForceReflowItems(); measured = list.RequiredHeight(); });
+			Assert.Equal(5, list.CountItems());
+			Assert.True(height > list.ClientSize.Height, height.ToString());
+			Assert.Equal(measured, height);
 		}
 
 		[Fact]

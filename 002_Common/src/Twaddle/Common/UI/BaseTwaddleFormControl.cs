@@ -172,7 +172,8 @@ namespace Twaddle.Common.UI
         }
 
         /// <summary>
-        /// Drops a deleted item from the list, found by the id and timestamp its tag carries.
+        /// Drops a deleted item from the list, found by the id and timestamp its tag carries, and
+        /// lays the list out at full width again once it no longer needs the scrollbar.
         /// </summary>
         protected void RemoveItemFromTimeLine(StatusListBox target, T item)
         {
@@ -188,6 +189,7 @@ namespace Twaddle.Common.UI
             {
                 target.RemoveItem(found);
             }
+            target.ReflowItems();
             target.DrawItems();
         }
 

@@ -90,7 +90,8 @@ namespace Twaddle.Common.UI
 
             /// <summary>
             /// Restacks tops from the existing heights without measuring again; only valid when the
-            /// width has not changed.
+            /// width has not changed. The scrollbar flag keeps the width the items were measured
+            /// at, so ReflowIfRequired can tell when the new extent needs the other width.
             /// </summary>
             public void RecalculateOffsets()
             {
@@ -101,8 +102,6 @@ namespace Twaddle.Common.UI
                     item.Top = currOffset;
                     currOffset += item.Height;
                 }
-
-                this.ScrollbarRequired = (currOffset > fSize.Height);
             }
 
             #region Properties
