@@ -266,6 +266,7 @@ namespace Twaddle.Plugin.Basic.CurrentUserTimelineFormControl
             {
                 ucTimeLine.RemoveItem(item);
             }
+            ucTimeLine.ReflowItems();
             ucTimeLine.DrawItems();
         }
 

@@ -319,6 +319,7 @@ namespace Twaddle.Plugin.Basic.DirectMessagesFormControl
 			{
 				fSentDMs.RemoveItem(dm);
 			}		
+			fSentDMs.ReflowItems();
 			fSentDMs.DrawItems();
 		}
 

@@ -128,19 +128,30 @@ namespace Twaddle.Tests.Posting
 			IStatus status = PostAs("carol", "singsong", "Edit me " + Guid.NewGuid());
 			using (PendingEvents events = new PendingEvents())
 			{
-				PendingTweet cancelled = new PendingTweet { Content = "Cancelled " + Guid.NewGuid(), SendAt = DateTime.Now.AddSeconds(1) };
-				PendingItemManager.Instance.AddItem(cancelled);
-				Compose.Entry(kMenu + "PendingItemMenuPlugin", m => m.Items(cancelled), "Cancel").PerformClick();
-
+				// A Your Tweets just tall enough for one item: the cancelled one makes it overflow, and once
+				// it is cancelled the list is drawn at full width again, without the scroll bar.
+				IFormControl view = Plugins.View("Twaddle.Plugin.Basic.CurrentUserTimelineFormControl");
+				StatusListBox list = (StatusListBox)view.UserControl.Controls["ucTimeLine"];
 				PendingTweet edited = new PendingTweet { Content = "Draft", InReplyToId = status.Id, SendAt = DateTime.Now.AddMinutes(1) };
 				PendingItemManager.Instance.AddItem(edited);
+				Plugins.WaitFor(() => list.CountItems() == 1);
+				Plugins.OnUIThread(() => view.UserControl.Height = list.RequiredHeight() + 4);
+				PendingTweet cancelled = new PendingTweet { Content = "Cancelled " + Guid.NewGuid(), SendAt = DateTime.Now.AddSeconds(2) };
+				PendingItemManager.Instance.AddItem(cancelled);
+				Color thumb = Color.FromArgb(SystemColors.ControlDark.ToArgb());
+				Plugins.WaitFor(() => list.CountItems() == 2);
+				Assert.Contains(thumb, Drawn(list));
+				Compose.Entry(kMenu + "PendingItemMenuPlugin", m => m.Items(cancelled), "Cancel").PerformClick();
+				Plugins.WaitFor(() => list.CountItems() == 1);
+				Assert.DoesNotContain(thumb, Drawn(list));
+
 				BaseUpdateControl box = Compose.Post(Compose.Entry(kMenu + "PendingItemMenuPlugin", m => m.Items(edited), "Edit...").PerformClick,
 					fQueue, b => b.Content += " edited");
 				Assert.Equal("Draft edited", box.Content);
 
 				IStatus sent = events.Status(fQueue.Tweet.Id);
 				Assert.Equal(status.Id, sent.InReplyToStatusId);
-				Thread.Sleep(1500);
+				Thread.Sleep(2500);
 				Assert.Equal(new[] { "Created", "Cancelled" }, events.Of(cancelled.Id));
 				Assert.Equal(new[] { "Created", "Cancelled" }, events.Of(edited.Id));
 				string timeline = fProgram.RequestAs("alice", "wonderland", HTTPVerb.GET, kTwitter + "statuses/user_timeline.xml");
