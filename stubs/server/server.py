@@ -72,9 +72,8 @@ DATA, USERS, BY_NAME, TOKENS = {}, {}, {}, {}
 FOLLOWS, BLOCKS, STATUSES, DMS, PICTURES, SHORT = set(), set(), {}, {}, {}, {}
 
 
-def load(path):
+def load(path, start):
     DATA.update(json.load(open(path, encoding='utf-8')))
-    start = time.time()
     for u in DATA['users']:
         u = dict(u, created=calendar.timegm(time.strptime(u['created_at'], '%Y-%m-%d %H:%M:%S')))
         seed = ('%s:%s' % (u['screen_name'], u['password'])).encode()
@@ -580,8 +579,8 @@ def certificate(folder):
 
 def main():
     port = int(sys.argv[1] if len(sys.argv) > 1 else os.environ.get('STUB_SERVER_PORT') or 8099)
-    load(os.environ.get('STUB_SERVER_DATA') or os.path.join(HERE, 'data.json'))
     cert, key = certificate(os.path.abspath(os.environ.get('STUB_SERVER_CERTS') or HERE))
+    load(os.environ.get('STUB_SERVER_DATA') or os.path.join(HERE, 'data.json'), os.path.getmtime(cert))
     server = ThreadingHTTPServer(('127.0.0.1', port), Handler)
     server.daemon_threads = True
     server.tls = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
