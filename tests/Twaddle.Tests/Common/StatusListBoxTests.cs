@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Threading;
 using System.Windows.Forms;
 using OpenNETCF.Drawing.Imaging;
 using Twaddle.Common.UI;
@@ -76,6 +77,30 @@ namespace Twaddle.Tests.Common
 			int withoutText = Render("");
 			int withText = Render("status text long enough to wrap across the width of the list, twice over");
 			Assert.True(withText > withoutText + 300, withoutText + " -> " + withText);
+		}
+
+		/// <summary>
+		/// A list too narrow for one character and the dots beside the avatar: a word that cannot
+		/// be cut ends in the dots, for a status and for a tweet waiting to be posted.
+		/// </summary>
+		[Fact]
+		public void ItemsAreLaidOutInAListTooNarrowForOneCharacter()
+		{
+			using (PaintableList list = new PaintableList())
+			{
+				list.Size = new Size(70, 400);
+				Icons icons = new Icons();
+				list.AddItem(new StatusListControlItem(list, icons, icons, 0, "user", "status", DateTime.Now));
+				list.AddItem(new PendingStatusListControlItem(list, icons, icons, 1, "user", "pending", DateTime.Now));
+				Thread layout = new Thread(list.ReflowItems);
+				layout.Start();
+				bool done = layout.Join(10000);
+				if (!done)
+				{
+					layout.Abort();
+				}
+				Assert.True(done, "layout did not finish");
+			}
 		}
 	}
 }

@@ -488,8 +488,10 @@ namespace Twaddle.Common.UI {
                                     local.Add(new TextLine(new Point(curX, curY), textToPrint.Substring(0, index)));
                                     local.Add(new TextLine(new Point(ellipsisDistance, curY), kEllipsis));
                                     // Whatever was not printed carries over to the next line, so a
-                                    // long word is split across lines, not dropped.
-                                    textToPrint = textToPrint.Remove(0, index);
+                                    // long word is split across lines, not dropped; a line at the
+                                    // left of the text column that takes nothing is as wide as
+                                    // every later one, so there the ellipsis ends the text.
+                                    textToPrint = (index == 0 && curX == imgAttrSecondLeft + kPenWidth + kImagePadding) ? string.Empty : textToPrint.Remove(0, index);
                                     }
                                 }
 

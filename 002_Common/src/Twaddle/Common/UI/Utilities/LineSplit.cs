@@ -115,8 +115,10 @@ namespace Twaddle.Common.UI.Utilities
                                     result.Add(new TextLine(new Point(startX, top), text.Substring(0, idx)));
                                     result.Add(new TextLine(new Point(dotsStart, top), moreText));
                                     // If idx is 0 here, nothing is removed and the same text is
-                                    // measured again on the next line.
-                                    text = text.Remove(0, idx);
+                                    // measured again on the next line; on a line that already
+                                    // starts at xPadding every later line is as narrow, so the
+                                    // dots end the text.
+                                    text = (idx == 0 && startX == xPadding) ? string.Empty : text.Remove(0, idx);
                                 }
                             }
 
