@@ -57,9 +57,9 @@ namespace Twaddle.Common.UI {
                 )
         {
             // The colour swings around the midpoint of the pulse: with of 20, step 0 gives -50 and
-            // step 20 gives +50, so the blue (or green) channel runs from 280 down to 180.
-            // Color.FromArgb throws outside 0..255, so step-of/2 must stay within -5..46.
-            int color = (step-of/2) * 5;
+            // step 20 gives +50, so the blue (or green) channel would run from 280 down to 180.
+            // Color.FromArgb throws outside 0..255, so the swing is held within -25..230.
+            int color = Math.Max(-25, Math.Min(230, (step-of/2) * 5));
             fPendingBackground = Color.FromArgb(150, 150, 230-color);
             fSendingBackground = Color.FromArgb(198, 230-color, 198);
         }
