@@ -184,13 +184,12 @@ namespace Twaddle.Common.UI {
                         GraphicsUnit.Pixel
                         );
 
-                // Width is left plus picture width, not only the picture width, so the frame grows
-                // with bounds.Left; height is only the picture height plus pen width.
+                // The frame is the picture's size plus the pen width, wherever bounds starts.
                 gfx.DrawRectangle(
                         new Pen(Color.Black),
                         bounds.Left+kEdgePadding,
                         bounds.Top+kEdgePadding,
-                        bounds.Left+kPenWidth+(int) Math.Round(image.Target.Width*scaleX), 
+                        kPenWidth+(int) Math.Round(image.Target.Width*scaleX), 
                         kPenWidth+(int) Math.Round(image.Target.Height*scaleY)
                         );
 

@@ -227,7 +227,7 @@ namespace Twaddle.Common.UI
                 // The frame begins one pen width up and left of the avatar so it surrounds the
                 // image.
                 gfx.DrawRectangle(new Pen(Color.Black), bounds.Left + kEdgePadding + (fDepth*kDepthPadding), bounds.Top + kEdgePadding, 
-                                  bounds.Left + kPenWidth + (int)Math.Round(icon.Target.Width * scaleX),
+                                  kPenWidth + (int)Math.Round(icon.Target.Width * scaleX),
                                   kPenWidth + (int)Math.Round(icon.Target.Height * scaleY));
 
                 // Text is drawn through native GDI on the graphics' device context, at the offsets
