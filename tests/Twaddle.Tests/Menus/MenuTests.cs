@@ -350,6 +350,18 @@ namespace Twaddle.Tests.Menus
 		}
 
 		/// <summary>
+		/// Held on an item whose friend is not stored, the Friends list's menu is empty.
+		/// </summary>
+		[Fact]
+		public void FriendsMenuForAnItemWhoseUserIsNotStoredIsEmpty()
+		{
+			IFormControl view = Refreshed("FriendsTask", "FriendsFormControl");
+			StatusListBox list = (StatusListBox)view.UserControl.Controls[0];
+			StatusListControlItem item = new StatusListControlItem(list, null, null, 0, "nobody", "Not stored", DateTime.Now) { Tag = new StatusListControlItemInfo(0, DateTime.Now) };
+			Assert.Empty(list.MenuCreator.Generate(list, item));
+		}
+
+		/// <summary>
 		/// Picks Context (0), Soft Key (1) or Both (2) on the plug-in's configuration page and saves.
 		/// </summary>
 		private static void Locate(string plugin, int choice)

@@ -109,17 +109,17 @@ namespace Twaddle.Common.UI
 
         /// <summary>
         /// The menu holds the user's items first, then the items for the user's status. If the data
-        /// is not an IUserWithStatus, the problem is logged and null is returned.
+        /// is not an IUserWithStatus, the problem is logged and the menu is empty.
         /// </summary>
         private ICollection<MenuItem> UserWithStatusBasedBuilder(IStatusListControl parent, IStatusListControlItem item)
         {
-            List<MenuItem> retValue = null;
+            List<MenuItem> retValue = new List<MenuItem>();
             IUserWithStatus userWithStatus = fControl.DataForItem(parent, item) as IUserWithStatus;
             if (userWithStatus != null)
             {
                 // The cast to IUser picks the user overload of Items, so the status items are not
                 // chosen for this object.
-                retValue = new List<MenuItem>(fFactory.Items(fLocation, (IUser)userWithStatus));
+                retValue.AddRange(fFactory.Items(fLocation, (IUser)userWithStatus));
                 retValue.AddRange(fFactory.Items(fLocation, userWithStatus.Status));
             }
             else
