@@ -192,10 +192,13 @@ namespace Twaddle.Common.UI
                 }
                 else
                 {
-                    // For a size of zero or one pixel nothing gets registered, so the lookup that
-                    // follows throws.
+                    // For a size of zero or one pixel nothing gets registered, and null is
+                    // returned.
                     this.RegisterResolution(size);
-                    items = fResolutionItem[size].Items;
+                    if (fResolutionItem.ContainsKey(size))
+                    {
+                        items = fResolutionItem[size].Items;
+                    }
                 }
             }
             return items;
