@@ -56,9 +56,9 @@ namespace Twaddle.Common.UI
 
         public override int GetHashCode()
         {
-            // Returns the identity hash, so two equal instances usually hash apart; do not use
-            // them as dictionary or set keys by value.
-            return base.GetHashCode();
+            // Built from the same key and time that Equals compares, so equal instances hash
+            // alike.
+            return fKey.GetHashCode() ^ fCreated.GetHashCode();
         }
 
         #endregion
