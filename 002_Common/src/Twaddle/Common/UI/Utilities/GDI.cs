@@ -98,7 +98,12 @@ namespace Twaddle.Common.UI.Utilities
         public Color BackColor
         {
             set { Win32.SetBkColor(m_hdc, ToGdiColor(value)); }
-            get { return Color.FromArgb(Win32.GetBkColor(m_hdc)); }
+            get
+            {
+                // The DC holds a COLORREF, 0x00BBGGRR, as ToGdiColor makes it.
+                int color = Win32.GetBkColor(m_hdc);
+                return Color.FromArgb(color & 0xFF, (color >> 8) & 0xFF, (color >> 16) & 0xFF);
+            }
         }
 
         public BrushGDI Brush
@@ -260,24 +265,32 @@ namespace Twaddle.Common.UI.Utilities
         {
             set
             {
-                // An empty font restores the original font only when a font was selected before.
-                if (value.IsEmpty && m_fontChanged)
+                // An empty font restores the original font only when a font was selected before;
+                // the next font then records the original again.
+                if (value.IsEmpty)
                 {
-                    Win32.SelectObject(m_hdc, m_oldFont);
-                    m_oldFont = IntPtr.Zero;
-                    m_font = FontGDI.Empty;
+                    if (m_fontChanged)
+                    {
+                        Win32.SelectObject(m_hdc, m_oldFont);
+                        m_oldFont = IntPtr.Zero;
+                        m_font = FontGDI.Empty;
+                        m_fontChanged = false;
+                    }
+
+                    return;
                 }
 
                 IntPtr oldObj = Win32.SelectObject(m_hdc, value);
 
-                // Only the first font change records the original; later changes overwrite the
-                // selection without updating m_font.
+                // Only the first font change records the original; later changes replace the
+                // selection.
                 if (!m_fontChanged)
                 {
                     m_oldFont = oldObj;
                     m_fontChanged = true;
-                    m_font = value;
                 }
+
+                m_font = value;
             }
 
             get { return m_font; }
@@ -398,9 +411,12 @@ namespace Twaddle.Common.UI.Utilities
             return (PenGDI)Win32.SelectObject(m_hdc, pen);
         }
 
+        /// <summary>
+        /// The brush handed back is the DC's, so it is marked as not owned and never deleted here.
+        /// </summary>
         public BrushGDI SelectObject(BrushGDI brush)
         {
-            return (BrushGDI)Win32.SelectObject(m_hdc, brush);
+            return new BrushGDI(Win32.SelectObject(m_hdc, brush), true);
         }
 
         public Color TextColor
@@ -446,6 +462,11 @@ namespace Twaddle.Common.UI.Utilities
                 if (m_oldPen != IntPtr.Zero)
                 {
                     Win32.SelectObject(m_hdc, m_oldPen);
+                }
+
+                if (m_oldBrush != IntPtr.Zero)
+                {
+                    Win32.SelectObject(m_hdc, m_oldBrush);
                 }
 
                 if (m_ownDc)
