@@ -75,28 +75,31 @@ namespace Twaddle.Common.UI
         {
             // Draws through GDI directly, one ExtTextOut per wrapped line at its precomputed
             // position.
+            IntPtr hfont = this.Font.ToHfont();
             using (HDC hdc = new HDC(e.Graphics))
             using (GDI gdi = GDI.FromHdc(hdc.Handle))
             {
 
                 gdi.TextColor = this.ForeColor;
-                gdi.Font = new FontGDI(this.Font.ToHfont());
+                gdi.Font = new FontGDI(hfont);
 
                 foreach (TextLine line in fLines)
                 {
                     gdi.ExtTextOut(line.TopLeft.X, line.TopLeft.Y, line.Text);
                 }
             }
+            // The font handle made for this paint is deleted once the DC has its own font back.
+            Win32.DeleteObject(hfont);
         }
 
         /// <summary>
-        /// Re-wraps only for non-empty text when the width differs from the last wrap. Setting
+        /// Re-wraps once text is set, when the width differs from the last wrap. Setting
         /// Height can raise a resize, which re-enters here and exits early because fOldWidth was
         /// already current or equal.
         /// </summary>
         private void Layout()
         {
-            if (!string.IsNullOrEmpty(fRawText) && fOldWidth != this.Width)
+            if (fRawText != null && fOldWidth != this.Width)
             {
                 int height = 0;
                 fLines = SplitString(fRawText, this.Width, out height);
@@ -122,7 +125,7 @@ namespace Twaddle.Common.UI
                 // Available width subtracts padding on both sides; for a 240 pixel control lines
                 // are wrapped to 230.
                 ICollection<TextLine> iter = LineSplit.Split(gfx, this.Font, 
-                    text, new Point(kEdgePadding, this.Bounds.Top + kEdgePadding), kEdgePadding, 
+                    text, new Point(kEdgePadding, kEdgePadding), kEdgePadding, 
                     maxWidth - kEdgePadding - kEdgePadding, out height);
 
                 foreach (TextLine line in iter)
