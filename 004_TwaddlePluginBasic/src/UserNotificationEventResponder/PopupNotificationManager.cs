@@ -379,13 +379,14 @@ namespace Twaddle.Plugin.Basic.UserNotificationEventResponder
 	            {
 	                case PopupNotificationManager.kCommandDismissAll:
 	                    this.fNotification.Clear();
+	                    this.fIndex = 0;
 	                    this.fPopUp.Visible = false;
 	                    break;
 	                case PopupNotificationManager.kCommandReply:
 	                    // Reply shows the current item in the post form for a status, or in the
 	                    // message form addressed to the sender for a direct message, then removes
 	                    // it.
-	                    if(this.fNotification.Count >= this.fIndex)
+	                    if(this.fNotification.Count > this.fIndex)
 	                    {
 							PopupItemInfo item = this.fNotification[this.fIndex];
 							

@@ -152,13 +152,23 @@ namespace Twaddle.Tests.Notifications
 			Assert.Equal(message.Id, forms.Message.Id);
 			Assert.Equal(message.Sender.Id, forms.User.Id);
 			Assert.False((bool)Property(popup, "Visible"));
+			// Reply with nothing queued does nothing.
+			Call(popup, "OnRightSoftKeyClick", EventArgs.Empty);
 
-			// The "Dismiss All" link in the text.
+			// The "Dismiss All" link in the text, pressed on the second item: what comes next
+			// is shown from its first item.
 			Add(manager, typeof(IStatus), first);
+			Add(manager, typeof(IStatus), second);
 			manager.GetType().GetMethod("Show").Invoke(manager, null);
+			Call(popup, "OnSpinnerClick", Activator.CreateInstance(sPlugin.GetType().Assembly.GetType(
+				"Twaddle.Plugin.Basic.UserNotificationEventResponder.ImprovedNotification.SpinnerClickEventArgs"), new object[] { true }));
 			Assert.Contains("<a href=\"DismissAll\">", (string)Property(popup, "Text"));
 			Answer(popup, "DismissAll");
 			Assert.False((bool)Property(popup, "Visible"));
+			Add(manager, typeof(IStatus), first);
+			Add(manager, typeof(IStatus), second);
+			manager.GetType().GetMethod("Show").Invoke(manager, null);
+			Assert.EndsWith("1 of 2", (string)Property(popup, "Caption"));
 			manager.Dispose();
 		}
 
