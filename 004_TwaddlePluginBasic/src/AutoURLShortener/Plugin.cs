@@ -192,8 +192,9 @@ namespace Twaddle.Plugin.Basic.AutoURLShortener
                 string shorter = ShortenURL(matchResults.Value);
                 shortLinks.Add(shorter);
                 // Replace swaps every copy of the URL, not only the match, so repeated links are
-                // all shortened in one pass.
-                text = text.Replace(matchResults.Value, shorter);
+                // all shortened in one pass; a longer URL that starts with it is left whole.
+                string url = matchResults.Value;
+                text = regEx.Replace(text, delegate(Match match) { return match.Value == url ? shorter : match.Value; });
                 // Example: a match at index 10 that shortens to 18 characters resumes the search
                 // at 28.
                 offset = matchResults.Index + shorter.Length;
