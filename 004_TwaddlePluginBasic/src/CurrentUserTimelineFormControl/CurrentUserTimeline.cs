@@ -281,7 +281,7 @@ namespace Twaddle.Plugin.Basic.CurrentUserTimelineFormControl
 
             List<OverlayIconInfo> attributes = new List<OverlayIconInfo>();
             // A null reply id is stored as -1 in the item tag below.
-            if (tweet.InReplyToId != -1 || tweet.InReplyToId == null)
+            if (tweet.InReplyToId != null && tweet.InReplyToId != -1)
             {
                 attributes.Add(Status.ReplyAttribute());
             }
