@@ -62,9 +62,6 @@ namespace Twaddle.Plugin.Basic.CurrentUserTimelineTask
                         // already stored, so they are not asked for again.
                         lastFetchedStatusId = System.Math.Max(status.Id, lastFetchedStatusId);
                     }
-                    // The mark is saved before the new statuses are written, so a failure while
-                    // storing them still moves the mark forward.
-                    fAppSettings.Set<long>(kLastFetched, lastFetchedStatusId);
                     // Repository, relationship links and listeners are touched only when something
                     // new arrived.
                     if (newStatuses.Count > 0)
@@ -74,6 +71,9 @@ namespace Twaddle.Plugin.Basic.CurrentUserTimelineTask
                         strm.BulkCreate(newStatuses.ToArray());
                         fSink.OnStatusesForUserUpdated(fUserInfo.User, newStatuses);
                     }
+                    // The mark is saved once the new statuses are written, so a failure while
+                    // storing them leaves it where it was and they are fetched again.
+                    fAppSettings.Set<long>(kLastFetched, lastFetchedStatusId);
                 }
             }
         }

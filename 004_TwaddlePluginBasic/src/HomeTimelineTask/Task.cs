@@ -74,10 +74,6 @@ namespace Twaddle.Plugin.Basic.HomeTimelineTask
                         since = Math.Max(status.Id, since);
                     }
 
-                    // Saved before storing, so a later failure there will not fetch the same
-                    // statuses again.
-                    fAppSettings.Set<long>(kLastFetched, since);
-
                     if (newStatuses.Count > 0)
                     {
                         IStatusRepository repository = RepositoryFactory.StatusRespository(fDBFactory);
@@ -89,6 +85,9 @@ namespace Twaddle.Plugin.Basic.HomeTimelineTask
 
                         fSink.OnStatusesUpdated(newStatuses);
                     }
+
+                    // Saved after storing, so a failure there fetches the same statuses again.
+                    fAppSettings.Set<long>(kLastFetched, since);
                 }
             }
         }

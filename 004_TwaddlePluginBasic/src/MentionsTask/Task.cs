@@ -66,10 +66,6 @@ namespace Twaddle.Plugin.Basic.MentionsTask
                         // next fetch starts after all of them.
                         lastFetched = System.Math.Max(status.Id, lastFetched);
                     }
-                    // Saved before anything is stored, so a failure below does not cause the same
-                    // mentions to be fetched again.
-                    fAppSettings.Set<long>(kLastFetched, lastFetched);
-
                     if (newStatuses.Count > 0)
                     {
                         // add to the mention list
@@ -83,6 +79,10 @@ namespace Twaddle.Plugin.Basic.MentionsTask
                         // post an event            
                         fSink.OnMentionsRetrieved(newStatuses);
                     }
+
+                    // Saved after everything is stored, so a failure above causes the same
+                    // mentions to be fetched again.
+                    fAppSettings.Set<long>(kLastFetched, lastFetched);
                 }
             }
         }

@@ -60,8 +60,6 @@ namespace Twaddle.Plugin.Basic.ReceivedDirectMessagesTask
             // stored, so they are not requested again. For ids 5, 9 and 7 it ends at 9.
             lastFetchedItemId = Math.Max(message.Id, lastFetchedItemId);
           }
-          // Saved even when no message is new.
-          fAppSettings.Set(kLastFetched, lastFetchedItemId);
           if (newItems.Count > 0)
           {
             IDirectMessageRepository repository = RepositoryFactory.DirectMessageRepository(fDBFactory);
@@ -69,6 +67,8 @@ namespace Twaddle.Plugin.Basic.ReceivedDirectMessagesTask
 
             fSink.OnReceivedDirectMessagesRetrieved(newItems);
           }
+          // Saved even when no message is new, and only after the new ones are stored.
+          fAppSettings.Set(kLastFetched, lastFetchedItemId);
         }
       }
     }

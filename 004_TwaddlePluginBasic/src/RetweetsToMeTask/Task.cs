@@ -78,11 +78,6 @@ namespace Twaddle.Plugin.Basic.RetweetsToMeTask
                     }
 
                     //
-                    // save the last fetched value since async jobs could cause this to change
-                    //
-                    fAppSettings.Set<long>( kLastFetched, lastFetched );
-
-                    //
                     // then save them to the db
                     //
                     if( newItems.Count > 0 )
@@ -94,6 +89,12 @@ namespace Twaddle.Plugin.Basic.RetweetsToMeTask
                         manager.BulkCreate( newItems.ToArray() );
                         fSink.OnRetweetsToMeRetrieved( newItems );
                     }
+
+                    //
+                    // save the last fetched value since async jobs could cause this to change,
+                    // once the new items are stored
+                    //
+                    fAppSettings.Set<long>( kLastFetched, lastFetched );
                 }
             }
         }

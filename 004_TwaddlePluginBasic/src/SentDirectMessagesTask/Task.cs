@@ -77,10 +77,6 @@ namespace Twaddle.Plugin.Basic.SentDirectMessagesTask
                         since = Math.Max(dm.Id, since);
                     }
 
-                    // Saved even when nothing was new, so messages already known are not asked for
-                    // again.
-                    fAppSettings.Set<long>(kLastFetched, since);
-
                     if (newDMs.Count > 0)
                     {
                         IDirectMessageRepository repository = RepositoryFactory.DirectMessageRepository(fDBFactory);
@@ -88,6 +84,10 @@ namespace Twaddle.Plugin.Basic.SentDirectMessagesTask
 
                         fSink.OnSentDirectMessagesRetrieved(newDMs);
                     }
+
+                    // Saved even when nothing was new, so messages already known are not asked for
+                    // again, and only after the new ones are stored.
+                    fAppSettings.Set<long>(kLastFetched, since);
                 }
             }
         }
