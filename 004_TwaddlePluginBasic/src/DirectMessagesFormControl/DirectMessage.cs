@@ -639,14 +639,14 @@ namespace Twaddle.Plugin.Basic.DirectMessagesFormControl
 		protected override Twaddle.Interface.Twitter.IDirectMessage FirstItemInList()
 		{
 			IDirectMessage first = null;
-			// Pending items are inserted at index 0 of the sent list, so the first real message
-			// sits after them; skipping fPendingItem.Count rows assumes the visible list holds
-			// every pending item at its top.
-			if (fCurrentControl.CountItems() > fPendingItem.Count)
+			// Pending items are inserted at index 0 of the sent list, so there the first real
+			// message sits after them; the received list holds no pending items.
+			int pending = fCurrentControl == fSentDMs ? fPendingItem.Count : 0;
+			if (fCurrentControl.CountItems() > pending)
 			{
 				// The cast filters out anything that is not a plain StatusListControlItem, in
 				// which case no message is returned.
-				StatusListControlItem item = fCurrentControl.ItemAt(fPendingItem.Count) as StatusListControlItem;
+				StatusListControlItem item = fCurrentControl.ItemAt(pending) as StatusListControlItem;
 				if (item != null)
 				{
 					first = fDirectMessageCache.Fetch(item.Tag.Key);
