@@ -327,6 +327,14 @@ namespace Twaddle.Plugin.Basic.RetweetsFormControl
 			{
 				components.Dispose();
 			}
+			if(disposing)
+			{
+				// The settings, the host and the server's events outlive the control.
+				AppSettings.SettingsChanged -= new AppSettingsHandlers.SettingsChangedHandler(AppSettings_SettingsChanged);
+				Host.ScaleChanged -= new GuiScaleInfoHandler.ScaleChangedHandler(Host_ScaleChanged);
+				EventSource.AvatarsUpdated -= new EventHandlers.AvatarsUpdatedHandler(AvatarsUpdated);
+				EventSource.RetweetsToMeRetrieved -= new EventHandlers.RetweetsToMeRetrievedHandler(RetweetsToMeRetrieved);
+			}
 			base.Dispose(disposing);
 		}
 		#endregion
