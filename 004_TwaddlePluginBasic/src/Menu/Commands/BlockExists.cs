@@ -39,7 +39,7 @@ namespace Twaddle.Plugin.Basic.Menu.Commands
 
         public bool Perform(out bool result)
         {
-            // Defaults to "blocked"; only a WebException from the request flips it to false, so
+            // Defaults to "blocked"; only the server's Not Found answer flips it to false, so
             // any response without an exception counts as a block existing.
             result = true;
 
@@ -48,13 +48,20 @@ namespace Twaddle.Plugin.Basic.Menu.Commands
             {
                 oauth.Request(new System.Uri(kUrlFormat), HTTPVerb.GET, fToken, fSecret, null, fContent);
             }
-            catch (WebException)
+            catch (WebException ex)
             {
+                // Any other failure leaves the block status unknown and goes to the queue's
+                // exception callback.
+                HttpWebResponse response = ex.Response as HttpWebResponse;
+                if (response == null || response.StatusCode != HttpStatusCode.NotFound)
+                {
+                    throw;
+                }
                 result = false;
             }            
 
-            // Always reports success, even when the request threw, so the queue's success callback
-            // runs with the block status in either case.
+            // Reports success whenever the block status is known, so the queue's success callback
+            // runs with it in either case.
             return true;
         }
 
