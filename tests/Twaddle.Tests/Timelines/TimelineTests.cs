@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using Twaddle.Common.Relationship;
 using Twaddle.Common.UI;
 using Twaddle.Interface;
+using Twaddle.Interface.Twitter;
 using Twaddle.Tests.Support;
 using Twaddle.UI;
 using Twaddle.UI.PeriodicUpdater;
@@ -167,6 +169,31 @@ namespace Twaddle.Tests.Timelines
 			Assert.Equal(5, list.CountItems());
 			Assert.True(height > list.ClientSize.Height, height.ToString());
 			Assert.Equal(measured, height);
+		}
+
+		private static void SeesWhatItStores<T>(IRelationshipManager<T> manager, T item)
+		{
+			manager.Create(item);
+			Assert.True(manager.Exists(item));
+			manager.Destroy(item);
+			Assert.False(manager.Exists(item));
+			manager.BulkCreate(new[] { item });
+			Assert.True(manager.Exists(item));
+			manager.Destroy(item);
+		}
+
+		/// <summary>
+		/// The Timeline task's manager and the friends manager, as the tasks make them, with their rows
+		/// preloaded.
+		/// </summary>
+		[Fact]
+		public void PreloadedManagersSeeWhatTheyStoreAndRemove()
+		{
+			IDatabaseFactory database = fProgram.Resolver.Resolve<IDatabaseFactory>();
+			SeesWhatItStores<IStatus>(RelationshipFactory.FriendTimeLineStatusManager(database, 40),
+				new Twaddle.Common.Twitter.Types.Status { id = 99100001 });
+			SeesWhatItStores<IUser>(RelationshipFactory.FriendManager(database, true),
+				new Twaddle.Common.Twitter.Types.User { id = 99100002 });
 		}
 
 		[Fact]

@@ -75,8 +75,8 @@ namespace Twaddle.Common.Relationship.Database
         {
             bool retValue = false;
 
-            // The cached list is filled only in the constructor. Create, Destroy and BulkCreate
-            // never update it, so rows added or removed later are not seen while preloading.
+            // The cached list is filled in the constructor and kept up by Create, Destroy and
+            // BulkCreate.
             if (fPreload)
             {
                 retValue = fCurrentUserTimeLine.Contains(item.Id);
@@ -133,6 +133,10 @@ namespace Twaddle.Common.Relationship.Database
                         fDBFactory.CreateParameter("@StatusId", item.Id, DbType.Int64));
                 }
             }
+            if (fPreload)
+            {
+                fCurrentUserTimeLine.Add(item.Id);
+            }
         }
 
         public void Destroy(IStatus item)
@@ -145,6 +149,10 @@ namespace Twaddle.Common.Relationship.Database
                     "where" +
                     "	StatusId = @StatusId",
                 fDBFactory.CreateParameter("@StatusId", item.Id, DbType.Int64));
+            }
+            if (fPreload)
+            {
+                fCurrentUserTimeLine.RemoveAll(id => id == item.Id);
             }
         }
 
@@ -175,6 +183,10 @@ namespace Twaddle.Common.Relationship.Database
                         {
                             command["@StatusId"].Value = status.Id;
                             fDBFactory.ExecuteNonQuery(command);
+                            if (fPreload)
+                            {
+                                fCurrentUserTimeLine.Add(status.Id);
+                            }
                         }
                     }
                     // This is reached only if every insert returned. An exception skips the commit

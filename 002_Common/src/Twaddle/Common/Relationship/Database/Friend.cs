@@ -47,8 +47,8 @@ namespace Twaddle.Common.Relationship.Database
         {
             bool fReturn = false;
 
-            // When preloaded, the answer comes only from the list read in the constructor, and the
-            // database is not queried.
+            // When preloaded, the answer comes only from the list read in the constructor and kept
+            // up by Create, Destroy and BulkCreate, and the database is not queried.
             if (fPreload)
                 fReturn = fFriend.Contains(item.Id);
             else if (item != null)
@@ -72,6 +72,7 @@ namespace Twaddle.Common.Relationship.Database
                 using (IDbConnection dbConn = fDBFactory.Connection())
                     fDBFactory.ExecuteNonQuery(dbConn, false, "insert into Friend (\t\tUserId) select\t@UserId",
                         fDBFactory.CreateParameter("@UserId", item.Id, DbType.Int64));
+            fFriend.Add(item.Id);
         }
 
         public void Destroy(IUser item)
@@ -80,6 +81,7 @@ namespace Twaddle.Common.Relationship.Database
                 using (IDbConnection dbConn = fDBFactory.Connection())
                     fDBFactory.ExecuteNonQuery(dbConn, false, "delete from Friend where\tUserId = @UserId",
                         fDBFactory.CreateParameter("@UserId", item.Id, DbType.Int64));
+            fFriend.RemoveAll(id => id == item.Id);
         }
 
         public void BulkCreate(IUser[] items)
@@ -100,6 +102,7 @@ namespace Twaddle.Common.Relationship.Database
                         {
                             dbComm["@UserId"].Value = user.Id;
                             fDBFactory.ExecuteNonQuery(dbComm);
+                            fFriend.Add(user.Id);
                         }
                     }
 

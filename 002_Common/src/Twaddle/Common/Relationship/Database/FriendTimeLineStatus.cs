@@ -92,18 +92,18 @@ namespace Twaddle.Common.Relationship.Database
 
         public void Create(IStatus item)
         {
-            // The insert does not add the id to the preloaded list, so Exists keeps answering from
-            // the old list until a new manager is built.
+            // The id is added to the preloaded list too, so Exists sees it at once.
             using (fDBFactory.Lock())
             using (IDbConnection conn = fDBFactory.Connection())
             {
-                //Id not preloaded
                 fDBFactory.ExecuteNonQuery(conn, false,
                     @"insert into FriendTimeLineStatus (" +
                     @"		StatusId" +
                     @") " +
                     @"select	@StatusId",
                     fDBFactory.CreateParameter("@StatusId", item.Id, DbType.Int64) );
+                if (fPreload)
+                    fFriendTimeLineStatus.Add(item.Id);
             }
         }
 
@@ -114,6 +114,8 @@ namespace Twaddle.Common.Relationship.Database
                     @"delete from FriendTimeLineStatus " +
                     @"where	StatusId = @StatusId",
                     fDBFactory.CreateParameter("@StatusId", item.Id, DbType.Int64));
+            if (fPreload)
+                fFriendTimeLineStatus.RemoveAll(id => id == item.Id);
         }
 
         public void BulkCreate(IStatus[] items)
@@ -140,6 +142,8 @@ namespace Twaddle.Common.Relationship.Database
                         // changes for each post.
                         cmd["@StatusId"].Value = status.Id;
                         fDBFactory.ExecuteNonQuery(cmd);
+                        if (fPreload)
+                            fFriendTimeLineStatus.Add(status.Id);
                     }
                 }
 
