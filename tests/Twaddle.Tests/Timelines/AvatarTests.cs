@@ -105,6 +105,15 @@ namespace Twaddle.Tests.Timelines
 		}
 
 		[Fact]
+		public void AvatarURLsOfTheUsersAskedForAreReadAlone()
+		{
+			IAvatarURLRepository urls = fProgram.Resolver.Resolve<IAvatarURLRepository>();
+			urls.UpdateURLs(new Dictionary<long, string> {
+				{ 99004, "http://a0.twimg.com/profile_images/99004/a.png" }, { 99005, "http://a0.twimg.com/profile_images/99005/b.png" } });
+			Assert.Equal(new[] { 99004L }, ((Twaddle.Common.Repository.Database.AvatarURL)urls).AvatarURLs(id => id == 99004).Keys);
+		}
+
+		[Fact]
 		public void ALargerAvatarIsStoredAt48By48()
 		{
 			byte[] data;

@@ -48,7 +48,7 @@ namespace Twaddle.Common.Repository.Database
         }
 
         /// <summary>
-        /// The match predicate is not applied; every cached row is returned.
+        /// Returns the cached rows whose user id the match predicate accepts.
         /// </summary>
         public Dictionary<long, Uri> AvatarURLs(Predicate<long> match)
         {
@@ -67,7 +67,8 @@ namespace Twaddle.Common.Repository.Database
                     {
                         // Duplicate user ids overwrite earlier entries, and an address that is not
                         // a valid absolute URI throws.
-                        avatarUrls[(long)reader["UserId"]] = new Uri((string)reader["AvatarURL"]);
+                        if (match((long)reader["UserId"]))
+                            avatarUrls[(long)reader["UserId"]] = new Uri((string)reader["AvatarURL"]);
                     }
                 }
             }
