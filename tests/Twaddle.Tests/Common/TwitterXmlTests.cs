@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Threading;
 using Twaddle.Common.Twitter.Types;
 using Twaddle.Interface.Twitter;
 using Xunit;
@@ -29,6 +31,23 @@ namespace Twaddle.Tests.Common
 			Assert.Equal(1002L, status.InReplyToStatusId);
 			Assert.Equal("alice", status.User.ScreenName);
 			Assert.Equal(new DateTime(2026, 12, 13, 21, 52, 33, DateTimeKind.Utc), status.CreatedAt.ToUniversalTime());
+		}
+
+		[Fact]
+		public void CoordinatesParseTheSameWhereTheDecimalSeparatorIsAComma()
+		{
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				IStatus status = XmlSerialiserFactory.Get<IStatus>().Deserialise(kStatus.Replace("</text>", "</text><geo>53.96 -1.08</geo>"));
+				Assert.Equal(53.96f, status.Latitude);
+				Assert.Equal(-1.08f, status.Longitude);
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]

@@ -49,7 +49,7 @@ namespace Twaddle.Common.Twitter.Types
         {
             get
             {
-                return this.created_atField.ToString("ddd MMM dd HH:mm:ss zzz yyyy");
+                return this.created_atField.ToString("ddd MMM dd HH:mm:ss zzz yyyy", System.Globalization.CultureInfo.InvariantCulture);
             }
             set
             {
@@ -384,6 +384,7 @@ namespace Twaddle.Common.Twitter.Types
             set
             {
                 fLatitude = value;
+                fGeoParsed = true;
             }
         }
 
@@ -398,6 +399,7 @@ namespace Twaddle.Common.Twitter.Types
             set
             {
                 fLongitude = value;
+                fGeoParsed = true;
             }
         }
 
@@ -429,8 +431,8 @@ namespace Twaddle.Common.Twitter.Types
             {
                 var parts = geoField.Split(' ');
 
-                fLatitude = float.Parse(parts[0]);
-                fLongitude = float.Parse(parts[1]);
+                fLatitude = float.Parse(parts[0], System.Globalization.CultureInfo.InvariantCulture);
+                fLongitude = float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 
