@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Twaddle.Common.Relationship;
+using Twaddle.Common.Repository;
+using Twaddle.Common.Twitter.Types;
 using Twaddle.Common.UI;
 using Twaddle.Interface;
 using Twaddle.Interface.Twitter;
@@ -66,6 +69,28 @@ namespace Twaddle.Tests.Timelines
 		{
 			Plugins.Run(Task(task));
 			return Plugins.Shown(Plugins.Preloaded(Plugins.View(kBasic + view)), list);
+		}
+
+		/// <summary>
+		/// A geotagged status the Timeline task stores, then a retweet of it as the task would store
+		/// one: both keep its coordinates, and its author keeps her time zone.
+		/// </summary>
+		[Fact]
+		public void StoredStatusesKeepTheirCoordinatesAndTheirAuthorsTimeZone()
+		{
+			string posted = fProgram.RequestAs("carol", "singsong", HTTPVerb.POST, kUpdate,
+				"status", "Geotagged " + Guid.NewGuid(), "lat", "53.96", "long", "-1.08");
+			long id = long.Parse(Regex.Match(posted, "<id>(\\d+)</id>").Groups[1].Value);
+			IStatusRepository statuses = RepositoryFactory.StatusRespository(fProgram.Resolver.Resolve<IDatabaseFactory>());
+			float?[] expected = { 53.96f, -1.08f };
+			Plugins.Run(Task("HomeTimelineTask"));
+			Assert.Equal(expected, new[] { statuses.ById(id).Latitude, statuses.ById(id).Longitude });
+			Assert.Equal("Paris", Database.ExecuteScalar<string>("select Timezone from User where Id = 15003"));
+
+			string original = posted.Substring(posted.IndexOf("<status>"));
+			statuses.UpdateStatusList(new List<IStatus>(XmlSerialiserFactory.Get<IStatus[]>().Deserialise("<statuses><status><id>99000010</id>" +
+				Regex.Match(original, "<user>.*</user>", RegexOptions.Singleline).Value + original.Replace("status>", "retweeted_status>") + "</status></statuses>")));
+			Assert.Equal(expected, new[] { statuses.ById(id).Latitude, statuses.ById(id).Longitude });
 		}
 
 		[Fact]

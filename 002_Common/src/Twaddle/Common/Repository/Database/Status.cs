@@ -802,6 +802,7 @@ limit
 									userCommand["@CreatedAt"].Value = status.User.CreatedAt;
 									userCommand["@Favourites"].Value = status.User.Favourites;
 									userCommand["@UTCOffset"].Value = status.User.UTCOffset;
+									userCommand["@Timezone"].Value = (status.User as twaddle.User)?.time_zone;
 									userCommand["@Statuses"].Value = status.User.StatusCount;
 									userCommand["@Notifications"].Value = status.User.Notifications;
 									userCommand["@Following"].Value = status.User.Following;
@@ -827,8 +828,8 @@ limit
 										status.RetweetedStatus != null ? status.RetweetedStatus.Id : -1L;
 									if (status.Latitude != null && status.Longitude != null)
 									{
-										statusCommand["@Longitude"].Value = status.Latitude.Value;
-										statusCommand["@Latitude"].Value = status.Longitude.Value;
+										statusCommand["@Longitude"].Value = status.Longitude.Value;
+										statusCommand["@Latitude"].Value = status.Latitude.Value;
 									}
 									else
 									{
@@ -866,8 +867,8 @@ limit
 											status.RetweetedStatus.RetweetedStatus == null ? -1 : status.RetweetedStatus.RetweetedStatus.Id;
 										if (status.RetweetedStatus.Latitude != null && status.RetweetedStatus.Longitude != null)
 										{
-											statusCommand["@Longitude"].Value = status.RetweetedStatus.Latitude.Value;
-											statusCommand["@Latitude"].Value = status.RetweetedStatus.Longitude.Value;
+											statusCommand["@Longitude"].Value = status.RetweetedStatus.Longitude.Value;
+											statusCommand["@Latitude"].Value = status.RetweetedStatus.Latitude.Value;
 										}
 										else
 										{
@@ -895,6 +896,7 @@ limit
 										userCommand["@CreatedAt"].Value = status.RetweetedStatus.User.CreatedAt;
 										userCommand["@Favourites"].Value = status.RetweetedStatus.User.Favourites;
 										userCommand["@UTCOffset"].Value = status.RetweetedStatus.User.UTCOffset;
+										userCommand["@Timezone"].Value = (status.RetweetedStatus.User as twaddle.User)?.time_zone;
 										userCommand["@Statuses"].Value = status.RetweetedStatus.User.StatusCount;
 										userCommand["@Notifications"].Value = status.RetweetedStatus.User.Notifications;
 										userCommand["@Following"].Value = status.RetweetedStatus.User.Following;
