@@ -62,6 +62,12 @@ namespace Twaddle.Tests.Timelines
 			return Plugins.TaskPlugin(kBasic + name).InstantiateTask();
 		}
 
+		private static string TimeZoneOf(long userId)
+		{
+			return Database.ExecuteScalar<string>("select Timezone from User where Id = @Id",
+				new Database.QueryParameter("@Id", userId, System.Data.DbType.Int64));
+		}
+
 		/// <summary>
 		/// Runs the task, then shows what a view started afterwards preloads from the database.
 		/// </summary>
@@ -85,7 +91,7 @@ namespace Twaddle.Tests.Timelines
 			float?[] expected = { 53.96f, -1.08f };
 			Plugins.Run(Task("HomeTimelineTask"));
 			Assert.Equal(expected, new[] { statuses.ById(id).Latitude, statuses.ById(id).Longitude });
-			Assert.Equal("Paris", Database.ExecuteScalar<string>("select Timezone from User where Id = 15003"));
+			Assert.Equal("Paris", TimeZoneOf(15003));
 
 			string original = posted.Substring(posted.IndexOf("<status>"));
 			statuses.UpdateStatusList(new List<IStatus>(XmlSerialiserFactory.Get<IStatus[]>().Deserialise("<statuses><status><id>99000010</id>" +
@@ -144,6 +150,9 @@ namespace Twaddle.Tests.Timelines
 			Assert.DoesNotContain(other, list);
 		}
 
+		/// <summary>
+		/// The senders and recipients are stored with their time zones.
+		/// </summary>
 		[Fact]
 		public void DirectMessagesShowReceivedAndSentAndTheOptionsMenuSwitchesBetweenThem()
 		{
@@ -151,6 +160,7 @@ namespace Twaddle.Tests.Timelines
 			string sent = Message("alice", "wonderland", "carol", "From alice " + Guid.NewGuid());
 			Plugins.Run(Task("ReceivedDirectMessagesTask"));
 			Plugins.Run(Task("SendDirectMessagesTask"));
+			Assert.Equal(new[] { "London", "Paris" }, new[] { TimeZoneOf(15002), TimeZoneOf(15003) });
 
 			IFormControl view = Plugins.Preloaded(Plugins.View(kBasic + "DirectMessagesFormControl"));
 			Assert.Contains(received, Plugins.Shown(view, "ucReceivedDMs"));
@@ -221,6 +231,9 @@ namespace Twaddle.Tests.Timelines
 				new Twaddle.Common.Twitter.Types.User { id = 99100002 });
 		}
 
+		/// <summary>
+		/// The friends are stored with their time zones.
+		/// </summary>
 		[Fact]
 		public void FriendsShowTheLastStatusOfEachFollowedUser()
 		{
@@ -230,6 +243,7 @@ namespace Twaddle.Tests.Timelines
 			List<string> shown = Preloaded("FriendsTask", "FriendsFormControl");
 			Assert.Contains(last, shown);
 			Assert.DoesNotContain(older, shown);
+			Assert.Equal("Paris", TimeZoneOf(15003));
 		}
 
 		[Fact]

@@ -486,6 +486,7 @@ select	@Id,
 							IUserCommand ["@CreatedAt"].Value = DirectMessage.Sender.CreatedAt;
 							IUserCommand ["@Favourites"].Value = DirectMessage.Sender.Favourites;
 							IUserCommand ["@UTCOffset"].Value = DirectMessage.Sender.UTCOffset;
+							IUserCommand ["@Timezone"].Value = (DirectMessage.Sender as Twitter.Types.User)?.time_zone;
 							// The stored Statuses column takes its value from StatusCount.
 							IUserCommand ["@Statuses"].Value = DirectMessage.Sender.StatusCount;
 							IUserCommand ["@Notifications"].Value = DirectMessage.Sender.Notifications;
@@ -505,6 +506,7 @@ select	@Id,
 							IUserCommand ["@CreatedAt"].Value = DirectMessage.Recipient.CreatedAt;
 							IUserCommand ["@Favourites"].Value = DirectMessage.Recipient.Favourites;
 							IUserCommand ["@UTCOffset"].Value = DirectMessage.Recipient.UTCOffset;
+							IUserCommand ["@Timezone"].Value = (DirectMessage.Recipient as Twitter.Types.User)?.time_zone;
 							IUserCommand ["@Statuses"].Value = DirectMessage.Recipient.StatusCount;
 							IUserCommand ["@Notifications"].Value = DirectMessage.Recipient.Notifications;
 							IUserCommand ["@Following"].Value = DirectMessage.Recipient.Following;

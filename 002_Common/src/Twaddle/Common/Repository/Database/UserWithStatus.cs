@@ -430,8 +430,7 @@ on
 								cmdUser["@CreatedAt"].Value = item.CreatedAt;
 								cmdUser["@Favourites"].Value = item.Favourites;
 								cmdUser["@UTCOffset"].Value = item.UTCOffset;
-								// Timezone is never assigned, so it keeps whatever value the
-								// parameter already held.
+								cmdUser["@Timezone"].Value = (item as Twitter.Types.User)?.time_zone;
 								cmdUser["@Statuses"].Value = item.StatusCount;
 								cmdUser["@Notifications"].Value = item.Notifications;
 								cmdUser["@Following"].Value = item.Following;
@@ -516,6 +515,7 @@ on
 										cmdUser["@CreatedAt"].Value = rtstatus.User.CreatedAt;
 										cmdUser["@Favourites"].Value = rtstatus.User.Favourites;
 										cmdUser["@UTCOffset"].Value = rtstatus.User.UTCOffset;
+										cmdUser["@Timezone"].Value = (rtstatus.User as Twitter.Types.User)?.time_zone;
 										cmdUser["@Statuses"].Value = rtstatus.User.StatusCount;
 										cmdUser["@Notifications"].Value = rtstatus.User.Notifications;
 										cmdUser["@Following"].Value = rtstatus.User.Following;
