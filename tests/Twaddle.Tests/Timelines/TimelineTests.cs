@@ -62,6 +62,11 @@ namespace Twaddle.Tests.Timelines
 			return Plugins.TaskPlugin(kBasic + name).InstantiateTask();
 		}
 
+		private IStatusRepository Statuses()
+		{
+			return RepositoryFactory.StatusRespository(fProgram.Resolver.Resolve<IDatabaseFactory>());
+		}
+
 		private static string TimeZoneOf(long userId)
 		{
 			return Database.ExecuteScalar<string>("select Timezone from User where Id = @Id",
@@ -87,7 +92,7 @@ namespace Twaddle.Tests.Timelines
 			string posted = fProgram.RequestAs("carol", "singsong", HTTPVerb.POST, kUpdate,
 				"status", "Geotagged " + Guid.NewGuid(), "lat", "53.96", "long", "-1.08");
 			long id = long.Parse(Regex.Match(posted, "<id>(\\d+)</id>").Groups[1].Value);
-			IStatusRepository statuses = RepositoryFactory.StatusRespository(fProgram.Resolver.Resolve<IDatabaseFactory>());
+			IStatusRepository statuses = Statuses();
 			float?[] expected = { 53.96f, -1.08f };
 			Plugins.Run(Task("HomeTimelineTask"));
 			Assert.Equal(expected, new[] { statuses.ById(id).Latitude, statuses.ById(id).Longitude });
@@ -97,6 +102,20 @@ namespace Twaddle.Tests.Timelines
 			statuses.UpdateStatusList(new List<IStatus>(XmlSerialiserFactory.Get<IStatus[]>().Deserialise("<statuses><status><id>99000010</id>" +
 				Regex.Match(original, "<user>.*</user>", RegexOptions.Singleline).Value + original.Replace("status>", "retweeted_status>") + "</status></statuses>")));
 			Assert.Equal(expected, new[] { statuses.ById(id).Latitude, statuses.ById(id).Longitude });
+		}
+
+		/// <summary>
+		/// A status that answers nothing, stored with empty reply ids, reads back as no reply.
+		/// </summary>
+		[Fact]
+		public void AStatusStoredWithoutReplyIdsReadsBackAsNoReply()
+		{
+			string posted = fProgram.RequestAs("bob", "builder42", HTTPVerb.POST, kUpdate, "status", "No reply " + Guid.NewGuid());
+			long id = long.Parse(Regex.Match(posted, "<id>(\\d+)</id>").Groups[1].Value);
+			IStatusRepository statuses = Statuses();
+			Plugins.Run(Task("HomeTimelineTask"));
+			new Twaddle.UI.Cache.DatabaseStatusCache().Add(id, statuses.ById(id));
+			Assert.Null(statuses.ById(id).InReplyToStatusId);
 		}
 
 		[Fact]

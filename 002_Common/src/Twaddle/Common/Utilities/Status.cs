@@ -153,8 +153,8 @@ namespace Twaddle.Common.Utilities
                 StatusResult.text = reader.Value<string>(prefix, "Text");
                 StatusResult.source = reader.Value<string>(prefix, "Source");
                 StatusResult.truncated = reader.Value<bool>(prefix, "Truncated");
-                StatusResult.InReplyToStatusId = reader.Value<long>(prefix, "InReplyToStatusId");
-                StatusResult.InReplyToUserId = reader.Value<long>(prefix, "InReplyToUserId");
+                StatusResult.InReplyToStatusId = reader.Value<long>(prefix, "InReplyToStatusId", -1);
+                StatusResult.InReplyToUserId = reader.Value<long>(prefix, "InReplyToUserId", -1);
                 StatusResult.favorited = reader.Value<bool>(prefix, "Favourite");
                 double? lat = reader.NullableValue<double>(prefix, "Latitude");
                 double? lon = reader.NullableValue<double>(prefix, "Longitude");
