@@ -238,8 +238,8 @@ namespace Twaddle.Common.Utilities
             fHTMLEntity["&prop;"] = "&#8733;";
             fHTMLEntity["&infin;"] = "&#8734;";
             fHTMLEntity["&ang;"] = "&#8736;";
-            fHTMLEntity["&and;"] = "&#8869;";
-            fHTMLEntity["&or;"] = "&#8870;";
+            fHTMLEntity["&and;"] = "&#8743;";
+            fHTMLEntity["&or;"] = "&#8744;";
             fHTMLEntity["&cap;"] = "&#8745;";
             fHTMLEntity["&cup;"] = "&#8746;";
             fHTMLEntity["&int;"] = "&#8747;";
