@@ -63,16 +63,20 @@ namespace Twaddle.UI
         }
 
         /// <summary>
-        /// Reads the keys without taking fLock.
+        /// Copies the keys under fLock, so a Set or Load on another thread cannot change them
+        /// while they are read.
         /// </summary>
         public static ICollection<String> Keys()
         {
             // make a copy so that the caller cannot manipulate ours
-            Dictionary<String, object>.KeyCollection fields = fSettings.Keys;
             List<String> keys = new List<string>();
-            foreach (String key in fields)
+            lock (fLock)
             {
-                keys.Add(key);
+                Dictionary<String, object>.KeyCollection fields = fSettings.Keys;
+                foreach (String key in fields)
+                {
+                    keys.Add(key);
+                }
             }
             return keys;
         }
@@ -140,14 +144,14 @@ namespace Twaddle.UI
 
         /// <summary>
         /// Raises a change for every loaded key with a null old value, so listeners can set up
-        /// their initial state.
+        /// their initial state. The keys are a copy, so a listener may call Set.
         /// </summary>
         public static void InitialLoad()
         {
             Load();
-            foreach (string key in fSettings.Keys)
+            foreach (string key in Keys())
             {
-                OnSettingsChanged(key, fSettings[key].GetType(), null);
+                OnSettingsChanged(key, Get<object>(key).GetType(), null);
             }
         }
 

@@ -75,6 +75,31 @@ namespace Twaddle.Tests.Configuration
 			}
 		}
 
+		/// <summary>
+		/// The start raises every stored setting once; a listener that sets a setting as it is
+		/// told leaves the rest to reach every listener still.
+		/// </summary>
+		[Fact]
+		public void InitialLoadRaisesEverySettingWhenAListenerSetsOne()
+		{
+			AppSettings.Save();
+			List<string> raised = new List<string>();
+			AppSettings.SettingsChangedHandler setter = (key, type, oldValue) => AppSettings.Set("PostDelay", AppSettings.Get<int>("PostDelay", 10));
+			AppSettings.SettingsChangedHandler listener = (key, type, oldValue) => raised.Add(key);
+			AppSettings.SettingsChanged += setter;
+			AppSettings.SettingsChanged += listener;
+			try
+			{
+				fProgram.Form.Invoke(new MethodInvoker(AppSettings.InitialLoad));
+			}
+			finally
+			{
+				AppSettings.SettingsChanged -= setter;
+				AppSettings.SettingsChanged -= listener;
+			}
+			Assert.Equal(AppSettings.Keys(), raised);
+		}
+
 		[Fact]
 		public void CancelKeepsTheOldValues()
 		{
