@@ -461,10 +461,10 @@ namespace Twaddle.UI.Controls
             switch (key)
             {
                 case "ScaleImages":
-                    // Listeners are notified before RecreateScale runs, so they still read the old
-                    // ScaleX and ScaleY during the event.
-                    OnScaleChanged();
+                    // Listeners are notified after RecreateScale runs, so they read the new ScaleX
+                    // and ScaleY during the event.
                     RecreateScale();
+                    OnScaleChanged();
                     ucListBox.ReflowItems();
                     ucListBox.DrawItems();
                     break;
@@ -608,16 +608,16 @@ namespace Twaddle.UI.Controls
         {
             // The list is laid out twice. The first pass forces a reflow at the new width, and the
             // second settles the height after the reflow has used the height set by the first
-            // pass.
+            // pass. As in Init, the list takes at most half the control's height.
             if (initial || ucListBox.Visible)
             {
                 SuspendLayout();
                 
                 ucListBox.Width = this.ClientSize.Width;
                 ucListBox.ForceReflowItems();
-                ucListBox.Height = ucListBox.RequiredHeight();
+                ucListBox.Height = (int)System.Math.Min(ucListBox.RequiredHeight(), this.ClientRectangle.Height / 2f);
                 ucListBox.ReflowItems();
-                ucListBox.Height = ucListBox.RequiredHeight();
+                ucListBox.Height = (int)System.Math.Min(ucListBox.RequiredHeight(), this.ClientRectangle.Height / 2f);
                 
                 txtContent.Top = ucListBox.Bottom;
                 txtContent.Height = this.ClientRectangle.Bottom - ucListBox.Bottom;

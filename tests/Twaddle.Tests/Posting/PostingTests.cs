@@ -122,6 +122,41 @@ namespace Twaddle.Tests.Posting
 			}
 		}
 
+		/// <summary>
+		/// Answered statuses taller than half the compose control are held to that half, the text
+		/// box taking the rest, once the form shows them.
+		/// </summary>
+		[Fact]
+		public void AnsweredStatusesTakeAtMostHalfTheComposeControl()
+		{
+			int half = 0, shown = 0, required = 0, rest = 0, box = 0;
+			Plugins.OnUIThread(() =>
+			{
+				using (Form form = new Form { ClientSize = new Size(240, 268) })
+				using (BaseUpdateControl compose = new BaseUpdateControl(fProgram.Resolver) { Dock = DockStyle.Fill })
+				{
+					form.Controls.Add(compose);
+					StatusListControlItem[] items = new StatusListControlItem[8];
+					for (int i = 0; i < items.Length; ++i)
+					{
+						items[i] = new StatusListControlItem(compose, compose, compose, 15002, "bob", "A status long enough to take two lines " + i, DateTime.Now);
+						items[i].Tag = new StatusListControlItemInfo(i, DateTime.Now.AddMinutes(-i));
+					}
+					compose.Init("", items);
+					form.Show();
+					StatusListBox answered = (StatusListBox)compose.Controls["ucListBox"];
+					half = compose.ClientSize.Height / 2;
+					shown = answered.Height;
+					required = answered.RequiredHeight();
+					rest = compose.ClientSize.Height - answered.Bottom;
+					box = compose.Controls["txtContent"].Height;
+				}
+			});
+			Assert.True(required > half);
+			Assert.Equal(half, shown);
+			Assert.Equal(rest, box);
+		}
+
 		[Fact]
 		public void PendingTweetCancelledFromItsMenuIsNotSentAndEditedIsSentInItsPlace()
 		{
