@@ -192,22 +192,19 @@ namespace Twaddle.UI.Controls
                                 if (!fTracedItems.Contains(child.Id))
                                 {
                                     ThreadedStatus descendant = new ThreadedStatus(child);
-                                    // The child is attached to this root here and then again
-                                    // through result.Children below, since result is fRoot.
+                                    // The child is attached to this root once, through
+                                    // result.Children below, since result is fRoot.
                                     descendant.Parent = fRoot;
-                                    descendant.Parent.Children.Add(descendant);
 
                                     StatusWalkerCommand walker = new StatusWalkerCommand(fResolver, descendant, ref fTracedItems);
 
                                     // This value is overwritten by the out parameter of Perform;
-                                    // the walker hands back its own root, descendant.
+                                    // the walker hands back its own root, descendant, with its
+                                    // children already attached.
                                     ThreadedStatus workingStatus = new ThreadedStatus(child);
 
                                     if (walker.Perform(out workingStatus))
                                     {
-                                        // Add the children from that status.
-                                        descendant.Children.AddRange(workingStatus.Children);
-
                                         result.Children.Add(descendant);
 
                                         fTracedItems.Add(child.Id);
@@ -563,7 +560,8 @@ namespace Twaddle.UI.Controls
                 }
             }
 
-            if (items.Count > 0 || parentItem != null)
+            // A list disposed in OnClosing, once the form is closed, takes no more items.
+            if ((items.Count > 0 || parentItem != null) && !ucConversation.IsDisposed)
             {
                 ucConversation.Invoke(new AnonymousDelegate(() =>
                     {
@@ -650,6 +648,10 @@ namespace Twaddle.UI.Controls
 
         private void AllConversationsCompleted(ThreadedStatus status)
         {
+            // A form closed while walks were pending has disposed its list and reset the cursor.
+            if (ucConversation.IsDisposed)
+                return;
+
             // We're back on a UI thread at this point...
             if (ucConversation.InvokeRequired)
                 ucConversation.Invoke(new AnonymousDelegate(() => this.AllConversationsCompleted(status)));

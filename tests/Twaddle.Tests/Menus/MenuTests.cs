@@ -239,10 +239,10 @@ namespace Twaddle.Tests.Menus
 		}
 
 		/// <summary>
-		/// Opens the reply's conversation from its menu and gives the texts and depths shown once
-		/// the walk has finished.
+		/// Opens the status's conversation from its menu and gives the texts and depths shown once
+		/// the walk has shown count items, the last count - 1 deep (at once for a count of 1).
 		/// </summary>
-		private static List<string> Conversation(IStatus reply)
+		private static List<string> Conversation(IStatus reply, int count = 2)
 		{
 			List<string> shown = new List<string>();
 			DateTime end = DateTime.Now.AddSeconds(20);
@@ -259,7 +259,7 @@ namespace Twaddle.Tests.Menus
 						{
 							conversation.Close();
 						}
-						else if (list != null && list.CountItems() == 2 && ((StatusListControlItem)list.ItemAt(1)).Depth == 1)
+						else if (list != null && list.CountItems() == count && ((StatusListControlItem)list.ItemAt(count - 1)).Depth == count - 1)
 						{
 							timer.Stop();
 							for (int i = 0; i < list.CountItems(); ++i)
@@ -294,6 +294,41 @@ namespace Twaddle.Tests.Menus
 			Assert.Equal(new[] { "0 " + parent.Text, "1 " + reply.Text }, Conversation(reply));
 			Assert.Equal(1L, count());
 			Assert.Equal(new[] { "0 " + parent.Text, "1 " + reply.Text }, Conversation(reply));
+		}
+
+		/// <summary>
+		/// Opened at the first reply of a stored thread, each status a reply to the one before, the
+		/// conversation walks up to the top and down the replies, each a step deeper than the last.
+		/// </summary>
+		[Fact]
+		public void ViewConversationShowsAStoredThreadOfRepliesEachAStepDeeper()
+		{
+			List<IStatus> thread = new List<IStatus> { Post("bob", "builder42", "Thread " + Guid.NewGuid()) };
+			for (int i = 1; i < 17; ++i)
+			{
+				thread.Add(Post("bob", "builder42", "Reply " + i + " " + Guid.NewGuid(), "in_reply_to_status_id", thread[i - 1].Id.ToString()));
+			}
+			Twaddle.Common.Repository.RepositoryFactory.StatusRespository(Container.Resolver.Resolve<IDatabaseFactory>()).UpdateStatusList(thread);
+
+			Assert.Equal(thread.ConvertAll(status => thread.IndexOf(status) + " " + status.Text), Conversation(thread[1], thread.Count));
+		}
+
+		/// <summary>
+		/// Closed while its walk still waits on the queue, the conversation leaves the queue running
+		/// the work queued after it.
+		/// </summary>
+		[Fact]
+		public void AConversationClosedBeforeItsWalkRunsLeavesTheQueueRunning()
+		{
+			IStatus parent = Post("bob", "builder42", "Parent " + Guid.NewGuid());
+			IStatus reply = Post("carol", "singsong", "@bob Reply " + Guid.NewGuid(), "in_reply_to_status_id", parent.Id.ToString());
+			using (System.Threading.ManualResetEvent held = new System.Threading.ManualResetEvent(false))
+			{
+				Container.Resolver.Resolve<ICommandQueue>().Queue(new BackgroundDelegateCommand<int>(() => held.WaitOne()));
+				Assert.Equal(new[] { "0 " + reply.Text }, Conversation(reply, 1));
+				held.Set();
+			}
+			Plugins.Drain();
 		}
 
 		[Fact]
