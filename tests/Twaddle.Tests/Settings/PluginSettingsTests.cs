@@ -95,6 +95,67 @@ namespace Twaddle.Tests.Configuration
 			fSettings.Set(UI.Constants.Settings.Plugins.MenuItem.LocationKey(info), (int)plugin.DefaultLocation);
 		}
 
+		/// <summary>
+		/// A plug-in's own page, which tells when its settings turn valid or invalid.
+		/// </summary>
+		private class OwnPage : UserControl, IPluginConfiguration
+		{
+			private bool fValid = true;
+
+			public event IPluginConfigurationHandlers.ValidConfigurationChangedHander ValidConfigurationChanged;
+
+			public void Turn(bool valid)
+			{
+				fValid = valid;
+				if (ValidConfigurationChanged != null)
+					ValidConfigurationChanged(this, valid);
+			}
+
+			public void Save(IAppSettings settings)
+			{
+			}
+
+			public bool IsValidConfiguration()
+			{
+				return fValid;
+			}
+
+			public UserControl Interface
+			{
+				get { return this; }
+			}
+		}
+
+		/// <summary>
+		/// Wrapped as the Menus and Tasks pages wrap it, an own page that turns invalid makes its
+		/// configuration invalid and disables Save; valid again, Save comes back.
+		/// </summary>
+		[Fact]
+		public void AnInvalidOwnPageDisablesSaveOnTheMenuAndTaskPages()
+		{
+			PluginInfo menu = PluginFinder.Plugins<IMenuPlugin>().First();
+			PluginInfo task = Plugins.Info<ITaskPlugin>(kMentions);
+			IMenuPlugin menuPlugin = menu.CreateInstance<IMenuPlugin>();
+			ITaskPlugin taskPlugin = task.CreateInstance<ITaskPlugin>();
+			IPlugin[] plugins = { menuPlugin, taskPlugin };
+			OwnPage[] pages = { new OwnPage(), new OwnPage() };
+			IPluginConfiguration[] wrapped = {
+				new MenuConfigurationWrapper(menu, menuPlugin, pages[0], fSettings),
+				new TaskConfigurationWrapper(task, taskPlugin, pages[1], fSettings) };
+			for (int i = 0; i < pages.Length; ++i)
+			{
+				using (PluginConfigurationForm form = new PluginConfigurationForm(plugins[i], wrapped[i], fSettings))
+				{
+					MenuItem save = form.Menu.MenuItems.Cast<MenuItem>().First(item => item.Text == "Save");
+					pages[i].Turn(false);
+					Assert.False(wrapped[i].IsValidConfiguration());
+					Assert.False(save.Enabled);
+					pages[i].Turn(true);
+					Assert.True(save.Enabled);
+				}
+			}
+		}
+
 		[Fact]
 		public void TheEventsPageOpensTheNotificationPluginsOwnPage()
 		{

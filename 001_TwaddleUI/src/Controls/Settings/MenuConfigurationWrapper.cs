@@ -67,6 +67,16 @@ namespace Twaddle.UI.Controls.Settings
 			// The plugin's own settings UI fills the panel below the location combo.
 			pnlContainer.Controls.Add(fInner.Interface);
 			fInner.Interface.Dock = DockStyle.Fill;
+			fInner.ValidConfigurationChanged += InnerValidConfigurationChanged;
+		}
+
+		/// <summary>
+		/// Passes a change in the inner configuration's validity on as this wrapper's own.
+		/// </summary>
+		private void InnerValidConfigurationChanged(IPluginConfiguration config, bool isValid)
+		{
+			if (ValidConfigurationChanged != null)
+				ValidConfigurationChanged(this, IsValidConfiguration());
 		}
 
 		#endregion
@@ -112,8 +122,8 @@ namespace Twaddle.UI.Controls.Settings
 
 		public bool IsValidConfiguration()
 		{
-			// This is always true; the inner configuration's validity is not consulted.
-			return true;
+			// Any location is valid, so the inner configuration decides.
+			return fInner.IsValidConfiguration();
 		}
 
 		public UserControl Interface

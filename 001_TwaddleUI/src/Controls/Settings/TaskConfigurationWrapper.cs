@@ -33,6 +33,16 @@ namespace Twaddle.UI.Controls.Settings
 
 			this.pnlContainer.Controls.Add((Control)fInner.Interface);
 			fInner.Interface.Dock = DockStyle.Fill;
+			fInner.ValidConfigurationChanged += InnerValidConfigurationChanged;
+		}
+
+		/// <summary>
+		/// Passes a change in the inner configuration's validity on as this wrapper's own.
+		/// </summary>
+		private void InnerValidConfigurationChanged(IPluginConfiguration config, bool isValid)
+		{
+			if (ValidConfigurationChanged != null)
+				ValidConfigurationChanged(this, IsValidConfiguration());
 		}
 
 		#region IPluginConfiguration Members
