@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 using Twaddle.Interface;
 using Twaddle.Tests.Support;
 using Twaddle.UI;
@@ -35,6 +36,21 @@ namespace Twaddle.Tests.OAuth
 
 			Assert.Contains("<screen_name>bob</screen_name>", Request("http://api.twitter.com/1/users/show.xml", HTTPVerb.GET, "screen_name", "bob"));
 			Assert.Contains(text.Replace("&", "&amp;"), Request("http://api.twitter.com/1/statuses/update.xml", HTTPVerb.POST, "status", text));
+		}
+
+		/// <summary>
+		/// A key longer than the 64-byte block is hashed first, as standard HMAC-SHA1 does, whether
+		/// it is given to the constructor or through Key.
+		/// </summary>
+		[Fact]
+		public void AKeyLongerThanTheBlockSignsAsStandardHmac()
+		{
+			byte[] key = Encoding.ASCII.GetBytes("consumer-secret-" + new string('k', 60) + "&token-secret");
+			byte[] text = Encoding.ASCII.GetBytes("GET&http%3A%2F%2Fapi.twitter.com%2F1%2Fusers%2Fshow.xml&screen_name%3Dbob");
+			byte[] expected = new System.Security.Cryptography.HMACSHA1(key).ComputeHash(text);
+
+			Assert.Equal(expected, new UI.OAuth.Crypto.HMACSHA1(key).ComputeHash(text));
+			Assert.Equal(expected, new UI.OAuth.Crypto.HMACSHA1 { Key = key }.ComputeHash(text));
 		}
 	}
 }

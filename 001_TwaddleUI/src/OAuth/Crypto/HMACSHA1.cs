@@ -72,9 +72,9 @@ namespace Twaddle.UI.OAuth.Crypto
             }
             set
             {
-                // This setter stores the array without hashing or copying it, so a key longer than
-                // 64 bytes makes KeySetup throw.
-                key = value;
+                // Taken as the constructor takes it: copied, or replaced by its SHA-1 digest when
+                // longer than the 64-byte block.
+                key = new HMACSHA1(value).Key;
             }
         }
 
