@@ -34,8 +34,8 @@ namespace Twaddle.UI
         }
 
         /// <summary>
-        /// The finalizer runs the same release steps as Dispose, so an abandoned reader still lets
-        /// go of its command and connection.
+        /// The finalizer releases nothing: the reader, command and connection it holds may already
+        /// be finalized, so an abandoned reader leaves them to their own clean-up.
         /// </summary>
         ~DatabaseReader()
         {
@@ -92,7 +92,7 @@ namespace Twaddle.UI
 
         public void Dispose()
         {
-          Dispose(false);
+          Dispose(true);
           // Suppressing finalization stops the finalizer from running the same disposals a second
           // time.
           GC.SuppressFinalize(this);
@@ -226,16 +226,19 @@ namespace Twaddle.UI
         }
 
         /// <summary>
-        /// The steps run in the same order whether this is called from Dispose or from the
-        /// finalizer: reader first, then the command and connection as their flags allow.
+        /// Called from Dispose, the reader goes first, then the command and connection as their
+        /// flags allow; called from the finalizer, nothing is touched.
         /// </summary>
         void Dispose(bool disposing)
         {
-          fReader.Dispose();
-          if(fDisposeCommand)
-            fCommand.Dispose();
-          if(fCanCloseConnection)
-            fConnection.Dispose();
+          if(disposing)
+          {
+            fReader.Dispose();
+            if(fDisposeCommand)
+              fCommand.Dispose();
+            if(fCanCloseConnection)
+              fConnection.Dispose();
+          }
         }
     }
 }
