@@ -5,7 +5,11 @@ using Twaddle.Interface.Twitter;
 
 namespace Twaddle.UI.Events
 {
-  internal class SyncRaiser : IEventRaiser
+  /// <summary>
+  /// Raises each event at once on the caller's thread, on its own events: like ASyncRaiser, it is
+  /// its own event source.
+  /// </summary>
+  internal class SyncRaiser : IEventRaiser, IEventSource
   {
     public SyncRaiser(IEventSource aggregator) { }
 
