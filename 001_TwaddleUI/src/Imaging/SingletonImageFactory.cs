@@ -139,14 +139,18 @@ namespace Twaddle.UI.Imaging
 		/// </summary>
 		private void AvatarsUpdated(IPlugin source)
 		{
-			fImage.Clear();
-			fTransparentImage.Clear();
-			fIcon.Clear();
+			lock(fImage)
+				fImage.Clear();
+			lock(fTransparentImage)
+				fTransparentImage.Clear();
+			lock(fIcon)
+				fIcon.Clear();
 		}
 
 		/// <summary>
 		/// On hibernate, each cached image is disposed and then removed, so nothing holds a
-		/// disposed object. The next request reloads it.
+		/// disposed object. The next request reloads it. A missing file was cached as null, which
+		/// has nothing to dispose.
 		/// </summary>
 		private void MobileDevice_Hibernate(object sender, EventArgs e)
 		{
@@ -154,7 +158,8 @@ namespace Twaddle.UI.Imaging
 			{
 				foreach(Image i in fImage.Values)
 				{
-					i.Dispose();
+					if (i != null)
+						i.Dispose();
 				}
 				fImage.Clear();
 			}
@@ -163,7 +168,8 @@ namespace Twaddle.UI.Imaging
 			{
 				foreach(IDisposableImage i in fTransparentImage.Values)
 				{
-					i.Dispose();
+					if (i != null)
+						i.Dispose();
 				}
 				fTransparentImage.Clear();
 			}
@@ -172,7 +178,8 @@ namespace Twaddle.UI.Imaging
 			{
 				foreach(Icon i in fIcon.Values)
 				{
-					i.Dispose();
+					if (i != null)
+						i.Dispose();
 				}
 				fIcon.Clear();
 			}
