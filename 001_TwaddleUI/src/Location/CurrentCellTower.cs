@@ -24,9 +24,21 @@ namespace Twaddle.UI.Location
 		[DllImport("ril.dll")]
 		private static extern IntPtr RIL_Deinitialize(IntPtr hRil);
 
+		/// <summary>
+		/// RIL_RESULT_OK: the reply carries the requested data.
+		/// </summary>
+		private const uint kResultOk = 0x00000001;
+
+		/// <summary>
+		/// How long the constructor waits for the radio's reply, in milliseconds.
+		/// </summary>
+		private const int kReplyTimeout = 10000;
+
 		public static IntPtr hRil;
 		private CellTower fLocation;
 		private AutoResetEvent fWaitHandle;
+		// Held for as long as the radio may call back, so the collector keeps the delegate.
+		private RILRESULTCALLBACK fCallback;
 
 		public CurrentCellTower()
 		{
@@ -37,22 +49,27 @@ namespace Twaddle.UI.Location
 
 			// Only the result callback is passed; a non-zero return means initialisation failed
 			// and Information keeps empty tower values.
-			hr = RIL_Initialize(1, new RILRESULTCALLBACK(CellDataCallback), null, 0, 0, out hril);
+			fCallback = new RILRESULTCALLBACK(CellDataCallback);
+			hr = RIL_Initialize(1, fCallback, null, 0, 0, out hril);
 			if (hr != IntPtr.Zero)
 			{
 				return;
 			}
 
 			// The request is answered asynchronously through CellDataCallback, which fills
-			// fTowerDetails.
+			// fTowerDetails. A negative result is an error code: no reply will come.
 			hr = RIL_GetCellTowerInfo(hril);
 
-			// Blocks with no timeout; if the callback never fires, the constructor never returns.
-			fWaitHandle.WaitOne();  // wait for the RIL callback to fire and unblock us
+			// Without a reply in time, or on an error, Information keeps empty tower values.
+			bool replied = ((int)hr.ToInt64() >= 0) && fWaitHandle.WaitOne(kReplyTimeout, false);
 
-			// Deinitialise only after the callback has fired, since the handle must stay open
-			// until the data arrives.
+			// Deinitialise only after the callback has fired or the wait has ended, since the
+			// handle must stay open until the data arrives.
 			RIL_Deinitialize(hril);
+			if (!replied || (fTowerDetails == null))
+			{
+				return;
+			}
 
 			// set the location info
 
@@ -89,10 +106,13 @@ namespace Twaddle.UI.Location
 		public void CellDataCallback(uint dwCode, IntPtr hrCmdID, IntPtr lpData, uint cbData, uint dwParam)
 		{
 			// A fresh object every time, because PtrToStructure needs a class instance to copy
-			// into.
-			fTowerDetails = new RILCELLTOWERINFO();
+			// into. An error reply carries no tower data, and leaves fTowerDetails null.
+			if ((dwCode == kResultOk) && (lpData != IntPtr.Zero) && (cbData >= Marshal.SizeOf(typeof(RILCELLTOWERINFO))))
+			{
+				fTowerDetails = new RILCELLTOWERINFO();
 
-			Marshal.PtrToStructure(lpData, fTowerDetails);
+				Marshal.PtrToStructure(lpData, fTowerDetails);
+			}
 
 			// Must come last so the constructor only reads fTowerDetails once it is fully filled.
 			fWaitHandle.Set();
