@@ -230,7 +230,8 @@ namespace Twaddle.UI
 		/// <summary>
 		/// Brings the stored schema up to kSchemaVersion one step at a time. Each upgrader at key n
 		/// writes n + 1 as the stored version inside its own transaction. If an upgrade is
-		/// interrupted, the next start resumes from the last committed step.
+		/// interrupted, the next start resumes from the last committed step; a statement that fails
+		/// in a step rolls the step back and stops Init with its exception.
 		/// </summary>
 		public static void Init()
 		{
@@ -345,9 +346,11 @@ namespace Twaddle.UI
 		}
 
 		/// <summary>
-		/// Returns the affected row count, or -1 when the statement failed. Failures are traced and
-		/// swallowed, never rethrown. If canCloseCon is false, the connection stays open for the
-		/// caller's following statements, which is how the upgrade transactions span several calls.
+		/// Returns the affected row count, or -1 when the statement failed. Failures are traced; on
+		/// a connection of its own they are swallowed. If canCloseCon is false, the connection stays
+		/// open for the caller's following statements, which is how the upgrade transactions span
+		/// several calls; a failure there is rethrown, so the caller's statements stop before its
+		/// COMMIT and its transaction rolls back when it disposes the connection.
 		/// </summary>
 		public static int ExecuteNonQuery(IDbConnection con, bool canCloseCon, string query, params IDbDataParameter[] parameters)
 		{
@@ -402,7 +405,8 @@ namespace Twaddle.UI
 						OpenNETCF.Diagnostics.Trace2.WriteLine(string.Format("Database::ExecuteNonQuery caused an exception: {0} when executing \"{1}\"", ex.Message, query));
 
 						// Only Locked is worth retrying, because another statement may release it.
-						// Every other error ends the loop with -1.
+						// Every other error ends the loop with -1, or reaches a caller that keeps
+						// the connection.
 						if (ex.ResultCode == SQLiteErrorCode.Locked && i < 3)
 						{
 							retry = true;
@@ -412,6 +416,8 @@ namespace Twaddle.UI
 						{
 							retry = false;
 							v = -1;
+							if (!canCloseCon)
+								throw;
 						}
 					}
 				}
@@ -553,9 +559,9 @@ namespace Twaddle.UI
 		}
 
 		/// <summary>
-		/// The using block disposes con on every path, even when canCloseCon is false. The caller's
-		/// connection cannot be reused after this call. On a SQLiteException the result is
-		/// default(T), such as 0 or null.
+		/// The using block disposes con on every path when canCloseCon is true; a caller's
+		/// connection (canCloseCon false) stays usable after this call. On a SQLiteException the
+		/// result is default(T), such as 0 or null.
 		/// </summary>
 		public static T ExecuteScalar<T>(IDbConnection con, bool canCloseCon, string query, params IDbDataParameter[] parameters)
 		{
@@ -564,7 +570,7 @@ namespace Twaddle.UI
 			{
 				try
 				{
-					using (var conn = con)
+					using (var conn = canCloseCon ? con : null)
 					{
 						if (con.State != ConnectionState.Open)
 						{
@@ -615,8 +621,10 @@ namespace Twaddle.UI
 
 		/// <summary>
 		/// Returns 0 when the setting row or the AppSettings table is missing, because ExecuteQuery
-		/// then yields null or an empty reader. Init relies on that 0 to choose InitialSetup. If
-		/// several rows match, the last one read wins.
+		/// then yields null or an empty reader. Init relies on that 0 to choose InitialSetup. A query
+		/// that fails on an existing file (locked, say) reads 0 too; InitialSetup's first create then
+		/// fails there and stops Init before its version row is committed. If several rows match,
+		/// the last one read wins.
 		/// </summary>
 		static int GetSchemaVersion()
 		{

@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
 using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Twaddle.Common.UI;
 using Twaddle.Interface;
@@ -49,6 +52,66 @@ namespace Twaddle.Tests.Program
 			Assert.True(File.Exists(fProgram.DatabaseFile));
 			Assert.True(fProgram.FirstRun);
 			Assert.Equal(0L, fProgram.StoredStatuses);
+		}
+
+		private static string SchemaVersion(int set)
+		{
+			Database.ExecuteNonQuery("update AppSettings set Value = @Value where Name = 'SchemaVersion'", new Database.QueryParameter("@Value", set, DbType.Int32));
+			return Database.ExecuteScalar<string>("select group_concat(Value) from AppSettings where Name = 'SchemaVersion'");
+		}
+
+		/// <summary>
+		/// A stored version behind the tables makes step 14's copy fail: the step is rolled back with
+		/// the statuses it would have dropped, and the start stops there. A caller's connection stays
+		/// open after a query on it.
+		/// </summary>
+		[Fact]
+		public void AFailedUpgradeStepIsRolledBackAndStopsTheStart()
+		{
+			Database.ExecuteNonQuery("insert into Status (Id) values (-15)");
+			try
+			{
+				Assert.Equal("14", SchemaVersion(14));
+				Assert.ThrowsAny<DbException>(() => Database.Init());
+				Assert.Equal("14", SchemaVersion(14));
+				Assert.Equal(1L, Database.ExecuteScalar<long>("select count(*) from Status where Id = -15"));
+			}
+			finally
+			{
+				SchemaVersion(17);
+				Database.ExecuteNonQuery("delete from Status where Id = -15");
+			}
+
+			using (IDbConnection con = Database.Connection())
+			{
+				Assert.Equal(1L, Database.ExecuteScalar<long>(con, false, "select count(*) from AppSettings where Name = 'SchemaVersion'"));
+				Assert.Equal("17", Database.ExecuteScalar<string>(con, false, "select Value from AppSettings where Name = 'SchemaVersion'"));
+			}
+		}
+
+		/// <summary>
+		/// While another connection holds the database, the version cannot be read: the start stops
+		/// instead of setting the file up again or retrying, and the file keeps its one version row.
+		/// </summary>
+		[Fact]
+		public void InitOnALockedDatabaseStopsAndLeavesItAsItWas()
+		{
+			Task init;
+			using (IDbConnection other = Database.Connection())
+			{
+				Database.ExecuteNonQuery(other, false, "BEGIN EXCLUSIVE TRANSACTION");
+				try
+				{
+					init = Task.Run(new Action(Database.Init));
+					Assert.True(((IAsyncResult)init).AsyncWaitHandle.WaitOne(30000), "Init is still retrying");
+				}
+				finally
+				{
+					Database.ExecuteNonQuery(other, false, "ROLLBACK");
+				}
+			}
+			Assert.True(init.IsFaulted);
+			Assert.Equal("17", SchemaVersion(17));
 		}
 
 		[Fact]
