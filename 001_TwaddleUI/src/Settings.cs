@@ -339,10 +339,17 @@ namespace Twaddle.UI
 			// The wait gives the input panel time to report its final Enabled and Bounds values.
 			Thread.Sleep(200);
 
+			// The form may have been closed during the wait, disposing the input panel in
+			// OnClosing; then there is nothing left to resize, nor a window to invoke on.
+			if (this.IsDisposed || !this.IsHandleCreated)
+				return;
+
 			// This runs on a pool thread, so the control change must go through Invoke; the pool
 			// thread blocks until it finishes.
 			this.Invoke(new AnonymousDelegate(()=>
 				{
+					if (!this.Visible)
+						return;
 					if (SIP.Enabled)
 						pnlContainer.Size = new System.Drawing.Size(this.ClientSize.Width, this.ClientSize.Height - SIP.Bounds.Height);
 					else

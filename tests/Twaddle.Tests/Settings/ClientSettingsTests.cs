@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using Twaddle.Common.UI;
 using Twaddle.Tests.Support;
@@ -116,6 +117,22 @@ namespace Twaddle.Tests.Configuration
 			Assert.Equal(statuses, AppSettings.Get<int>("StatusesToDisplay", 20));
 			Assert.True(AppSettings.Get<bool>("ShowExitMenuItem", true));
 			Assert.Equal(stored, Stored("StatusesToDisplay"));
+		}
+
+		/// <summary>
+		/// A resize lays the panel out from a pool thread 200 ms later; by then the form may be gone.
+		/// </summary>
+		[Fact]
+		public void AResizeLaidOutAfterTheFormIsCancelledLeavesTheFormAlone()
+		{
+			UI.Settings form = null;
+			Plugins.OnUIThread(() =>
+			{
+				form = new UI.Settings(false);
+				form.Show();
+				Click(form, "Cancel");
+			});
+			typeof(UI.Settings).GetMethod("bm", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null });
 		}
 
 		/// <summary>
