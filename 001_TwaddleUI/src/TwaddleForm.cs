@@ -216,6 +216,9 @@ namespace Twaddle.UI
          {
             case Keys.Up:
             case Keys.Down:
+               // With no view selected yet (none enabled) there is no view to hand the key to.
+               if (this.fCurrentTwaddleControl == null)
+                  break;
                // Hack to have the form send the keypress to the browser
                // When selecting a browser control in the iconbar
                this.fCurrentTwaddleControl.UserControl.Focus();
