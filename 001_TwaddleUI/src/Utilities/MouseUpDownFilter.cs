@@ -83,9 +83,9 @@ namespace Twaddle.UI.Utilities
                         }
                     }
 
-                    // Returning true consumes the message, so the watched control itself never
-                    // sees this button press or release.
-                    return true;
+                    // The message passes on, so the watched control itself still handles this
+                    // button press or release.
+                    return false;
                 }
             }
 

@@ -91,6 +91,36 @@ namespace Twaddle.Tests.Posting
 			}
 		}
 
+		/// <summary>
+		/// The program's message filter reports a tap on the compose box's text, and the text box
+		/// still gets the tap to place the caret.
+		/// </summary>
+		[Fact]
+		public void TapOnTheComposeTextIsReportedAndStillReachesTheTextBox()
+		{
+			List<object> tapped = new List<object>();
+			bool consumed = true;
+			MouseEventHandler listener = (sender, e) => tapped.Add(sender);
+			MouseUpDownFilter.Instance.MouseDown += listener;
+			try
+			{
+				Compose.Post(() => fProgram.Resolver.Resolve<IPostForm>().Show(), fQueue, box =>
+				{
+					Control text = box.Controls["txtContent"];
+					System.Windows.Forms.Message down = System.Windows.Forms.Message.Create(text.Handle, 0x0201, IntPtr.Zero, (IntPtr)0x00050005);
+					consumed = MouseUpDownFilter.Instance.PreFilterMessage(ref down);
+					tapped.Add(text);
+					box.Content = "Tapped " + Guid.NewGuid();
+				});
+			}
+			finally
+			{
+				MouseUpDownFilter.Instance.MouseDown -= listener;
+			}
+			Assert.False(consumed);
+			Assert.Same(tapped[1], tapped[0]);
+		}
+
 		[Fact]
 		public void ReplyAndReplyAllPrefillTheMentionsCountDownTheCharactersLeftAndSendInReplyToTheStatus()
 		{
