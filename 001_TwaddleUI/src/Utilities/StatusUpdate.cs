@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Twaddle.Interface;
 using Twaddle.Interface.Twitter;
 using Twaddle.Common.Twitter;
@@ -35,11 +36,12 @@ namespace Twaddle.UI.Utilities
 				fRequestContent.AddParameter("in_reply_to_status_id", replyToStatusId.ToString());
 			}
 
-			// Both coordinates must be present; one alone adds no location parameters at all.
+			// Both coordinates must be present; one alone adds no location parameters at all. They
+			// go in the service's own number form (a point), whatever the device's culture.
 			if (longitude != null && latitude != null)
 			{
-				fRequestContent.AddParameter("lat", latitude.Value.ToString());
-				fRequestContent.AddParameter("long", longitude.Value.ToString());
+				fRequestContent.AddParameter("lat", latitude.Value.ToString(CultureInfo.InvariantCulture));
+				fRequestContent.AddParameter("long", longitude.Value.ToString(CultureInfo.InvariantCulture));
 				fRequestContent.AddParameter("display_coordinates", showCoordinates.ToString());
 			}
 

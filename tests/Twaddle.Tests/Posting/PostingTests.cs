@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Threading;
@@ -10,6 +11,7 @@ using Twaddle.Interface;
 using Twaddle.Interface.Twitter;
 using Twaddle.Tests.Support;
 using Twaddle.UI.Controls;
+using Twaddle.UI.Controls.Settings;
 using Twaddle.UI.Utilities;
 using Xunit;
 
@@ -119,6 +121,28 @@ namespace Twaddle.Tests.Posting
 			}
 			Assert.False(consumed);
 			Assert.Same(tapped[1], tapped[0]);
+		}
+
+		/// <summary>
+		/// Coordinates go to the service with a point, also on a device whose culture writes a comma.
+		/// </summary>
+		[Fact]
+		public void CoordinatesOfAStatusAreSentWithAPointUnderACommaCulture()
+		{
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				TokenDetails token;
+				new XAuthCommand("alice", "wonderland").Perform(out token);
+				IStatus status;
+				new StatusUpdate(fProgram.Resolver, token.Token, token.Secret, "Here " + Guid.NewGuid(), null, 52.5f, 13.25f, true).Perform(out status);
+				Assert.Contains("<geo>52.5 13.25</geo>", fProgram.RequestAs("alice", "wonderland", HTTPVerb.GET, kTwitter + "statuses/show/" + status.Id + ".xml"));
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]
