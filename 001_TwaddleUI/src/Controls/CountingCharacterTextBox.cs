@@ -74,6 +74,7 @@ namespace Twaddle.UI.Controls
         public CountingCharacterTextBox(int maxChars)
             : base()
         {
+            fMaxChars = maxChars;
             fCountColour = this.ForeColor;
             fCountFont = this.Font;
             fDisplayMode = DisplayMode.CharactersOfTotal;
@@ -159,12 +160,11 @@ namespace Twaddle.UI.Controls
 
 
         /// <summary>
-        /// Class is disposing.  Let's clean up
+        /// Class is disposing.  Let's clean up. The count font is the control's own Font or one
+        /// the caller set, so it is left to its owner.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            fCountFont.Dispose();
-            
             base.Dispose (disposing);
         }
 
