@@ -99,7 +99,7 @@ namespace Twaddle.UI.Controls.Settings
 
         /// <summary>
         /// A rejected login and an exception both leave the same state: inputs re-enabled and the
-        /// token unchanged.
+        /// token unchanged, so Clear is enabled again while a stored token exists.
         /// </summary>
         private void XAuthFail(ICommand<TokenDetails> command, IAppSettings settings)
         {
@@ -109,6 +109,7 @@ namespace Twaddle.UI.Controls.Settings
                 btnSubmit.Enabled = true;
                 txtUsername.Enabled = true;
                 txtPassword.Enabled = true;
+                btnClear.Enabled = !string.IsNullOrEmpty(settings.Get<string>("AuthToken", string.Empty));
                 Cursor.Current = Cursors.Default;
                 Cursor.Hide();
             }));
@@ -122,6 +123,7 @@ namespace Twaddle.UI.Controls.Settings
                 btnSubmit.Enabled = true;
                 txtUsername.Enabled = true;
                 txtPassword.Enabled = true;
+                btnClear.Enabled = !string.IsNullOrEmpty(settings.Get<string>("AuthToken", string.Empty));
                 Cursor.Current = Cursors.Default;
                 Cursor.Hide();
             }));
