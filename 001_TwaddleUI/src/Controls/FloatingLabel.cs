@@ -107,9 +107,9 @@ namespace Twaddle.UI.Controls
                 fRoundEdge.Add(new Point(Width - kEdgeRounding, 0));
                 fRoundEdge.Add(new Point(kEdgeRounding, 0));
 
-                // Repaints the parent's area only when the label's old width was smaller than its
-                // current width.
-                if (screenRectangle.Width < ClientRectangle.Width)
+                // Repaints the parent's area only when the label's old width was larger than its
+                // current width, since the smaller label no longer covers all of it.
+                if (screenRectangle.Width > ClientRectangle.Width)
                 {
                     Parent.Invalidate(Parent.RectangleToClient(screenRectangle));
                 }
