@@ -67,7 +67,7 @@ namespace Twaddle.UI.Controls.Settings
 
 				string target = destination;
 
-				// The size counts the destination, the parameters and one separator, but not the
+				// The size counts the destination, the parameters and one separator, and the
 				// quotes added below. A 10-character path with no parameters gives 11.
 				int size = destination.Length + parameters.Length + 1;
 
@@ -76,6 +76,7 @@ namespace Twaddle.UI.Controls.Settings
 					// The path is quoted when it contains a space so the target is not split
 					// there.
 					target = string.Format("\"{0}\"", target);
+					size += 2;
 				}
 
 				if (parameters != null && parameters.Length > 0)
