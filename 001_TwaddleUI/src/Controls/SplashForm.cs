@@ -81,8 +81,8 @@ namespace Twaddle.UI.Controls
 			}
 
 			fFrame++;
-			// The frame wraps to 0 on reaching 9, so frames 0 to 8 are drawn.
-			if (fFrame == fFrameCount - 1)
+			// The frame wraps to 0 past the last one, so frames 0 to 9 are drawn.
+			if (fFrame == fFrameCount)
 				fFrame = 0;
 
 			fRedrawing = false;
