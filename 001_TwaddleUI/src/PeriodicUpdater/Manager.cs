@@ -38,8 +38,8 @@ namespace Twaddle.UI.PeriodicUpdater
             fUpdate.Enabled = false;
             fUpdate.Tick -= new EventHandler(fUpdate_Tick);
 
-            // fIsTicking is cleared only after a whole tick, so this spins until the last batch
-            // has run and been rescheduled.
+            // fIsTicking is cleared only when a tick ends, thrown or not, so this spins until the
+            // last batch has run and been rescheduled.
             while (fIsTicking)
             {
                 Thread.Sleep(200);
@@ -142,46 +142,53 @@ namespace Twaddle.UI.PeriodicUpdater
         private static void fUpdate_Tick(object state, EventArgs args)
         {
             fIsTicking = true;
-            ILogger logger = MiniDI.Container.Resolver.Resolve<ILogger>();
-            using (Common.Power.UnattendedMode unattendedMode = new Common.Power.UnattendedMode())
+            try
             {
-                using (Common.Power.DevicePowerRequirement disk = new Common.Power.DevicePowerRequirement("IPD0:", Common.Power.DevicePowerRequirement.PowerLevel.FullPower, true))
+                ILogger logger = MiniDI.Container.Resolver.Resolve<ILogger>();
+                using (Common.Power.UnattendedMode unattendedMode = new Common.Power.UnattendedMode())
                 {
-                    using (Common.Power.DevicePowerRequirement tcp = new Common.Power.DevicePowerRequirement("TCP0:", Common.Power.DevicePowerRequirement.PowerLevel.FullPower, true))
+                    using (Common.Power.DevicePowerRequirement disk = new Common.Power.DevicePowerRequirement("IPD0:", Common.Power.DevicePowerRequirement.PowerLevel.FullPower, true))
                     {
-                        List<AsyncTask> toFire;
-                        lock (fTasks)
+                        using (Common.Power.DevicePowerRequirement tcp = new Common.Power.DevicePowerRequirement("TCP0:", Common.Power.DevicePowerRequirement.PowerLevel.FullPower, true))
                         {
-                            // Due tasks are copied under the lock and run outside it, so the
-                            // settings callback isn't blocked for the whole run.
-                            toFire = fTasks.FindAll(new AsyncTaskReadyFinder().Match);
-                            if (toFire.Count == 0 && fTasks.Count > 0)
+                            List<AsyncTask> toFire;
+                            lock (fTasks)
                             {
-                                logger.WriteMessage("Fired but no matching tasks - Next task at {0}", fTasks[0].NextUpdate.ToString("yyyy-MM-dd HH:mm:ss"));
+                                // Due tasks are copied under the lock and run outside it, so the
+                                // settings callback isn't blocked for the whole run.
+                                toFire = fTasks.FindAll(new AsyncTaskReadyFinder().Match);
+                                if (toFire.Count == 0 && fTasks.Count > 0)
+                                {
+                                    logger.WriteMessage("Fired but no matching tasks - Next task at {0}", fTasks[0].NextUpdate.ToString("yyyy-MM-dd HH:mm:ss"));
+                                }
                             }
-                        }
-                        // All due tasks start before any is awaited, so they run at the same time.
-                        // Rescheduling waits until all of them are done.
-                        foreach (AsyncTask task in toFire)
-                        {
-                            task.Perform();
-                        }
+                            // All due tasks start before any is awaited, so they run at the same time.
+                            // Rescheduling waits until all of them are done.
+                            foreach (AsyncTask task in toFire)
+                            {
+                                task.Perform();
+                            }
 
-                        foreach (AsyncTask task in toFire)
-                        {
-                            task.Wait();
-                        }
+                            foreach (AsyncTask task in toFire)
+                            {
+                                task.Wait();
+                            }
 
-                        foreach (AsyncTask task in toFire)
-                        {
-                            task.Reschedule();
-                        }
+                            foreach (AsyncTask task in toFire)
+                            {
+                                task.Reschedule();
+                            }
 
-                        ScheduleUpdate();
+                            ScheduleUpdate();
+                        }
                     }
                 }
             }
-            fIsTicking = false;
+            finally
+            {
+                // Cleared on every path, so Finish does not wait forever after a tick that threw.
+                fIsTicking = false;
+            }
         }
 
         private static bool fIsTicking;
