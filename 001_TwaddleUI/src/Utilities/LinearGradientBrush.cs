@@ -27,7 +27,10 @@ namespace Twaddle.UI.Utilities
 				bBackground.SetPixel(0, i, System.Drawing.Color.FromArgb(r, g, b));
 			}
 
-			return new TextureBrush(bBackground);
+			// The brush keeps its own copy of the image, so the bitmap is released here.
+			TextureBrush brush = new TextureBrush(bBackground);
+			bBackground.Dispose();
+			return brush;
 		}
 	}
 }
