@@ -93,8 +93,7 @@ namespace Twaddle.UI
         public void Dispose()
         {
           Dispose(true);
-          // Suppressing finalization stops the finalizer from running the same disposals a second
-          // time.
+          // Suppressing finalization spares the finalizer, which releases nothing, a needless run.
           GC.SuppressFinalize(this);
         }
 
@@ -231,14 +230,13 @@ namespace Twaddle.UI
         /// </summary>
         void Dispose(bool disposing)
         {
-          if(disposing)
-          {
-            fReader.Dispose();
-            if(fDisposeCommand)
-              fCommand.Dispose();
-            if(fCanCloseConnection)
-              fConnection.Dispose();
-          }
+          if(!disposing)
+            return;
+          fReader.Dispose();
+          if(fDisposeCommand)
+            fCommand.Dispose();
+          if(fCanCloseConnection)
+            fConnection.Dispose();
         }
     }
 }

@@ -144,45 +144,45 @@ namespace Twaddle.UI.PeriodicUpdater
             fIsTicking = true;
             try
             {
-                ILogger logger = MiniDI.Container.Resolver.Resolve<ILogger>();
-                using (Common.Power.UnattendedMode unattendedMode = new Common.Power.UnattendedMode())
+            ILogger logger = MiniDI.Container.Resolver.Resolve<ILogger>();
+            using (Common.Power.UnattendedMode unattendedMode = new Common.Power.UnattendedMode())
+            {
+                using (Common.Power.DevicePowerRequirement disk = new Common.Power.DevicePowerRequirement("IPD0:", Common.Power.DevicePowerRequirement.PowerLevel.FullPower, true))
                 {
-                    using (Common.Power.DevicePowerRequirement disk = new Common.Power.DevicePowerRequirement("IPD0:", Common.Power.DevicePowerRequirement.PowerLevel.FullPower, true))
+                    using (Common.Power.DevicePowerRequirement tcp = new Common.Power.DevicePowerRequirement("TCP0:", Common.Power.DevicePowerRequirement.PowerLevel.FullPower, true))
                     {
-                        using (Common.Power.DevicePowerRequirement tcp = new Common.Power.DevicePowerRequirement("TCP0:", Common.Power.DevicePowerRequirement.PowerLevel.FullPower, true))
+                        List<AsyncTask> toFire;
+                        lock (fTasks)
                         {
-                            List<AsyncTask> toFire;
-                            lock (fTasks)
+                            // Due tasks are copied under the lock and run outside it, so the
+                            // settings callback isn't blocked for the whole run.
+                            toFire = fTasks.FindAll(new AsyncTaskReadyFinder().Match);
+                            if (toFire.Count == 0 && fTasks.Count > 0)
                             {
-                                // Due tasks are copied under the lock and run outside it, so the
-                                // settings callback isn't blocked for the whole run.
-                                toFire = fTasks.FindAll(new AsyncTaskReadyFinder().Match);
-                                if (toFire.Count == 0 && fTasks.Count > 0)
-                                {
-                                    logger.WriteMessage("Fired but no matching tasks - Next task at {0}", fTasks[0].NextUpdate.ToString("yyyy-MM-dd HH:mm:ss"));
-                                }
+                                logger.WriteMessage("Fired but no matching tasks - Next task at {0}", fTasks[0].NextUpdate.ToString("yyyy-MM-dd HH:mm:ss"));
                             }
-                            // All due tasks start before any is awaited, so they run at the same time.
-                            // Rescheduling waits until all of them are done.
-                            foreach (AsyncTask task in toFire)
-                            {
-                                task.Perform();
-                            }
-
-                            foreach (AsyncTask task in toFire)
-                            {
-                                task.Wait();
-                            }
-
-                            foreach (AsyncTask task in toFire)
-                            {
-                                task.Reschedule();
-                            }
-
-                            ScheduleUpdate();
                         }
+                        // All due tasks start before any is awaited, so they run at the same time.
+                        // Rescheduling waits until all of them are done.
+                        foreach (AsyncTask task in toFire)
+                        {
+                            task.Perform();
+                        }
+
+                        foreach (AsyncTask task in toFire)
+                        {
+                            task.Wait();
+                        }
+
+                        foreach (AsyncTask task in toFire)
+                        {
+                            task.Reschedule();
+                        }
+
+                        ScheduleUpdate();
                     }
                 }
+            }
             }
             finally
             {
