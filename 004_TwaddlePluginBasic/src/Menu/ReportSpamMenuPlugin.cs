@@ -145,23 +145,23 @@ namespace Twaddle.Plugin.Basic.Menu
             IUser user = menu.TypedTag<IUser>(kTagUser);
             using (IMessageBox msgBox = fResolver.Resolve<IMessageBox>())
             {
-                IMessageBoxButton btn1 = new StringButton(
+                IMessageBoxButton yesButton = new StringButton(
                     "Yes",
                     new Font(FontFamily.GenericSerif, 10, FontStyle.Bold),
                     "Yes");
-                IMessageBoxButton btn2 = new StringButton(
+                IMessageBoxButton noButton = new StringButton(
                     "No",
                     new Font(FontFamily.GenericSerif, 10, FontStyle.Regular),
                     "No");
 
-                string btn = msgBox.Show(
+                string result = msgBox.Show(
                     String.Format("Report Spam", user.ScreenName),
                     String.Format("Are you sure you wish to block and report {0} for spam?", user.ScreenName),
-                    new IMessageBoxButton[] { btn1, btn2 });
+                    new IMessageBoxButton[] { yesButton, noButton });
 
                 // Buttons are matched by their Id, so this test and the Id given to the Yes button
                 // must stay in step.
-                if (btn == btn1.Id)
+                if (result == yesButton.Id)
                 {
                     // The report runs through the command queue rather than here, so the click
                     // returns without waiting for the network.
