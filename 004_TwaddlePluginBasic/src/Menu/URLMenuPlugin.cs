@@ -119,13 +119,13 @@ namespace Twaddle.Plugin.Basic.Menu
         {
             List<IMenuItemInfo> lItems = new List<IMenuItemInfo>();
             // Shared URL pattern, so what counts as a link here is defined in one place.
-            Regex kRegEx = Text.URLRegEx;
+            Regex lRegEx = Text.URLRegEx;
 
             // Checked first so that text without links gives an empty list without building a
             // match collection.
-            if (kRegEx.IsMatch(text))
+            if (lRegEx.IsMatch(text))
             {
-                MatchCollection lMatches = kRegEx.Matches(text);
+                MatchCollection lMatches = lRegEx.Matches(text);
                 // Each match, repeats included, gets its own pair of entries, so a URL that
                 // appears twice shows twice.
                 foreach (Match lMatch in lMatches)
