@@ -6,7 +6,7 @@ namespace Twaddle.Plugin.Basic.Menu.Commands
 {
     public class BlockExists : ICommand<bool>
     {
-        private const string kUrlFormat = "http://api.twitter.com/1/blocks/exists.xml";
+        private const string kUrl = "http://api.twitter.com/1/blocks/exists.xml";
 
         private IDependencyResolver fResolver;
 
@@ -46,7 +46,7 @@ namespace Twaddle.Plugin.Basic.Menu.Commands
             var oauth = fResolver.Resolve<IOAuth>();
             try
             {
-                oauth.Request(new System.Uri(kUrlFormat), HTTPVerb.GET, fToken, fSecret, null, fContent);
+                oauth.Request(new System.Uri(kUrl), HTTPVerb.GET, fToken, fSecret, null, fContent);
             }
             catch (WebException ex)
             {
