@@ -22,7 +22,7 @@ namespace Twaddle.Plugin.Basic.UserNotificationEventResponder.ImprovedNotificati
 		protected override void WndProc(ref Message m)
 		{
 			uint wParam;
-			int num;
+			int notificationId;
 
 			switch (m.Msg)
 			{
@@ -63,14 +63,14 @@ namespace Twaddle.Plugin.Basic.UserNotificationEventResponder.ImprovedNotificati
                     // id and the low byte the key, 0 being left. For example, 0x0301 is
                     // notification 3, right key.
                     wParam = ((uint)(int)m.WParam) & 0xFFFF;
-                    num = (int)(wParam >> 8);
+                    notificationId = (int)(wParam >> 8);
                     
                     byte key = (byte)(wParam & 0xFF);
-                    NotificationWithSoftKeys knotification = m_notifications[num];
+                    NotificationWithSoftKeys keyNotification = m_notifications[notificationId];
                     if (key == 0)
-						knotification.OnLeftSoftKeyClick(System.EventArgs.Empty);
+						keyNotification.OnLeftSoftKeyClick(System.EventArgs.Empty);
 					else
-						knotification.OnRightSoftKeyClick(System.EventArgs.Empty);
+						keyNotification.OnRightSoftKeyClick(System.EventArgs.Empty);
 					break;
 			}
 			// Every message, handled or not, is also passed to the base window procedure.
