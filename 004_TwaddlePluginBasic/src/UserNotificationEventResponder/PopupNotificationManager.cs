@@ -444,14 +444,12 @@ namespace Twaddle.Plugin.Basic.UserNotificationEventResponder
 
         private void RightSoftKeyClick(object sender, EventArgs e)
         {
-            ResponseSubmittedEventArgs args = new ResponseSubmittedEventArgs(PopupNotificationManager.kCommandReply);
-            this.ResponseSubmitted(this.fPopUp, args);
+            this.ResponseSubmitted(this.fPopUp, new ResponseSubmittedEventArgs(PopupNotificationManager.kCommandReply));
         }
 
         private void LeftSoftKeyClick(object sender, EventArgs e)
         {
-            ResponseSubmittedEventArgs args = new ResponseSubmittedEventArgs(PopupNotificationManager.kCommandDismiss);
-            this.ResponseSubmitted(this.fPopUp, args);
+            this.ResponseSubmitted(this.fPopUp, new ResponseSubmittedEventArgs(PopupNotificationManager.kCommandDismiss));
         }
 
 		// Helper Methods
