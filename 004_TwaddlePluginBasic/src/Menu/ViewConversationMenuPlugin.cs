@@ -43,8 +43,7 @@ namespace Twaddle.Plugin.Basic.Menu
         TaggedMenuItem conversation = new TaggedMenuItem("View Conversation...");
         conversation.SetTag(kStatus, status);
         conversation.Click += new EventHandler(ViewConversationClicked);
-        MenuItemInfo info = new MenuItemInfo(MenuCategory.Tweet, conversation);
-        result.Add(info);
+        result.Add(new MenuItemInfo(MenuCategory.Tweet, conversation));
       }
 
       return result;
