@@ -50,11 +50,11 @@ namespace Twaddle.UI.OAuth.Crypto
             // Keys longer than the 64-byte block are replaced by their 20-byte SHA-1 digest.
             if (sessKey.Length > 64)
             {
-                using (System.Security.Cryptography.SHA1 sha2 = System.Security.Cryptography.SHA1.Create())
+                using (System.Security.Cryptography.SHA1 sha1 = System.Security.Cryptography.SHA1.Create())
                 {
-                    key = sha2.ComputeHash(sessKey);
+                    key = sha1.ComputeHash(sessKey);
 
-                    sha2.Clear();
+                    sha1.Clear();
                 }
             }
             else
