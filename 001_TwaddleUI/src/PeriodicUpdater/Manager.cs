@@ -76,13 +76,13 @@ namespace Twaddle.UI.PeriodicUpdater
                         // The interval setting key doubles as the task's name, so a settings
                         // change on that key finds the task.
                         string intervalKey = Constants.Settings.Plugins.Task.IntervalKey(info);
-                        ITaskPlugin p = info.CreateInstance<ITaskPlugin>();
-                        IDependencyResolver resolver = MiniDI.Container.ResolverFor(info, p);
-                        p.Initialise(resolver);
+                        ITaskPlugin plugin = info.CreateInstance<ITaskPlugin>();
+                        IDependencyResolver resolver = MiniDI.Container.ResolverFor(info, plugin);
+                        plugin.Initialise(resolver);
                         fTasks.Add(new AsyncTask(
                             intervalKey,
-                            p.InstantiateTask(),
-                            settings.Get<int>(intervalKey, p.DefaultInterval)));
+                            plugin.InstantiateTask(),
+                            settings.Get<int>(intervalKey, plugin.DefaultInterval)));
                     }
                 }
             }

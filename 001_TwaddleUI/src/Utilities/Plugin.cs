@@ -16,15 +16,15 @@ namespace Twaddle.UI.Utilities
 
             // Creating this instance runs the plugin's constructor. A type that doesn't implement
             // IPlugin fails the cast here.
-            Interface.IPlugin p = CreateInstance<Interface.IPlugin>();
-            fId = p.Id;
-            fName = p.Name;
-            fDescription = p.Description;
-            fBattery = p.Battery;
-            fCPU = p.CPU;
-            fData = p.Data;
-            fMemory = p.Memory;
-            fStorage = p.Storage;
+            Interface.IPlugin plugin = CreateInstance<Interface.IPlugin>();
+            fId = plugin.Id;
+            fName = plugin.Name;
+            fDescription = plugin.Description;
+            fBattery = plugin.Battery;
+            fCPU = plugin.CPU;
+            fData = plugin.Data;
+            fMemory = plugin.Memory;
+            fStorage = plugin.Storage;
 
         }
 
