@@ -40,10 +40,10 @@ namespace Twaddle.UI.Utilities
                     IMenuPlugin plugin = info.CreateInstance<IMenuPlugin>();
                     // Each plugin gets its own resolver, scoped to its plugin info and instance,
                     // and is initialised before it is added to the list.
-                    IDependencyResolver injector = 
+                    IDependencyResolver resolver = 
                         Twaddle.UI.MiniDI.Container.ResolverFor(info, plugin);
 
-                    plugin.Init(injector);
+                    plugin.Init(resolver);
 
                     fPlugin.Add(plugin);
                 }
@@ -297,19 +297,19 @@ namespace Twaddle.UI.Utilities
                     new Dictionary<string, List<MenuItem>>();
 
                 List<MenuItem> listForCategory;
-                foreach (IMenuItemInfo imi in info)
+                foreach (IMenuItemInfo entry in info)
                 {
                     listForCategory = null;
 
-                    if (!category.TryGetValue(imi.Category, out listForCategory))
+                    if (!category.TryGetValue(entry.Category, out listForCategory))
                     {
                         listForCategory = new List<MenuItem>();
                     }
 
-                    listForCategory.Add(imi.MenuItem);
+                    listForCategory.Add(entry.MenuItem);
                     // Stores the list back so that a newly created list is kept; for an existing
                     // key this writes the same reference again.
-                    category[imi.Category] = listForCategory;
+                    category[entry.Category] = listForCategory;
                 }
 
                 MenuItem dash;
