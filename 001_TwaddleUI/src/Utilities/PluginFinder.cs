@@ -46,8 +46,8 @@ namespace Twaddle.UI.Utilities
 							// A load or type-reading exception is not caught here, so it ends Init
 							// with later files unscanned.
 							Assembly lib = Assembly.LoadFrom(file);
-							Type[] exps = lib.GetTypes();
-							foreach (Type t in exps)
+							Type[] assemblyTypes = lib.GetTypes();
+							foreach (Type t in assemblyTypes)
 							{
 								if (t.IsPublic && !t.IsInterface && !t.IsAbstract)
 								{
