@@ -12,9 +12,9 @@ namespace Twaddle.UI.Utilities
 			// This is rows per unit of colour change. For example, height 100 with R going 0 to
 			// 200 gives 0.5, so row 50 gets R = 100. When the channels are equal, the division
 			// yields infinity and the channel stays constant.
-			double step_redPercent = height / ((double)(bottom.R - (double)top.R));
-			double step_greenPercent = height / ((double)(bottom.G - (double)top.G));
-			double step_bluePercent = height / ((double)(bottom.B - (double)top.B));
+			double step_redPercent = height / (bottom.R - (double)top.R);
+			double step_greenPercent = height / (bottom.G - (double)top.G);
+			double step_bluePercent = height / (bottom.B - (double)top.B);
 
 			Bitmap bBackground = new Bitmap(1, height);
 			
