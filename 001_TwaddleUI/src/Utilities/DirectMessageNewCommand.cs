@@ -45,7 +45,7 @@ namespace Twaddle.UI.Utilities
 
             // No extra parameters are passed here. The text and user_id go in the request content
             // built in the constructor, signed with this account's token and secret.
-            string responseXml = oauth.Request(new Uri(kUrl), HTTPVerb.POST, fToken, fSecret, (Dictionary<string, string>)null, fRequestContent);
+            string responseXml = oauth.Request(new Uri(kUrl), HTTPVerb.POST, fToken, fSecret, null, fRequestContent);
 
             using (var deserialiser = XmlSerialiserFactory.Get<IDirectMessage>())
                 result = deserialiser.Deserialise(responseXml);
