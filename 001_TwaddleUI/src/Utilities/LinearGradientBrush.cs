@@ -12,17 +12,17 @@ namespace Twaddle.UI.Utilities
 			// This is rows per unit of colour change. For example, height 100 with R going 0 to
 			// 200 gives 0.5, so row 50 gets R = 100. When the channels are equal, the division
 			// yields infinity and the channel stays constant.
-			double step_redPercent = height / (bottom.R - (double)top.R);
-			double step_greenPercent = height / (bottom.G - (double)top.G);
-			double step_bluePercent = height / (bottom.B - (double)top.B);
+			double rowsPerRed = height / (bottom.R - (double)top.R);
+			double rowsPerGreen = height / (bottom.G - (double)top.G);
+			double rowsPerBlue = height / (bottom.B - (double)top.B);
 
 			Bitmap bBackground = new Bitmap(1, height);
 			
 			for(int i = 0; i < height; i++)
 			{
-				int r = top.R + (int)(i/step_redPercent);
-				int g = top.G + (int)(i/step_greenPercent);
-				int b = top.B + (int)(i/step_bluePercent);
+				int r = top.R + (int)(i/rowsPerRed);
+				int g = top.G + (int)(i/rowsPerGreen);
+				int b = top.B + (int)(i/rowsPerBlue);
 
 				bBackground.SetPixel(0, i, System.Drawing.Color.FromArgb(r, g, b));
 			}
