@@ -225,7 +225,7 @@ namespace Twaddle.UI
 		/// Separate from fLock. Used only through Lock and Unlock, which must be called in pairs on
 		/// the same thread, because Monitor.Exit throws if the thread does not own the lock.
 		/// </summary>
-		static object fLock2 = new object();
+		static object fCallerLock = new object();
 
 		/// <summary>
 		/// Brings the stored schema up to kSchemaVersion one step at a time. Each upgrader at key n
@@ -237,41 +237,41 @@ namespace Twaddle.UI
 		{
 			// Keys are the version a step starts from, not the version it produces. For example,
 			// key 5 (CreateMentions) moves the schema from 5 to 6.
-			Dictionary<int, Twaddle.Interface.AnonymousDelegate> fUpgrades = new Dictionary<int, Twaddle.Interface.AnonymousDelegate>();
-			fUpgrades[0] = InitialSetup;
-			fUpgrades[1] = CreateFriendsList;
-			fUpgrades[2] = CreateFriendsTimeLineStatus;
-			fUpgrades[3] = CreateCurrentUserTimeLineStatus;
-			fUpgrades[4] = CreateStatusUserWithOnConflictReplace;
-			fUpgrades[5] = CreateMentions;
-			fUpgrades[6] = CreateDirectMessages;
-			fUpgrades[7] = CreateAvatarCacheURL;
-			fUpgrades[8] = SplitNotificationSettings;
-			fUpgrades[9] = SplitRefreshSettings;
-			fUpgrades[10] = CreateNotifiedStatus;
-			fUpgrades[11] = CreateGeoVerifiedLanguageContributorsUserFields;
-			fUpgrades[12] = CreateRetweetedGeoStatusFields;
-			fUpgrades[13] = CreateRetweetsToMe;
-			fUpgrades[14] = RenameCoordinatedToCoordinates;
-			fUpgrades[15] = SplitCoordinatesIntoLongitudeAndLatitude;
-			fUpgrades[16] = CreateNotifiedMessages;
+			Dictionary<int, Twaddle.Interface.AnonymousDelegate> upgrades = new Dictionary<int, Twaddle.Interface.AnonymousDelegate>();
+			upgrades[0] = InitialSetup;
+			upgrades[1] = CreateFriendsList;
+			upgrades[2] = CreateFriendsTimeLineStatus;
+			upgrades[3] = CreateCurrentUserTimeLineStatus;
+			upgrades[4] = CreateStatusUserWithOnConflictReplace;
+			upgrades[5] = CreateMentions;
+			upgrades[6] = CreateDirectMessages;
+			upgrades[7] = CreateAvatarCacheURL;
+			upgrades[8] = SplitNotificationSettings;
+			upgrades[9] = SplitRefreshSettings;
+			upgrades[10] = CreateNotifiedStatus;
+			upgrades[11] = CreateGeoVerifiedLanguageContributorsUserFields;
+			upgrades[12] = CreateRetweetedGeoStatusFields;
+			upgrades[13] = CreateRetweetsToMe;
+			upgrades[14] = RenameCoordinatedToCoordinates;
+			upgrades[15] = SplitCoordinatesIntoLongitudeAndLatitude;
+			upgrades[16] = CreateNotifiedMessages;
 
 			// The version is read again from the database after every step instead of being
 			// incremented locally. This means progress is whatever the upgrader actually
 			// committed. A fresh file has no AppSettings table, so the query fails,
 			// GetSchemaVersion returns 0, and InitialSetup runs first.
-			for (int v = GetSchemaVersion(); v < kSchemaVersion; v = GetSchemaVersion())
+			for (int version = GetSchemaVersion(); version < kSchemaVersion; version = GetSchemaVersion())
 			{
-				Twaddle.Interface.AnonymousDelegate fUpgrader = null;
+				Twaddle.Interface.AnonymousDelegate upgrader = null;
 
-				if (fUpgrades.ContainsKey(v))
+				if (upgrades.ContainsKey(version))
 				{
-					fUpgrader = fUpgrades[v];
+					upgrader = upgrades[version];
 				}
 
-				if (fUpgrader != null)
+				if (upgrader != null)
 				{
-					fUpgrader();
+					upgrader();
 					// Any executed step marks the file for vacuuming, even when it only added a
 					// table.
 					fRequireVacuum = true;
@@ -281,12 +281,12 @@ namespace Twaddle.UI
 
 		public static void Lock()
 		{
-			System.Threading.Monitor.Enter(fLock2);
+			System.Threading.Monitor.Enter(fCallerLock);
 		}
 
 		public static void Unlock()
 		{
-			System.Threading.Monitor.Exit(fLock2);
+			System.Threading.Monitor.Exit(fCallerLock);
 		}
 
 		/// <summary>
@@ -1009,16 +1009,16 @@ namespace Twaddle.UI
 				using (var con = Database.Connection())
 				{
 					Database.ExecuteNonQuery(con, false, "BEGIN IMMEDIATE TRANSACTION");
-					string[] fNewSettings = new string[] { "RefreshFriendsTimeline" , "RefreshFriends", "RefreshMentions", "RefreshReceivedDMs", "RefreshYourPosts" };
+					string[] newSettings = new string[] { "RefreshFriendsTimeline" , "RefreshFriends", "RefreshMentions", "RefreshReceivedDMs", "RefreshYourPosts" };
 
-					foreach (var v in fNewSettings)
+					foreach (var setting in newSettings)
 					{
 						Database.ExecuteNonQuery(con, false, "insert into AppSettings ([Name], [Value], [Type]) select @NewSetting, " +
 						                         "       [Value], " +
 						                         "       [Type] from " +
 						                         "  AppSettings where " +
 						                         "  [Name] = @OldSetting",
-						                         new QueryParameter("@NewSetting", v, DbType.String),
+						                         new QueryParameter("@NewSetting", setting, DbType.String),
 						                         new QueryParameter("@OldSetting", "RefreshInterval", DbType.String));
 					}
 
