@@ -294,10 +294,10 @@ namespace Twaddle.UI
 		/// </summary>
 		public static IDbConnection Connection()
 		{
-			var v   = new SQLiteConnection(kConnection);
-			SetPragmas(v);
+			var connection   = new SQLiteConnection(kConnection);
+			SetPragmas(connection);
 
-			return v;
+			return connection;
 		}
 
 		public static Twaddle.Interface.IDatabaseFactory Factory()
@@ -312,29 +312,29 @@ namespace Twaddle.UI
 		/// </summary>
 		public static Twaddle.Interface.ITypedDbCommand PrepareCommand(IDbConnection con, string text, params IDbDataParameter[] parameters)
 		{
-			var f = new DatabaseCommand();
-			f.Connection = con;
-			f.CommandText = text;
+			var command = new DatabaseCommand();
+			command.Connection = con;
+			command.CommandText = text;
 
-			foreach (var i in parameters)
+			foreach (var parameter in parameters)
 			{
-				var d = f.CreateParameter();
-				d.DbType = i.DbType;
-				d.Direction = i.Direction;
-				d.ParameterName = i.ParameterName;
-				d.Precision = i.Precision;
-				d.Scale = i.Scale;
-				d.Size = i.Size;
-				d.SourceColumn = i.SourceColumn;
-				d.SourceVersion = i.SourceVersion;
-				d.Value = i.Value;
-				f.Parameters.Add(d);
+				var copy = command.CreateParameter();
+				copy.DbType = parameter.DbType;
+				copy.Direction = parameter.Direction;
+				copy.ParameterName = parameter.ParameterName;
+				copy.Precision = parameter.Precision;
+				copy.Scale = parameter.Scale;
+				copy.Size = parameter.Size;
+				copy.SourceColumn = parameter.SourceColumn;
+				copy.SourceVersion = parameter.SourceVersion;
+				copy.Value = parameter.Value;
+				command.Parameters.Add(copy);
 			}
 
 			// Prepared once so that repeated executions with new parameter values reuse the
 			// compiled statement.
-			f.Prepare();
-			return f;
+			command.Prepare();
+			return command;
 		}
 
 		/// <summary>
@@ -354,14 +354,14 @@ namespace Twaddle.UI
 		/// </summary>
 		public static int ExecuteNonQuery(IDbConnection con, bool canCloseCon, string query, params IDbDataParameter[] parameters)
 		{
-			int v = -1;
+			int result = -1;
 
 			lock (fLock)
 			{
 				// Counts retries after a Locked error. At most 3 retries follow the first attempt,
 				// so a statement runs at most 4 times. Each attempt can already wait up to the
 				// connection's Default Timeout of 5 seconds before failing.
-				int i = 0;
+				int retries = 0;
 				bool retry = true;
 
 				while (retry)
@@ -374,29 +374,29 @@ namespace Twaddle.UI
 							SetPragmas(con);
 						}
 
-						using (var d = con.CreateCommand())
+						using (var command = con.CreateCommand())
 						{
-							d.CommandText = query;
+							command.CommandText = query;
 
 							// The loop variable's declared type forces a cast. Any parameter that
 							// is not a QueryParameter throws InvalidCastException, which the
 							// SQLiteException handler does not catch.
-							foreach (QueryParameter q in parameters)
+							foreach (QueryParameter parameter in parameters)
 							{
-								var o = d.CreateParameter();
-								o.DbType = q.DbType;
-								o.Direction = q.Direction;
-								o.ParameterName = q.ParameterName;
-								o.Precision = q.Precision;
-								o.Scale = q.Scale;
-								o.Size = q.Size;
-								o.SourceColumn = q.SourceColumn;
-								o.SourceVersion = q.SourceVersion;
-								o.Value = q.Value;
-								d.Parameters.Add(o);
+								var copy = command.CreateParameter();
+								copy.DbType = parameter.DbType;
+								copy.Direction = parameter.Direction;
+								copy.ParameterName = parameter.ParameterName;
+								copy.Precision = parameter.Precision;
+								copy.Scale = parameter.Scale;
+								copy.Size = parameter.Size;
+								copy.SourceColumn = parameter.SourceColumn;
+								copy.SourceVersion = parameter.SourceVersion;
+								copy.Value = parameter.Value;
+								command.Parameters.Add(copy);
 							}
 
-							v = d.ExecuteNonQuery();
+							result = command.ExecuteNonQuery();
 							retry = false;
 						}
 					}
@@ -407,15 +407,15 @@ namespace Twaddle.UI
 						// Only Locked is worth retrying, because another statement may release it.
 						// Every other error ends the loop with -1, or reaches a caller that keeps
 						// the connection.
-						if (ex.ResultCode == SQLiteErrorCode.Locked && i < 3)
+						if (ex.ResultCode == SQLiteErrorCode.Locked && retries < 3)
 						{
 							retry = true;
-							i++;
+							retries++;
 						}
 						else
 						{
 							retry = false;
-							v = -1;
+							result = -1;
 							if (!canCloseCon)
 								throw;
 						}
@@ -429,7 +429,7 @@ namespace Twaddle.UI
 				}
 			}
 
-			return v;
+			return result;
 		}
 
 		/// <summary>
@@ -438,7 +438,7 @@ namespace Twaddle.UI
 		/// </summary>
 		public static int ExecuteNonQuery(IDbCommand cmd)
 		{
-			int v = -1;
+			int result = -1;
 			lock (fLock)
 			{
 				try
@@ -449,7 +449,7 @@ namespace Twaddle.UI
 						SetPragmas(cmd.Connection);
 					}
 
-					v = cmd.ExecuteNonQuery();
+					result = cmd.ExecuteNonQuery();
 				}
 				catch (SQLiteException ex)
 				{
@@ -457,7 +457,7 @@ namespace Twaddle.UI
 				}
 			}
 
-			return v;
+			return result;
 		}
 
 		/// <summary>
@@ -477,7 +477,7 @@ namespace Twaddle.UI
 		/// </summary>
 		public static IDataReader ExecuteQuery(IDbConnection con, bool canCloseCon, string query, params IDbDataParameter[] parameters)
 		{
-			IDataReader v = null;
+			IDataReader result = null;
 			lock (fLock)
 			{
 				try
@@ -490,34 +490,34 @@ namespace Twaddle.UI
 
 					// Not disposed here, because the reader needs the command for as long as it is
 					// open.
-					IDbCommand c = con.CreateCommand();
-					c.CommandText = query;
+					IDbCommand command = con.CreateCommand();
+					command.CommandText = query;
 
-					foreach (IDbDataParameter q in parameters)
+					foreach (IDbDataParameter parameter in parameters)
 					{
-						var o = c.CreateParameter();
-						o.DbType = q.DbType;
-						o.Direction = q.Direction;
-						o.ParameterName = q.ParameterName;
-						o.Precision = q.Precision;
-						o.Scale = q.Scale;
-						o.Size = q.Size;
-						o.SourceColumn = q.SourceColumn;
-						o.SourceVersion = q.SourceVersion;
-						o.Value = q.Value;
-						c.Parameters.Add(o);
+						var copy = command.CreateParameter();
+						copy.DbType = parameter.DbType;
+						copy.Direction = parameter.Direction;
+						copy.ParameterName = parameter.ParameterName;
+						copy.Precision = parameter.Precision;
+						copy.Scale = parameter.Scale;
+						copy.Size = parameter.Size;
+						copy.SourceColumn = parameter.SourceColumn;
+						copy.SourceVersion = parameter.SourceVersion;
+						copy.Value = parameter.Value;
+						command.Parameters.Add(copy);
 					}
 
-					v = new DatabaseReader(con, canCloseCon, c, c.ExecuteReader());
+					result = new DatabaseReader(con, canCloseCon, command, command.ExecuteReader());
 				}
 				catch (SQLiteException ex)
 				{
 					OpenNETCF.Diagnostics.Trace2.WriteLine(string.Format("Database::ExecuteQuery caused an exception: {0} when executing \"{1}\"", ex.Message, query));
-					v = null;
+					result = null;
 				}
 			}
 
-			return v;
+			return result;
 		}
 
 		/// <summary>
@@ -526,7 +526,7 @@ namespace Twaddle.UI
 		/// </summary>
 		public static IDataReader ExecuteQuery(IDbCommand cmd)
 		{
-			IDataReader v = null;
+			IDataReader result = null;
 			lock (fLock)
 			{
 				try
@@ -537,16 +537,16 @@ namespace Twaddle.UI
 						SetPragmas(cmd.Connection);
 					}
 
-					v = new DatabaseReader(cmd.Connection, false, cmd, false, cmd.ExecuteReader());
+					result = new DatabaseReader(cmd.Connection, false, cmd, false, cmd.ExecuteReader());
 				}
 				catch (SQLiteException ex)
 				{
 					OpenNETCF.Diagnostics.Trace2.WriteLine(string.Format("Database::ExecuteQuery caused an exception: {0} when executing", ex.Message));
-					v = null;
+					result = null;
 				}
 			}
 
-			return v;
+			return result;
 		}
 
 		/// <summary>
@@ -565,7 +565,7 @@ namespace Twaddle.UI
 		/// </summary>
 		public static T ExecuteScalar<T>(IDbConnection con, bool canCloseCon, string query, params IDbDataParameter[] parameters)
 		{
-			T v = default(T);
+			T result = default(T);
 			lock (fLock)
 			{
 				try
@@ -578,29 +578,29 @@ namespace Twaddle.UI
 							SetPragmas(con);
 						}
 
-						using (var c = con.CreateCommand())
+						using (var command = con.CreateCommand())
 						{
-							c.CommandText = query;
+							command.CommandText = query;
 
-							foreach (IDbDataParameter q in parameters)
+							foreach (IDbDataParameter parameter in parameters)
 							{
-								var o = c.CreateParameter();
-								o.DbType = q.DbType;
-								o.Direction = q.Direction;
-								o.ParameterName = q.ParameterName;
-								o.Precision = q.Precision;
-								o.Scale = q.Scale;
-								o.Size = q.Size;
-								o.SourceColumn = q.SourceColumn;
-								o.SourceVersion = q.SourceVersion;
-								o.Value = q.Value;
-								c.Parameters.Add(o);
+								var copy = command.CreateParameter();
+								copy.DbType = parameter.DbType;
+								copy.Direction = parameter.Direction;
+								copy.ParameterName = parameter.ParameterName;
+								copy.Precision = parameter.Precision;
+								copy.Scale = parameter.Scale;
+								copy.Size = parameter.Size;
+								copy.SourceColumn = parameter.SourceColumn;
+								copy.SourceVersion = parameter.SourceVersion;
+								copy.Value = parameter.Value;
+								command.Parameters.Add(copy);
 							}
 
 							// This is a direct cast, not a conversion. T must match the boxed type
 							// the provider returns; for example, an integer column comes back as
 							// long, so asking for int throws.
-							v = (T)c.ExecuteScalar();
+							result = (T)command.ExecuteScalar();
 						}
 
 						if (canCloseCon)
@@ -612,11 +612,11 @@ namespace Twaddle.UI
 				catch (SQLiteException ex)
 				{
 					OpenNETCF.Diagnostics.Trace2.WriteLine(string.Format("Database::ExecuteScalar caused an exception: {0} when executing \"{1}\"", ex.Message, query));
-					v = default(T);
+					result = default(T);
 				}
 			}
 
-			return v;
+			return result;
 		}
 
 		/// <summary>
@@ -628,25 +628,25 @@ namespace Twaddle.UI
 		/// </summary>
 		static int GetSchemaVersion()
 		{
-			int v = 0;
+			int version = 0;
 
 			using (var l = new DatabaseLocker())
 			{
-				using (IDataReader i = Database.ExecuteQuery("select [Value] from AppSettings where [Name] = 'SchemaVersion';"))
+				using (IDataReader reader = Database.ExecuteQuery("select [Value] from AppSettings where [Name] = 'SchemaVersion';"))
 				{
-					if (i != null)
+					if (reader != null)
 					{
-						while (i.Read())
+						while (reader.Read())
 						{
 							// The value is stored as text, so it is parsed back. A non-numeric
 							// value throws FormatException out of Init.
-							v = int.Parse(i["Value"].ToString());
+							version = int.Parse(reader["Value"].ToString());
 						}
 					}
 				}
 			}
 
-			return v;
+			return version;
 		}
 
 		/// <summary>
