@@ -1300,7 +1300,7 @@ namespace Twaddle.UI
 
 					// A single prepared insert is reused for every row that has geo text. The
 					// parameters are rebound before each execution.
-					using (var c = Database.PrepareCommand(con,
+					using (var command = Database.PrepareCommand(con,
 					                                    "insert into Status (Id, PostedByUserId, CreatedAt, Text, Source, Truncated, InReplyToStatusId, InReplyToUserId, Favourite, RetweetedStatusId, Latitude, Longitude, Place) select" +
 					                                    "	O.Id, " +
 					                                    "		O.PostedByUserId, " +
@@ -1323,7 +1323,7 @@ namespace Twaddle.UI
 					{
 						// Reads OldStatus while inserting into Status on the same open connection
 						// and transaction. This only works because canCloseCon is false.
-						using (var r = Database.ExecuteQuery(con,
+						using (var reader = Database.ExecuteQuery(con,
 						                                         false,
 						                                         "select" +
 						                                         "	O.Id, " +
@@ -1331,9 +1331,9 @@ namespace Twaddle.UI
 						                                         "	OldStatus O where " +
 						                                         " ifnull(O.Geo, '') != ''"))
 						{
-							while (r.Read())
+							while (reader.Read())
 							{
-								string geo = (string)r["Geo"];
+								string geo = (string)reader["Geo"];
 								float? lat = null, lon = null;
 
 								// The text is expected as latitude, a space, then longitude. For
@@ -1351,18 +1351,18 @@ namespace Twaddle.UI
 
 								if (lat != null && lon != null)
 								{
-									c["@Latitude"].Value = (float)lat;
-									c["@Longitude"].Value = (float)lon;
+									command["@Latitude"].Value = (float)lat;
+									command["@Longitude"].Value = (float)lon;
 								}
 								else
 								{
-									c["@Latitude"].Value = DBNull.Value;
-									c["@Longitude"].Value = DBNull.Value;
+									command["@Latitude"].Value = DBNull.Value;
+									command["@Longitude"].Value = DBNull.Value;
 								}
 
-								c["@Id"].Value = (long)r["Id"];
+								command["@Id"].Value = (long)reader["Id"];
 
-								c.ExecuteNonQuery();
+								command.ExecuteNonQuery();
 							}
 						}
 					}
