@@ -244,10 +244,10 @@ namespace Twaddle.UI
 		protected override void OnResize(EventArgs e)
 		{
 			base.OnResize(e);
-			// Resizing is deferred to a pool thread so the input panel bounds can settle first; bm
+			// Resizing is deferred to a pool thread so the input panel bounds can settle first; ResizeContainer
 			// marshals the change back to the UI thread. The panel takes the client area, which under
 			// Mono is smaller than the form by its border and menu.
-			ThreadPool.QueueUserWorkItem(bm);
+			ThreadPool.QueueUserWorkItem(ResizeContainer);
 		}
 
 		/// <summary>
@@ -334,7 +334,7 @@ namespace Twaddle.UI
 		/// must sleep a short while.
 		/// </summary>
 		/// <param name="target"></param>
-		private void bm(object target)
+		private void ResizeContainer(object target)
 		{
 			// The wait gives the input panel time to report its final Enabled and Bounds values.
 			Thread.Sleep(200);

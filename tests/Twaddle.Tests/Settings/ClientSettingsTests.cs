@@ -132,7 +132,7 @@ namespace Twaddle.Tests.Configuration
 				form.Show();
 				Click(form, "Cancel");
 			});
-			typeof(UI.Settings).GetMethod("bm", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null });
+			typeof(UI.Settings).GetMethod("ResizeContainer", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null });
 		}
 
 		/// <summary>
