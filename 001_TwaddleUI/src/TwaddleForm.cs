@@ -397,8 +397,8 @@ namespace Twaddle.UI
                   // the NoDataWhenRoaming setting is on. When not roaming, the block is always
                   // lifted, whatever the setting says.
                   bool isRoaming = Convert.ToInt32(this.fRoaming.CurrentValue) == 1;
-                  bool notRoaming = AppSettings.Get<bool>("NoDataWhenRoaming", false);
-                  Twaddle.UI.CommandQueue.Manager.PreventNetworkComms = isRoaming ? notRoaming : false;
+                  bool noDataWhenRoaming = AppSettings.Get<bool>("NoDataWhenRoaming", false);
+                  Twaddle.UI.CommandQueue.Manager.PreventNetworkComms = isRoaming ? noDataWhenRoaming : false;
                }
                break;
          }
@@ -468,8 +468,8 @@ namespace Twaddle.UI
          // AppSettings_SettingsChanged. One reacts to the roaming state changing, the other to the
          // setting changing.
          bool isRoaming = ((int)args.NewValue) == 1;
-         bool notRoaming = Twaddle.UI.MiniDI.Container.Resolver.Resolve<Twaddle.Interface.IAppSettings>().Get<bool>("NoDataWhenRoaming", false);
-         Twaddle.UI.CommandQueue.Manager.PreventNetworkComms = isRoaming ? notRoaming : false;
+         bool noDataWhenRoaming = Twaddle.UI.MiniDI.Container.Resolver.Resolve<Twaddle.Interface.IAppSettings>().Get<bool>("NoDataWhenRoaming", false);
+         Twaddle.UI.CommandQueue.Manager.PreventNetworkComms = isRoaming ? noDataWhenRoaming : false;
       }
 
       protected override void OnPaint(PaintEventArgs e)
@@ -490,7 +490,7 @@ namespace Twaddle.UI
          int seps = 0;
          int options = 1;
         SizeF measure;
-        IAppSettings resolver = MiniDI.Container.Resolver.Resolve<IAppSettings>();
+        IAppSettings settings = MiniDI.Container.Resolver.Resolve<IAppSettings>();
          using (ContextMenu menu = new ContextMenu())
          {
             using (Bitmap bitmap = new Bitmap(1, 1, PixelFormat.Format32bppRgb))
@@ -527,7 +527,7 @@ namespace Twaddle.UI
                   }
 
                   // The exit item is shown unless the setting is explicitly turned off.
-                  if (resolver.Get<bool>("ShowExitMenuItem", true))
+                  if (settings.Get<bool>("ShowExitMenuItem", true))
                   {
                     // Add exit separator
                     if (menu.MenuItems.Count > 0)
@@ -806,7 +806,7 @@ namespace Twaddle.UI
       public void Submitted(BaseForm form, IPendingTweet pending)
       {
          this.ChildFormClosed(form);
-         var delay = MiniDI.Container.Resolver.Resolve<IAppSettings>().Get<int>("PostDelay", 10);
+         var delay = MiniDI.Container.Resolver.Resolve<IAppSettings>().Get<int>("PostDelay", Constants.Settings.Client.PostDelayDefault);
          // Interval is too small to be acceptable, ignore old time;
          if (pending.SendAt < DateTime.Now.AddSeconds(delay))
          {
@@ -828,7 +828,7 @@ namespace Twaddle.UI
       void ISendDirectMessageFormHandler.Submitted(BaseForm form, IPendingDirectMessage pending)
       {
          this.ChildFormClosed(form);
-         var delay = MiniDI.Container.Resolver.Resolve<IAppSettings>().Get<int>("PostDelay", 10);
+         var delay = MiniDI.Container.Resolver.Resolve<IAppSettings>().Get<int>("PostDelay", Constants.Settings.Client.PostDelayDefault);
          // Interval is too small to be acceptable, ignore old time;
          if (pending.SendAt < DateTime.Now.AddSeconds(delay))
          {
