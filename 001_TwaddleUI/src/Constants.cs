@@ -9,12 +9,12 @@ namespace Twaddle.UI
 		{
 			static Application()
 			{
-				Assembly a = Assembly.GetExecutingAssembly();
-				AssemblyName n = a.GetName();
+				Assembly assembly = Assembly.GetExecutingAssembly();
+				AssemblyName assemblyName = assembly.GetName();
 				
-				Path = System.IO.Path.GetDirectoryName(new System.Uri(n.CodeBase).LocalPath);
+				Path = System.IO.Path.GetDirectoryName(new System.Uri(assemblyName.CodeBase).LocalPath);
 				PluginPath = System.IO.Path.Combine(Path, "Plugins");
-				Version = n.Version;
+				Version = assemblyName.Version;
 			}
 			
 			public static readonly string Path;
