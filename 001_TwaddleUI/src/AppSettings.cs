@@ -51,15 +51,15 @@ namespace Twaddle.UI
         /// </summary>
         public static T Get<T>(string key, T defaultValue)
         {
-            T t = defaultValue;
+            T result = defaultValue;
             lock (fLock)
             {
                 if (fSettings.ContainsKey(key))
                 {
-                    t = (T)fSettings[key];
+                    result = (T)fSettings[key];
                 }
             }
-            return t;
+            return result;
         }
 
         /// <summary>
@@ -72,8 +72,7 @@ namespace Twaddle.UI
             List<String> keys = new List<string>();
             lock (fLock)
             {
-                Dictionary<String, object>.KeyCollection fields = fSettings.Keys;
-                foreach (String key in fields)
+                foreach (String key in fSettings.Keys)
                 {
                     keys.Add(key);
                 }
