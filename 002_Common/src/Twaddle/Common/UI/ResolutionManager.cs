@@ -256,12 +256,10 @@ namespace Twaddle.Common.UI
             {
                 if (fResolutionItem.ContainsKey(size))
                 {
-                    // Hides the master list field; from here on this name refers to this size's
-                    // layout.
-                    List<ListItemInfo> fItem = fResolutionItem[size].Items;
-                    for (int n = 0; n < fItem.Count; ++n)
+                    List<ListItemInfo> layout = fResolutionItem[size].Items;
+                    for (int n = 0; n < layout.Count; ++n)
                     {
-                        ListItemInfo info = fItem[n];
+                        ListItemInfo info = layout[n];
                         if (point.Y > offset && point.Y < offset + info.Height)
                         {
                             index = n;
@@ -287,10 +285,10 @@ namespace Twaddle.Common.UI
             {
                 if (fResolutionItem.ContainsKey(size))
                 {
-                    List<ListItemInfo> fItem = fResolutionItem[size].Items;
-                    if (fItem.Count > 0)
+                    List<ListItemInfo> layout = fResolutionItem[size].Items;
+                    if (layout.Count > 0)
                     {
-                        ListItemInfo info = fItem[fItem.Count - 1];
+                        ListItemInfo info = layout[layout.Count - 1];
                         requiredHeight = info.Top + info.Height;
                     }
                 }
