@@ -181,7 +181,7 @@ namespace Twaddle.Common.UI
                 throw new ArgumentException("Expected argument of type StatusListControlItemLayoutStore", "layout");
             }
 
-            StatusListControlItemLayoutStore lo = layout as StatusListControlItemLayoutStore;
+            StatusListControlItemLayoutStore store = layout as StatusListControlItemLayoutStore;
 
             float scaleX = fScaleInfo.ScaleX;
             float scaleY = fScaleInfo.ScaleY;
@@ -209,20 +209,20 @@ namespace Twaddle.Common.UI
                     backColour = Color.FromArgb(230, 255, 230);
                 }
 
-                using (Brush backText = new SolidBrush(backColour))
+                using (Brush backBrush = new SolidBrush(backColour))
                 {
-                    gfx.FillRectangle(backText, bounds);
+                    gfx.FillRectangle(backBrush, bounds);
                 }
 
                 // Display avatar
-                Rectangle r = new Rectangle(
+                Rectangle imageBounds = new Rectangle(
                     bounds.Left + kEdgePadding + kPenWidth + (fDepth*kDepthPadding),
                     bounds.Top + kEdgePadding + kPenWidth,
                     (int)Math.Round(icon.Target.Width * scaleX),
                     (int)Math.Round(icon.Target.Height * scaleY)
                 );
 
-                gfx.DrawImage(icon, r, new Rectangle(0, 0, icon.Target.Width, icon.Target.Height), GraphicsUnit.Pixel);
+                gfx.DrawImage(icon, imageBounds, new Rectangle(0, 0, icon.Target.Width, icon.Target.Height), GraphicsUnit.Pixel);
 
                 // The frame begins one pen width up and left of the avatar so it surrounds the
                 // image.
@@ -240,20 +240,20 @@ namespace Twaddle.Common.UI
 
                         // Display username
                         native.Font = new FontGDI(usernameFont.Target.ToHfont());
-                        native.ExtTextOut(bounds.Left + lo.UsernameLine.TopLeft.X, bounds.Top + lo.UsernameLine.TopLeft.Y, lo.UsernameLine.Text);
+                        native.ExtTextOut(bounds.Left + store.UsernameLine.TopLeft.X, bounds.Top + store.UsernameLine.TopLeft.Y, store.UsernameLine.Text);
 
                         // Display date
                         native.Font = new FontGDI(dateFont.Target.ToHfont());
                         // The date line's stored text is a format pattern, so the age is computed
                         // at each paint and keeps moving as time passes.
-                        native.ExtTextOut(bounds.Left + lo.DateLine.TopLeft.X, bounds.Top + lo.DateLine.TopLeft.Y, TimeStampText(lo.DateLine.Text, fDate));
+                        native.ExtTextOut(bounds.Left + store.DateLine.TopLeft.X, bounds.Top + store.DateLine.TopLeft.Y, TimeStampText(store.DateLine.Text, fDate));
 
                         // Display status text
                         using (OptionalDisposable<Font> normalFont = new OptionalDisposable<Font>(fFontRepository.NormalFont, disposeFonts))
                         {
                             native.Font = new FontGDI(normalFont.Target.ToHfont());
 
-                            foreach (TextLine line in lo)
+                            foreach (TextLine line in store)
                             {
                                 native.ExtTextOut(bounds.Left + line.TopLeft.X, bounds.Top + line.TopLeft.Y, line.Text);
                             }
@@ -281,19 +281,19 @@ namespace Twaddle.Common.UI
                             iconAttrInfo.Width = (uint)Math.Round(w / 3.0);
                             iconAttrInfo.Height = (uint)Math.Round(h / 3.0);
 
-                            RECT r2 = null;
+                            RECT attrBounds = null;
                             switch (opt.Location)
                             {
                                 case OverlayIconInfo.IconLocation.TopLeft:
-                                    r2 = new RECT(x + kImageAttributeEdgePadding, y + kImageAttributeEdgePadding, x + kImageAttributeEdgePadding + (int)iconAttrInfo.Width, y + kImageAttributeEdgePadding + (int)iconAttrInfo.Height);
+                                    attrBounds = new RECT(x + kImageAttributeEdgePadding, y + kImageAttributeEdgePadding, x + kImageAttributeEdgePadding + (int)iconAttrInfo.Width, y + kImageAttributeEdgePadding + (int)iconAttrInfo.Height);
                                     break;
 
                                 case OverlayIconInfo.IconLocation.TopRight:
-                                    r2 = new RECT(x + w - kImageAttributeEdgePadding - (int)iconAttrInfo.Width, y + kImageAttributeEdgePadding, x + w - kImageAttributeEdgePadding, y + kImageAttributeEdgePadding + (int)iconAttrInfo.Height);
+                                    attrBounds = new RECT(x + w - kImageAttributeEdgePadding - (int)iconAttrInfo.Width, y + kImageAttributeEdgePadding, x + w - kImageAttributeEdgePadding, y + kImageAttributeEdgePadding + (int)iconAttrInfo.Height);
                                     break;
 
                                 case OverlayIconInfo.IconLocation.BottomLeft:
-                                    r2 = new RECT(x + kImageAttributeEdgePadding, y + h - kImageAttributeEdgePadding - (int)iconAttrInfo.Height, x + kImageAttributeEdgePadding + (int)iconAttrInfo.Width, y + h - kImageAttributeEdgePadding);
+                                    attrBounds = new RECT(x + kImageAttributeEdgePadding, y + h - kImageAttributeEdgePadding - (int)iconAttrInfo.Height, x + kImageAttributeEdgePadding + (int)iconAttrInfo.Width, y + h - kImageAttributeEdgePadding);
                                     break;
 
                                 // The bottom-right badge is anchored as if it were a third in
@@ -301,15 +301,15 @@ namespace Twaddle.Common.UI
                                 // extends past the avatar's right and bottom edges. PerformLayout
                                 // reserves room for this overhang.
                                 case OverlayIconInfo.IconLocation.BottomRight:
-                                    int tr = (int)iconAttrInfo.Width;
-                                    int bb = (int)iconAttrInfo.Height;
+                                    int thirdWidth = (int)iconAttrInfo.Width;
+                                    int thirdHeight = (int)iconAttrInfo.Height;
 
                                     iconAttrInfo.Width = (uint)Math.Round(w / 2.0);
                                     iconAttrInfo.Height = (uint)Math.Round(h / 2.0);
 
-                                    int l = x + w - kImageAttributeEdgePadding - tr;
-                                    int t = y + h - kImageAttributeEdgePadding - bb;
-                                    r2 = new RECT(l, t, l + (int)iconAttrInfo.Width, t + (int)iconAttrInfo.Height);
+                                    int l = x + w - kImageAttributeEdgePadding - thirdWidth;
+                                    int t = y + h - kImageAttributeEdgePadding - thirdHeight;
+                                    attrBounds = new RECT(l, t, l + (int)iconAttrInfo.Width, t + (int)iconAttrInfo.Height);
                                     break;
                             }
 
@@ -317,16 +317,16 @@ namespace Twaddle.Common.UI
                             // the avatar does not show through.
                             if ((opt.Options & OverlayIconInfo.DrawingOptions.Transparent) == 0)
                             {
-                                hdcGfx.FillRectangle(new SolidBrush(Color.White), r2.left, r2.top, r2.Size.Width, r2.Size.Height);
+                                hdcGfx.FillRectangle(new SolidBrush(Color.White), attrBounds.left, attrBounds.top, attrBounds.Size.Width, attrBounds.Size.Height);
                             }
 
                             if ((opt.Options & OverlayIconInfo.DrawingOptions.Border) == OverlayIconInfo.DrawingOptions.Border)
                             {
                                 // The border sits one pixel outside the badge rectangle.
-                                hdcGfx.DrawRectangle(new Pen(Color.Black, kImageAttributePadding), r2.left - kImageAttributePadding, r2.top - kImageAttributePadding, r2.Size.Width + kImageAttributePadding, r2.Size.Height + kImageAttributePadding);
+                                hdcGfx.DrawRectangle(new Pen(Color.Black, kImageAttributePadding), attrBounds.left - kImageAttributePadding, attrBounds.top - kImageAttributePadding, attrBounds.Size.Width + kImageAttributePadding, attrBounds.Size.Height + kImageAttributePadding);
                             }
 
-                            iconAttr.Draw(hdc.Handle, r2, null);
+                            iconAttr.Draw(hdc.Handle, attrBounds, null);
                             iconAttr = null; // no IDisposable
                         }
                     }
@@ -338,13 +338,13 @@ namespace Twaddle.Common.UI
         /// specified graphics context based on the total allocated control width
         public int PerformLayout(IStatusListControl parent, Graphics gfx, int totalWidth, IStatusListControlLayoutStore layout)
         {
-            StatusListControlItemLayoutStore lo = layout as StatusListControlItemLayoutStore;
-            if (lo == null)
+            StatusListControlItemLayoutStore store = layout as StatusListControlItemLayoutStore;
+            if (store == null)
             {
                 throw new ArgumentException("Expected IStatustListControlLayoutStore of type StatusListControlItemLayoutStore", "layout");
             }
 
-            int buttonHeight = -1;
+            int itemHeight = -1;
 
             bool disposeFonts = fFontRepository.CallerMustDisposeFonts;
             bool disposeIcon = fIconRepository.CallerMustDisposeIcon;
@@ -358,7 +358,7 @@ namespace Twaddle.Common.UI
                 totalWidth -= kEdgePadding;
 
                 // Prepare the layout store
-                lo.Clear();
+                store.Clear();
 
                 float scaleX = fScaleInfo.ScaleX;
                 float scaleY = fScaleInfo.ScaleY;
@@ -369,25 +369,23 @@ namespace Twaddle.Common.UI
                 int contentLeft = kImagePadding;
                 int contentTop = kImagePadding;
 
-                int tempX = contentLeft + (fDepth* kDepthPadding);
-                int tempW = newWidth;
-                int tempH = newHeight;
+                int iconLeft = contentLeft + (fDepth* kDepthPadding);
 
                 string[] tok = fText.Split(new char[] { ' ', '\t', '\n', '\r' });
 
                 // These repeat the bottom-right badge maths from Draw, so the text starts to the
                 // right of the overhanging badge and never under it.
-                int topRightIcon = (int)Math.Round(tempW / 3.0);
-                int topRightHeight = (int)Math.Round(tempH / 3.0);
+                int topRightIcon = (int)Math.Round(newWidth / 3.0);
+                int topRightHeight = (int)Math.Round(newHeight / 3.0);
 
-                int bottomRightIconWidth = (int)Math.Round(tempW / 2.0);
-                int bottomRightIconHeight = (int)Math.Round(tempH / 2.0);
+                int bottomRightIconWidth = (int)Math.Round(newWidth / 2.0);
+                int bottomRightIconHeight = (int)Math.Round(newHeight / 2.0);
 
 
                 // Top-left corner of the bottom-right badge: a third of the avatar inside its
                 // right and bottom edges, less the edge padding.
-                int x1 = tempX + tempW - kImageAttributeEdgePadding - topRightIcon;
-                int y1 = contentTop + tempH - kImageAttributeEdgePadding - topRightHeight;
+                int x1 = iconLeft + newWidth - kImageAttributeEdgePadding - topRightIcon;
+                int y1 = contentTop + newHeight - kImageAttributeEdgePadding - topRightHeight;
 
                 int x2 = x1 + bottomRightIconWidth;
                 int y2 = y1 + bottomRightIconHeight;
@@ -396,7 +394,7 @@ namespace Twaddle.Common.UI
                 contentLeft = x2 + kImagePadding + kPenWidth;
 
                 // Display username
-                lo.UsernameLine = new TextLine(new Point(contentLeft, contentTop), fName + ": ");
+                store.UsernameLine = new TextLine(new Point(contentLeft, contentTop), fName + ": ");
                 // The status text continues on the username's line, right after the measured name
                 // and colon. Wrapped lines return to contentLeft.
                 int maxX = (int)gfx.MeasureString(fName + ": ", usernameFont).Width + contentLeft;
@@ -407,7 +405,7 @@ namespace Twaddle.Common.UI
 
                 foreach (TextLine line in lines)
                 {
-                    lo.Add(line);
+                    store.Add(line);
                 }
 
                 using (HDC hdc = new HDC(gfx))
@@ -419,17 +417,17 @@ namespace Twaddle.Common.UI
                     Size bsize = native.GetTextExtent("~ XX WWW ago");
                     // Stored as a format pattern; Draw fills it in with TimeStampText on each
                     // paint.
-                    lo.DateLine = new TextLine(new Point(totalWidth - bsize.Width, contentTop), "~ {0} {1}{2} ago");
+                    store.DateLine = new TextLine(new Point(totalWidth - bsize.Width, contentTop), "~ {0} {1}{2} ago");
                     contentTop += bsize.Height;
 
                     contentTop += kEdgePadding;
                 }
 
                 // Establish reserved space for icon
-                buttonHeight = Math.Max(contentTop, (y2+kPenWidth)+kEdgePadding);
+                itemHeight = Math.Max(contentTop, (y2+kPenWidth)+kEdgePadding);
             }
 
-            return buttonHeight;
+            return itemHeight;
         }
 
         public IStatusListControlLayoutStore LayoutStore()
