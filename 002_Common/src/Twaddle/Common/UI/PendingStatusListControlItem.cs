@@ -113,7 +113,7 @@ namespace Twaddle.Common.UI {
             using (OptionalDisposable<Image> image = new OptionalDisposable<Image>(fIconRepository.GetIcon(fBitmapKey), mustDisposeIcon)) {
             using (OptionalDisposable<Font> usernameFont = new OptionalDisposable<Font>(fFontRepository.UsernameFont, mustDisposeFonts)) {
             using (OptionalDisposable<Font> infoFont     = new OptionalDisposable<Font>(fFontRepository.DateFont, mustDisposeFonts)) {
-            using (SolidBrush clrWhite = new SolidBrush(Color.Black)) {
+            using (SolidBrush blackBrush = new SolidBrush(Color.Black)) {
 
                 Color clr            = Color.FromArgb(255, 230, 230);
                 int penalty = 0;
@@ -360,8 +360,8 @@ namespace Twaddle.Common.UI {
                 IStatusListControlLayoutStore layout
                 )
         {
-            StatusListControlItemLayoutStore local = layout as StatusListControlItemLayoutStore;
-            if (local == null)
+            StatusListControlItemLayoutStore store = layout as StatusListControlItemLayoutStore;
+            if (store == null)
                 throw new ArgumentException("Expected IStatustListControlLayoutStore of type StatusListControlItemLayoutStore", "layout");
 
             // Stays -1 only if a step before the assignment throws, and then the method does not
@@ -383,7 +383,7 @@ namespace Twaddle.Common.UI {
 
                 // The store is refilled from scratch on every layout, so old lines never stay
                 // behind.
-                local.Clear();
+                store.Clear();
 
                 float scaleX = fScaleInfo.ScaleX;
                 float scaleY = fScaleInfo.ScaleY;
@@ -408,7 +408,7 @@ namespace Twaddle.Common.UI {
                 int imgAttrSecondTop  = imgAttrTop + favHeight;
                 curX = imgAttrSecondLeft + kImagePadding + kPenWidth;
 
-                local.UsernameLine = new TextLine(
+                store.UsernameLine = new TextLine(
                         new Point(
                             curX, 
                             curY
@@ -452,7 +452,7 @@ namespace Twaddle.Common.UI {
                                     );
 
                             if (fitChars == textToPrint.Length) {
-                                local.Add(new TextLine(new Point(curX, curY), textToPrint));
+                                store.Add(new TextLine(new Point(curX, curY), textToPrint));
                                 textToPrint = string.Empty;
                                 }
                             else {
@@ -461,7 +461,7 @@ namespace Twaddle.Common.UI {
                                 // character still counts; the wrap then cuts before that space.
                                 int breakingPos = textToPrint.LastIndexOf(' ', fitChars, fitChars);
                                 if (breakingPos != -1) {
-                                    local.Add(new TextLine(new Point(curX, curY), textToPrint.Substring(0, breakingPos)));
+                                    store.Add(new TextLine(new Point(curX, curY), textToPrint.Substring(0, breakingPos)));
                                     // The leading space left here is stripped at the top of the
                                     // next pass, so every following line starts on a word.
                                     textToPrint = textToPrint.Remove(0, breakingPos);
@@ -484,8 +484,8 @@ namespace Twaddle.Common.UI {
                                             }
                                         index--;
                                         }
-                                    local.Add(new TextLine(new Point(curX, curY), textToPrint.Substring(0, index)));
-                                    local.Add(new TextLine(new Point(ellipsisDistance, curY), kEllipsis));
+                                    store.Add(new TextLine(new Point(curX, curY), textToPrint.Substring(0, index)));
+                                    store.Add(new TextLine(new Point(ellipsisDistance, curY), kEllipsis));
                                     // Whatever was not printed carries over to the next line, so a
                                     // long word is split across lines, not dropped; a line at the
                                     // left of the text column that takes nothing is as wide as
@@ -504,7 +504,7 @@ namespace Twaddle.Common.UI {
                         // Measures a sample of the longest countdown text so the status line keeps
                         // a fixed width and right-aligned place for any count below 100.
                         Size infoSize = gdi.GetTextExtent("Posting in XX secondX");
-                        local.DateLine = new TextLine(
+                        store.DateLine = new TextLine(
                                 new Point(totalWidth-infoSize.Width, curY),
                                 "~ {0} {1}{2} ago"
                                 );
