@@ -233,14 +233,14 @@ namespace Twaddle.Common.UI {
 
                         // The status line uses the position PerformLayout reserved for the widest
                         // countdown, so other status words share the same right-aligned spot.
-                        gdi.Font = (FontGDI)infoFont.Target.ToHfont();
+                        gdi.Font = infoFont.Target.ToHfont();
                         gdi.ExtTextOut(
                                 bounds.Left + store.DateLine.TopLeft.X,
                                 bounds.Top  + store.DateLine.TopLeft.Y,
                                 status
                                 );
                         using (OptionalDisposable<Font> normalFont = new OptionalDisposable<Font>(fFontRepository.NormalFont, mustDisposeFonts)) {
-                            gdi.Font = (FontGDI)normalFont.Target.ToHfont();
+                            gdi.Font = normalFont.Target.ToHfont();
                             // Iterating the store yields only the wrapped body lines; the name and
                             // status lines are held apart in UsernameLine and DateLine.
                             foreach (TextLine line in store) {
@@ -335,11 +335,11 @@ namespace Twaddle.Common.UI {
                         if ((info.Options & OverlayIconInfo.DrawingOptions.Border) 
                                 == OverlayIconInfo.DrawingOptions.Border)  {
                             hdcGfx.DrawRectangle(
-                                    new Pen(Color.Black, 1),
-                                    attrBounds.left-1, 
-                                    attrBounds.top-1,
-                                    attrBounds.Size.Width+1,
-                                    attrBounds.Size.Height+1
+                                    new Pen(Color.Black, kImageAttributePadding),
+                                    attrBounds.left-kImageAttributePadding, 
+                                    attrBounds.top-kImageAttributePadding,
+                                    attrBounds.Size.Width+kImageAttributePadding,
+                                    attrBounds.Size.Height+kImageAttributePadding
                                     );
                             }
 
