@@ -131,11 +131,11 @@ namespace Twaddle.Common.UI
                     finder.Tag = new StatusListControlItemInfo(id, timestamp);
                     if (!target.Contains(finder.Match))
                     {
-                        StatusListControlItem tmp = CreateItem(target, item);
+                        StatusListControlItem newItem = CreateItem(target, item);
                         // The tag carries id and timestamp that later duplicate checks and sorting
                         // rely on.
-                        tmp.Tag = new StatusListControlItemInfo(id, timestamp);
-                        items.Add(tmp);
+                        newItem.Tag = new StatusListControlItemInfo(id, timestamp);
+                        items.Add(newItem);
                     }
                 }
 
