@@ -44,12 +44,12 @@ namespace Twaddle.Common.UI.Utilities
 
         public static bool operator !=(FontGDI a, FontGDI b)
         {
-            return (IntPtr)a.m_hfont != b.m_hfont;
+            return a.m_hfont != b.m_hfont;
         }
 
         public static bool operator ==(FontGDI a, FontGDI b)
         {
-            return (IntPtr)a.m_hfont == b.m_hfont;
+            return a.m_hfont == b.m_hfont;
         }
 
         public static explicit operator IntPtr(FontGDI font)
