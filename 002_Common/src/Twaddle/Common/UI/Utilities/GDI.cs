@@ -142,7 +142,7 @@ namespace Twaddle.Common.UI.Utilities
             // GDI expects COLORREF order 0x00BBGGRR, so red (255, 0, 0) becomes 0x0000FF.
             int color = (c.B << 16) + (c.G << 8) + c.R;
 
-            return new PenGDI(Win32.CreatePen(0, 1, color));
+            return new PenGDI(Win32.CreatePen((int)PenMode.Solid, 1, color));
         }
 
         public PenGDI CreatePen(Color color, PenMode mode)
