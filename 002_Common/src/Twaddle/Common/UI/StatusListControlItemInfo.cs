@@ -39,19 +39,19 @@ namespace Twaddle.Common.UI
         {
             StatusListControlItemInfo rhs = obj as StatusListControlItemInfo;
 
-            bool rez = false;
+            bool equal = false;
             if (rhs != null)
             {
                 // Equal only when both key and time match, yet CompareTo returns 0 for equal times
                 // alone.
-                rez = fKey == rhs.Key && fCreated == rhs.Created;
+                equal = fKey == rhs.Key && fCreated == rhs.Created;
             }
             else
             {
-                rez = base.Equals(obj);
+                equal = base.Equals(obj);
             }
 
-            return rez;
+            return equal;
         }
 
         public override int GetHashCode()
