@@ -304,13 +304,13 @@ namespace Twaddle.Common.UI {
                             // right and bottom edges. PerformLayout reserves that overhang, using
                             // imgAttrSecondLeft and imgAttrSecondTop.
                             case OverlayIconInfo.IconLocation.BottomRight: 
-                                int imgAttrSpace = (int) imageInfo.Width;
-                                int imgAttrHeight = (int) imageInfo.Height;
+                                int thirdWidth = (int) imageInfo.Width;
+                                int thirdHeight = (int) imageInfo.Height;
                                 imageInfo.Width  = (uint)Math.Round(imgWidth/2.0);
                                 imageInfo.Height = (uint)Math.Round(imgHeight/2.0);
 
-                                int imgAttrLeft   = imgLeft+imgWidth-kImageAttributeEdgePadding-imgAttrSpace;
-                                int imgAttrTop    = imgTop+imgHeight-kImageAttributeEdgePadding-imgAttrHeight;
+                                int imgAttrLeft   = imgLeft+imgWidth-kImageAttributeEdgePadding-thirdWidth;
+                                int imgAttrTop    = imgTop+imgHeight-kImageAttributeEdgePadding-thirdHeight;
                                 attrBounds = new RECT(
                                          imgAttrLeft,
                                          imgAttrTop,
