@@ -124,11 +124,11 @@ namespace Twaddle.Common.UI
             {
                 // Available width subtracts padding on both sides; for a 240 pixel control lines
                 // are wrapped to 230.
-                ICollection<TextLine> iter = LineSplit.Split(gfx, this.Font, 
+                ICollection<TextLine> wrapped = LineSplit.Split(gfx, this.Font, 
                     text, new Point(kEdgePadding, kEdgePadding), kEdgePadding, 
                     maxWidth - kEdgePadding - kEdgePadding, out height);
 
-                foreach (TextLine line in iter)
+                foreach (TextLine line in wrapped)
                 {
                     lines.Add(line);
                 }
