@@ -252,19 +252,19 @@ on
 							{
 								// Each row is built on its own, so a user listed twice in Friend
 								// appears twice in the result.
-								Twaddle.Common.Twitter.Types.UserWithStatus obj = new Twaddle.Common.Twitter.Types.UserWithStatus(Twaddle.Common.Utilities.User.FromReader(dr, "User"));
-								if (obj != null)
+								Twaddle.Common.Twitter.Types.UserWithStatus userWithStatus = new Twaddle.Common.Twitter.Types.UserWithStatus(Twaddle.Common.Utilities.User.FromReader(dr, "User"));
+								if (userWithStatus != null)
 								{
-									obj.SetStatus(Twaddle.Common.Utilities.Status.FromReader(dr, "Status"));
+									userWithStatus.SetStatus(Twaddle.Common.Utilities.Status.FromReader(dr, "Status"));
 									if ((long)dr["StatusRetweetedStatusId"] != -1)
 									{
-										obj.status.RetweetedStatus = new Twaddle.Common.Twitter.Types.Status(Twaddle.Common.Utilities.Status.FromReader(dr, "RTStatus"));
-										if (obj.status.RetweetedStatus != null)
+										userWithStatus.status.RetweetedStatus = new Twaddle.Common.Twitter.Types.Status(Twaddle.Common.Utilities.Status.FromReader(dr, "RTStatus"));
+										if (userWithStatus.status.RetweetedStatus != null)
 										{
-											obj.status.RetweetedStatus.SetUser(Twaddle.Common.Utilities.User.FromReader(dr, "RTUser"));
+											userWithStatus.status.RetweetedStatus.SetUser(Twaddle.Common.Utilities.User.FromReader(dr, "RTUser"));
 										}
 									}
-									Result.Add(obj);
+									Result.Add(userWithStatus);
 								}
 							}
 						}
