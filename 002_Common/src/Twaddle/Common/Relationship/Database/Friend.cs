@@ -45,12 +45,12 @@ namespace Twaddle.Common.Relationship.Database
         #region IRelationshipManager<IUser> Members
         public bool Exists(IUser item)
         {
-            bool fReturn = false;
+            bool exists = false;
 
             // When preloaded, the answer comes only from the list read in the constructor and kept
             // up by Create, Destroy and BulkCreate, and the database is not queried.
             if (fPreload)
-                fReturn = fFriend.Contains(item.Id);
+                exists = fFriend.Contains(item.Id);
             else if (item != null)
             {
                 using (IDisposable l = fDBFactory.Lock())
@@ -60,10 +60,10 @@ namespace Twaddle.Common.Relationship.Database
                         {
                             if (reader != null)
                                 while (reader.Read())
-                                    fReturn = Boolean.Parse(reader["Exists"].ToString());
+                                    exists = Boolean.Parse(reader["Exists"].ToString());
                         }
             }
-            return fReturn;
+            return exists;
         }
 
         public void Create(IUser item)
