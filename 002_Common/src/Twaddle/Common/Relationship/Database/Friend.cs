@@ -95,7 +95,7 @@ namespace Twaddle.Common.Relationship.Database
 
                     // The command is prepared once, and each loop pass only rebinds the value of
                     // @UserId.
-                    using (ITypedDbCommand dbComm = (ITypedDbCommand)fDBFactory.PrepareCommand(dbConn, "insert into Friend ( \t\tUserId ) select\t@UserId ",
+                    using (ITypedDbCommand dbComm = fDBFactory.PrepareCommand(dbConn, "insert into Friend ( \t\tUserId ) select\t@UserId ",
                         fDBFactory.CreateParameter("@UserId", DbType.Int64)))
                     {
                         foreach (IUser user in items)
