@@ -25,11 +25,11 @@ namespace Twaddle.Common.Utilities
         /// </summary>
         public static IUser FromReader(IDataReader reader, string prefix)
         {
-            Twitter.Types.User resource = null;
+            Twitter.Types.User user = null;
 
             if (reader != null)
             {
-                resource = new Twitter.Types.User()
+                user = new Twitter.Types.User()
                 {
                     id = DataReader.Value<long>(reader, prefix, "Id"),
                     name = DataReader.Value<string>(reader, prefix, "Name"),
@@ -51,7 +51,7 @@ namespace Twaddle.Common.Utilities
                 };
             }
 
-            return resource;
+            return user;
         }
         /// <summary>
         /// Creates IUserWithStatus where possible from database external to cache.
