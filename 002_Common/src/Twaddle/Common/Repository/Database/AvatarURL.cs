@@ -90,7 +90,7 @@ namespace Twaddle.Common.Repository.Database
                     // Bulk addition
                     fDBFactory.ExecuteNonQuery(conn, false, "BEGIN IMMEDIATE TRANSACTION");
                     // The command is prepared once and only its parameter values change per row.
-                    using (ITypedDbCommand addBot = fDBFactory.PrepareCommand(conn, 
+                    using (ITypedDbCommand addUrl = fDBFactory.PrepareCommand(conn, 
                         "insert into AvatarCacheURL " +
                         "(        UserId, " +
                         "       URL) " +
@@ -101,9 +101,9 @@ namespace Twaddle.Common.Repository.Database
                     {
                         foreach (long userId in urls.Keys)
                         {
-                            addBot["@UserId"].Value = userId;
-                            addBot["@URL"].Value = urls[userId];
-                            fDBFactory.ExecuteNonQuery(addBot);
+                            addUrl["@UserId"].Value = userId;
+                            addUrl["@URL"].Value = urls[userId];
+                            fDBFactory.ExecuteNonQuery(addUrl);
                         }
                     }
                     fDBFactory.ExecuteNonQuery(conn, false, "COMMIT TRANSACTION");
