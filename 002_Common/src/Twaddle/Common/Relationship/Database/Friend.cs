@@ -29,7 +29,7 @@ namespace Twaddle.Common.Relationship.Database
             {
                 // Every method takes the factory lock before opening its connection and keeps that
                 // order.
-                using (IDisposable l = fDBFactory.Lock())
+                using (IDisposable dbLock = fDBFactory.Lock())
                     using (IDbConnection dbConn = fDBFactory.Connection())
                         using (IDataReader reader = fDBFactory.ExecuteQuery(dbConn, false, "select\tUserId from\tFriend "))
                         {
@@ -53,7 +53,7 @@ namespace Twaddle.Common.Relationship.Database
                 exists = fFriend.Contains(item.Id);
             else if (item != null)
             {
-                using (IDisposable l = fDBFactory.Lock())
+                using (IDisposable dbLock = fDBFactory.Lock())
                     using (IDbConnection dbConn = fDBFactory.Connection())
                         using (IDataReader reader = fDBFactory.ExecuteQuery(dbConn, false, "select\t'true' as [Exists] from\tFriend where\tUserId = @UserId",
                             fDBFactory.CreateParameter("@UserId", item.Id, DbType.Int64)))
@@ -68,7 +68,7 @@ namespace Twaddle.Common.Relationship.Database
 
         public void Create(IUser item)
         {
-            using (IDisposable l = fDBFactory.Lock())
+            using (IDisposable dbLock = fDBFactory.Lock())
                 using (IDbConnection dbConn = fDBFactory.Connection())
                     fDBFactory.ExecuteNonQuery(dbConn, false, "insert into Friend (\t\tUserId) select\t@UserId",
                         fDBFactory.CreateParameter("@UserId", item.Id, DbType.Int64));
@@ -77,7 +77,7 @@ namespace Twaddle.Common.Relationship.Database
 
         public void Destroy(IUser item)
         {
-            using (IDisposable l = fDBFactory.Lock())
+            using (IDisposable dbLock = fDBFactory.Lock())
                 using (IDbConnection dbConn = fDBFactory.Connection())
                     fDBFactory.ExecuteNonQuery(dbConn, false, "delete from Friend where\tUserId = @UserId",
                         fDBFactory.CreateParameter("@UserId", item.Id, DbType.Int64));
@@ -86,7 +86,7 @@ namespace Twaddle.Common.Relationship.Database
 
         public void BulkCreate(IUser[] items)
         {
-            using (IDisposable l = fDBFactory.Lock())
+            using (IDisposable dbLock = fDBFactory.Lock())
                 using (IDbConnection dbConn = fDBFactory.Connection())
                 {
                     // The transaction opens before the first insert, so all rows in items are
