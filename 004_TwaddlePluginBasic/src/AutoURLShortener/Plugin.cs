@@ -47,14 +47,14 @@ namespace Twaddle.Plugin.Basic.AutoURLShortener
         {
             // Here the stored flag's value is used as is and links are shortened when it is false
             // or missing, which is the opposite of how the direct message overload reads it.
-            bool shorten = false;
+            bool doNotShorten = false;
 
             if (pending.HasData<bool>(NoShortenURLs))
             {
-                shorten = pending.GetData<bool>(NoShortenURLs);
+                doNotShorten = pending.GetData<bool>(NoShortenURLs);
             }
 
-            if (!shorten)
+            if (!doNotShorten)
             {
                 pending.Content = ReplaceURLs(pending.Content);
             }
