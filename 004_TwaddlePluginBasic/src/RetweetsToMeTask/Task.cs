@@ -32,7 +32,7 @@ namespace Twaddle.Plugin.Basic.RetweetsToMeTask
             string secret= fUserInfo.OAuthSecret;
             // This setting (default 20) is both the fetch size given to Command and, doubled, the
             // size given to the relationship manager.
-            int days     = fAppSettings.Get<int>( "StatusesToDisplay", 20 );
+            int count    = fAppSettings.Get<int>( "StatusesToDisplay", 20 );
             if( string.IsNullOrEmpty( token ) == false &&
                 string.IsNullOrEmpty( secret ) == false )
             {
@@ -42,7 +42,7 @@ namespace Twaddle.Plugin.Basic.RetweetsToMeTask
                 //
                 // get posts after this post
                 //
-                Command command = new Command( fResolver, token, secret, lastFetched, days );
+                Command command = new Command( fResolver, token, secret, lastFetched, count );
                 IStatus[] items;
                 if( command.Perform( out items ) && items != null )
                 {
@@ -55,7 +55,7 @@ namespace Twaddle.Plugin.Basic.RetweetsToMeTask
                     //
                     List<IStatus> newItems = new List<IStatus>();
                     // With the default of 20 the manager is created with 40.
-                    IRelationshipManager<IStatus> manager = RelationshipFactory.RetweetsToMeManager( fDBFactory, days*2 );
+                    IRelationshipManager<IStatus> manager = RelationshipFactory.RetweetsToMeManager( fDBFactory, count*2 );
                     foreach( IStatus item in items )
                     {
                         // Items without a User are dropped and do not advance lastFetched either.
