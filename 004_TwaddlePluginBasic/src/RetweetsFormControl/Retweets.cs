@@ -71,9 +71,9 @@ namespace Twaddle.Plugin.Basic.RetweetsFormControl
 			EventSource.RetweetsToMeRetrieved += new EventHandlers.RetweetsToMeRetrievedHandler(RetweetsToMeRetrieved);
 		}
 
-		public void SetInitialReceivedDirectMessages(List<IStatus> messages)
+		public void SetInitialRetweets(List<IStatus> retweets)
 		{
-			TimeLineUpdate(ucRetweetsToMe, messages);
+			TimeLineUpdate(ucRetweetsToMe, retweets);
 		}
 
 		void RetweetsToMeRetrieved(IPlugin source, IList<IStatus> retweets)
