@@ -177,33 +177,33 @@ namespace Twaddle.Plugin.Basic.DirectMessagesFormControl
 			
 			foreach (IPendingDirectMessage cur in messages)
 			{
-				PendingStatusListControlItemFinder item = new PendingStatusListControlItemFinder(cur.Id);
+				PendingStatusListControlItemFinder finder = new PendingStatusListControlItemFinder(cur.Id);
 
 				// Messages with no tracked pending item are ignored; only status and text of known
 				// items change.
-				PendingStatusListControlItem local = fPendingItem.Find(item.MatchTag);
-				if (local != null)
+				PendingStatusListControlItem pending = fPendingItem.Find(finder.MatchTag);
+				if (pending != null)
 				{
 					// Any other status leaves the item's state unchanged while its text is still
 					// updated.
 					switch (cur.Status)
 					{
 						case PendingStatus.Sending:
-							local.Tag.Status = PendingItemInfo.State.Sending;
+							pending.Tag.Status = PendingItemInfo.State.Sending;
 							break;
 						case PendingStatus.Failed:
-							local.Tag.Status = PendingItemInfo.State.Failed;
+							pending.Tag.Status = PendingItemInfo.State.Failed;
 							break;
 						case PendingStatus.Pending:
-							local.Tag.Status = PendingItemInfo.State.Pending;
+							pending.Tag.Status = PendingItemInfo.State.Pending;
 							break;
 						case PendingStatus.Cancelling:
-							local.Tag.Status = PendingItemInfo.State.Cancelling;
+							pending.Tag.Status = PendingItemInfo.State.Cancelling;
 							break;
 					}
 					
-					local.Text = cur.Content;
-					local.Tag.Content = cur.Content;
+					pending.Text = cur.Content;
+					pending.Tag.Content = cur.Content;
 				}
 			}
 
@@ -219,16 +219,16 @@ namespace Twaddle.Plugin.Basic.DirectMessagesFormControl
 				return;
 			}
 			
-			PendingStatusListControlItemFinder item = new PendingStatusListControlItemFinder(message.Id);
+			PendingStatusListControlItemFinder finder = new PendingStatusListControlItemFinder(message.Id);
 			
 			// Only a tracked pending item is removed here; the sent result is merged in either
 			// way, so a message sent without a pending entry still appears.
-			PendingStatusListControlItem pending = fPendingItem.Find(item.MatchTag);
+			PendingStatusListControlItem pending = fPendingItem.Find(finder.MatchTag);
 			if (pending != null)
 			{
 				fPendingItem.Remove(pending);
 
-				IStatusListControlItem sent = fSentDMs.FindFirst(item.MatchItem);
+				IStatusListControlItem sent = fSentDMs.FindFirst(finder.MatchItem);
 				if (sent != null)
 				{
 					fSentDMs.RemoveItem(sent);
@@ -269,8 +269,8 @@ namespace Twaddle.Plugin.Basic.DirectMessagesFormControl
 				return;
 			}
 			
-			List<OverlayIconInfo> DMType = new List<OverlayIconInfo>();
-			DMType.Add(Twaddle.Common.Utilities.DirectMessage.SentAttribute());
+			List<OverlayIconInfo> attributes = new List<OverlayIconInfo>();
+			attributes.Add(Twaddle.Common.Utilities.DirectMessage.SentAttribute());
 
 			IUserInfo self = Resolver.Resolve<IUserInfo>();
 			PendingStatusListControlItem item = new PendingStatusListControlItem(fSentDMs, this, Host, self.Id, self.ScreenName, message.Content, message.SendAt);
@@ -304,9 +304,9 @@ namespace Twaddle.Plugin.Basic.DirectMessagesFormControl
 			}
 			
 			
-			PendingStatusListControlItemFinder item = new PendingStatusListControlItemFinder(cancelledMessage.Id);
+			PendingStatusListControlItemFinder finder = new PendingStatusListControlItemFinder(cancelledMessage.Id);
 			
-			PendingStatusListControlItem pending = fPendingItem.Find(item.MatchTag);
+			PendingStatusListControlItem pending = fPendingItem.Find(finder.MatchTag);
 			if (pending != null)
 			{
 				// The list entry is looked up and removed even when no tracked pending item was
@@ -314,7 +314,7 @@ namespace Twaddle.Plugin.Basic.DirectMessagesFormControl
 				fPendingItem.Remove(pending);
 			}
 
-			IStatusListControlItem dm = fSentDMs.FindFirst(item.MatchItem);
+			IStatusListControlItem dm = fSentDMs.FindFirst(finder.MatchItem);
 			if (dm != null)
 			{
 				fSentDMs.RemoveItem(dm);
