@@ -56,7 +56,7 @@ namespace Twaddle.Plugin.Basic.CurrentUserTimelineFormControl
 
             ucTimeLine.MenuCreator = new MenuCreator(MenuLocation.Context, Resolver, new StatusListControlMenuCreator<IStatus>(MenuLocation.Context, Resolver, this));
 
-            PeriodicRedraw += new PeriodicRedrawHandler(FriendsTimeline_PeriodicRedraw);
+            PeriodicRedraw += new PeriodicRedrawHandler(CurrentUserTimeline_PeriodicRedraw);
 
             EventSource.StatusesForUserRetrieved += new EventHandlers.StatusesForUserRetrievedHandler(StatusesForUserRetrieved);
             EventSource.StatusDeleted += new EventHandlers.StatusDeletedHandler(StatusDeleted);
@@ -120,7 +120,7 @@ namespace Twaddle.Plugin.Basic.CurrentUserTimelineFormControl
         /// Each tick moves the pulse one step; once it passes either bound the direction flips,
         /// giving 0,1,...,6,5,...,-1,0 and so on.
         /// </summary>
-        private void FriendsTimeline_PeriodicRedraw(IFormControl control)
+        private void CurrentUserTimeline_PeriodicRedraw(IFormControl control)
         {
             fRedrawPulseStep += fRedrawPulseOffset;
             if (fRedrawPulseStep > kMaxRedrawPulse || fRedrawPulseStep < 0)

@@ -32,8 +32,8 @@ namespace Twaddle.Plugin.Basic.HomeTimelineFormControl
             ucTimeLine.FlickFinished += new IStatusListControlHandler.FlickFinishedHandler(ucTimeLine_FlickFinished);
             ucTimeLine.BackgroundResizeHandler = new IStatusListControlHandler.BackgroundResizeHandler(new NopBackgroundResizeHandler().BackgroundResizeHandler);
 
-            PeriodicRedraw += new PeriodicRedrawHandler(FriendsTimeline_PeriodicRedraw);
-            Host.ScaleChanged += new GuiScaleInfoHandler.ScaleChangedHandler(fHost_ScaleChanged);
+            PeriodicRedraw += new PeriodicRedrawHandler(HomeTimeline_PeriodicRedraw);
+            Host.ScaleChanged += new GuiScaleInfoHandler.ScaleChangedHandler(Host_ScaleChanged);
 
             ucTimeLine.MenuCreator = new StatusListControlMenuCreator<IStatus>(MenuLocation.Context, Resolver, this);
 
@@ -103,11 +103,11 @@ namespace Twaddle.Plugin.Basic.HomeTimelineFormControl
         /// Can be raised from another thread; it re-enters through Invoke and returns so the layout
         /// work runs on the UI thread only.
         /// </summary>
-        void fHost_ScaleChanged(IGuiScaleInfo sender)
+        void Host_ScaleChanged(IGuiScaleInfo sender)
         {
             if (ucTimeLine.InvokeRequired)
             {
-                ucTimeLine.Invoke(new AnonymousDelegate(() => fHost_ScaleChanged(sender)));
+                ucTimeLine.Invoke(new AnonymousDelegate(() => Host_ScaleChanged(sender)));
                 return;
             }
 
@@ -116,7 +116,7 @@ namespace Twaddle.Plugin.Basic.HomeTimelineFormControl
             ucTimeLine.DrawItems();
         }
 
-        void FriendsTimeline_PeriodicRedraw(IFormControl control)
+        void HomeTimeline_PeriodicRedraw(IFormControl control)
         {
             ucTimeLine.DrawItems();
         }
