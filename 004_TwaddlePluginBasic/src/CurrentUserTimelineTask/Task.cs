@@ -41,9 +41,9 @@ namespace Twaddle.Plugin.Basic.CurrentUserTimelineTask
             {
                 // -1 is the default when no fetch has been recorded yet.
                 long lastFetchedStatusId = fAppSettings.Get<long>(kLastFetched, -1);
-                Command FetchLatestStatusesCommandAction = new Command(fResolver, oauthToken, oauthSecret, fUserInfo.Id, count, lastFetchedStatusId);
+                Command command = new Command(fResolver, oauthToken, oauthSecret, fUserInfo.Id, count, lastFetchedStatusId);
                 IStatus[] statuses = null;
-                if (FetchLatestStatusesCommandAction.Perform(out statuses) && statuses != null)
+                if (command.Perform(out statuses) && statuses != null)
                 {
                     List<IStatus> newStatuses = new List<IStatus>();
                     // Sorting puts the new statuses into the order the stores and event listeners
@@ -51,10 +51,10 @@ namespace Twaddle.Plugin.Basic.CurrentUserTimelineTask
                     System.Array.Sort(statuses);
                     // The manager is given twice the display count, e.g. 40 when StatusesToDisplay
                     // is 20.
-                    IRelationshipManager<IStatus> strm = RelationshipFactory.CurrentUserTimeLineStatusManager(fDBFactory, count * 2);
+                    IRelationshipManager<IStatus> timelineManager = RelationshipFactory.CurrentUserTimeLineStatusManager(fDBFactory, count * 2);
                     foreach (IStatus status in statuses)
                     {
-                        if (!strm.Exists(status))
+                        if (!timelineManager.Exists(status))
                         {
                             newStatuses.Add(status);
                         }
@@ -66,9 +66,9 @@ namespace Twaddle.Plugin.Basic.CurrentUserTimelineTask
                     // new arrived.
                     if (newStatuses.Count > 0)
                     {
-                        IStatusRepository sr = RepositoryFactory.StatusRespository(fDBFactory);
-                        sr.UpdateStatusList(newStatuses);
-                        strm.BulkCreate(newStatuses.ToArray());
+                        IStatusRepository repository = RepositoryFactory.StatusRespository(fDBFactory);
+                        repository.UpdateStatusList(newStatuses);
+                        timelineManager.BulkCreate(newStatuses.ToArray());
                         fSink.OnStatusesForUserUpdated(fUserInfo.User, newStatuses);
                     }
                     // The mark is saved once the new statuses are written, so a failure while

@@ -51,11 +51,11 @@ namespace Twaddle.Plugin.Basic.HomeTimelineTask
             {
                 // Create the subtask
                 long since = fAppSettings.Get<long>(kLastFetched, -1);
-                Command c = new Command(fResolver, oauthToken, oauthSecret, since, statusToRetrieve);
+                Command command = new Command(fResolver, oauthToken, oauthSecret, since, statusToRetrieve);
 
                 IStatus[] result = null;
 
-                if (c.Perform(out result) && result != null)
+                if (command.Perform(out result) && result != null)
                 {
                     List<IStatus> newStatuses = new List<IStatus>();
 

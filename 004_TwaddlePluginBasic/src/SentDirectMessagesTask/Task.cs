@@ -52,11 +52,11 @@ namespace Twaddle.Plugin.Basic.SentDirectMessagesTask
             {
                 // Create the subtask
                 long since = fAppSettings.Get<long>(kLastFetched, -1);
-                Command c = new Command(fResolver, oauthToken, oauthSecret, since, statusToRetrieve);
+                Command command = new Command(fResolver, oauthToken, oauthSecret, since, statusToRetrieve);
 
                 IDirectMessage[] result = null;
 
-                if (c.Perform(out result) && result != null)
+                if (command.Perform(out result) && result != null)
                 {
                     List<IDirectMessage> newDMs = new List<IDirectMessage>();
 
