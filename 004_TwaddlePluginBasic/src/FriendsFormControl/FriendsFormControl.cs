@@ -239,10 +239,10 @@ namespace Twaddle.Plugin.Basic.FriendsFormControl
     public override IUserWithStatus DataForItem(IStatusListControl control, IStatusListControlItem item)
     {
       IUserWithStatus result = null;
-      StatusListControlItem i = item as StatusListControlItem;
-      if (i != null)
+      StatusListControlItem statusItem = item as StatusListControlItem;
+      if (statusItem != null)
       {
-        result = fUserCache.Fetch(i.Tag.Key);
+        result = fUserCache.Fetch(statusItem.Tag.Key);
       }
       return result;
     }

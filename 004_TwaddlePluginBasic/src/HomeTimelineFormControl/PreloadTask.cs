@@ -23,8 +23,8 @@ namespace Twaddle.Plugin.Basic.HomeTimelineFormControl
 
             // Reads at most "StatusesToDisplay" statuses, 20 when the setting is absent, so the
             // preload matches the list size.
-            int increment = settings.Get<int>("StatusesToDisplay", 20);
-            return repository.FriendsTimeline(increment);
+            int count = settings.Get<int>("StatusesToDisplay", 20);
+            return repository.FriendsTimeline(count);
         }
     }
 }
