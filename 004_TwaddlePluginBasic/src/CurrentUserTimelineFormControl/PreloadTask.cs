@@ -29,8 +29,7 @@ namespace Twaddle.Plugin.Basic.CurrentUserTimelineFormControl
 			// The relationship manager tracks twice the display count, for example 40 for 20, and
 			// a status is returned only if it is in that set.
 			IRelationshipManager<IStatus> live = RelationshipFactory.CurrentUserTimeLineStatusManager(factory, statusesToDisplay * 2);
-			List<IStatus> retStatuses = repo.RecentUpdatesForUser(fResolver.Resolve<IUserInfo>().Id, statusesToDisplay, delegate(IStatus target) { return live.Exists(target); });
-			return retStatuses;
+			return repo.RecentUpdatesForUser(fResolver.Resolve<IUserInfo>().Id, statusesToDisplay, delegate(IStatus target) { return live.Exists(target); });
 		} 
 
 		#endregion

@@ -28,9 +28,7 @@ namespace Twaddle.Plugin.Basic.RetweetsFormControl
 			int size = fResolver.Resolve<IAppSettings>().Get(Constants.StatusToDisplay, Constants.Default.StatusToDisplay);
 
 			// Retweets
-			List<IStatus> retweetToMe = statusRepository.RecentRetweetsToMe(size);
-
-			return new PreloadData(retweetToMe);
+			return new PreloadData(statusRepository.RecentRetweetsToMe(size));
 		}
 
 		#endregion
