@@ -325,7 +325,7 @@ namespace Twaddle.Plugin.Basic.CurrentUserTimelineFormControl
         /// </summary>
         protected override void RemoveExcessItems(IStatusListControl target)
         {
-            int count = AppSettings.Get<int>("StatusesToDisplay", 20);
+            int count = AppSettings.Get<int>("StatusesToDisplay", Constants.Default.StatusToDisplay);
             count += fPendingItem.Count;
             bool refresh = false;
             while (ucTimeLine.CountItems() > count)

@@ -25,7 +25,7 @@ namespace Twaddle.Plugin.Basic.CurrentUserTimelineFormControl
 		{
 			IDatabaseFactory factory = fResolver.Resolve<IDatabaseFactory>();
 			IStatusRepository repo = RepositoryFactory.StatusRespository(factory);
-			int statusesToDisplay = fResolver.Resolve<IAppSettings>().Get<int>("StatusesToDisplay", 20);
+			int statusesToDisplay = fResolver.Resolve<IAppSettings>().Get<int>("StatusesToDisplay", Constants.Default.StatusToDisplay);
 			// The relationship manager tracks twice the display count, for example 40 for 20, and
 			// a status is returned only if it is in that set.
 			IRelationshipManager<IStatus> live = RelationshipFactory.CurrentUserTimeLineStatusManager(factory, statusesToDisplay * 2);

@@ -34,7 +34,7 @@ namespace Twaddle.Plugin.Basic.CurrentUserTimelineTask
             string oauthToken = fUserInfo.OAuthToken;
             string oauthSecret = fUserInfo.OAuthSecret;
 
-            int count = fAppSettings.Get<int>("StatusesToDisplay", 20);
+            int count = fAppSettings.Get<int>("StatusesToDisplay", Constants.Default.StatusToDisplay);
             // Without both OAuth values nothing is fetched and the stored last-fetched id is left
             // unchanged.
             if (!string.IsNullOrEmpty(oauthToken) && !string.IsNullOrEmpty(oauthSecret))

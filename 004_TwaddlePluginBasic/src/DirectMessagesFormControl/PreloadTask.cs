@@ -28,7 +28,7 @@ namespace Twaddle.Plugin.Basic.DirectMessagesFormControl
 
       // Falls back to 20 when the setting is absent; the same count caps each list separately, so
       // up to 40 messages in total.
-      int displayCount = fResolver.Resolve<IAppSettings>().Get<int>("StatusesToDisplay", 20);
+      int displayCount = fResolver.Resolve<IAppSettings>().Get<int>("StatusesToDisplay", Constants.Default.StatusToDisplay);
 
       List<IDirectMessage> received = repo.RecentReceivedMessages(userInfo.Id, displayCount);
       List<IDirectMessage> sent = repo.RecentSentMessages(userInfo.Id, displayCount);

@@ -23,7 +23,7 @@ namespace Twaddle.Plugin.Basic.HomeTimelineFormControl
 
             // Reads at most "StatusesToDisplay" statuses, 20 when the setting is absent, so the
             // preload matches the list size.
-            int count = settings.Get<int>("StatusesToDisplay", 20);
+            int count = settings.Get<int>("StatusesToDisplay", Constants.Default.StatusToDisplay);
             return repository.FriendsTimeline(count);
         }
     }

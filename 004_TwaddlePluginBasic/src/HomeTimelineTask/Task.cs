@@ -44,7 +44,7 @@ namespace Twaddle.Plugin.Basic.HomeTimelineTask
             string oauthToken = fUserInfo.OAuthToken;
             string oauthSecret = fUserInfo.OAuthSecret;
             // Defaults to 20 when the user has set no display count.
-            int statusToRetrieve = fAppSettings.Get<int>("StatusesToDisplay", 20);
+            int statusToRetrieve = fAppSettings.Get<int>("StatusesToDisplay", Constants.Default.StatusToDisplay);
 
             if (!string.IsNullOrEmpty(oauthToken) &&
                 !string.IsNullOrEmpty(oauthSecret))

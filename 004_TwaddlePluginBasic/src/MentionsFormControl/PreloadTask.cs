@@ -25,7 +25,7 @@ namespace Twaddle.Plugin.Basic.MentionsFormControl
             IStatusRepository repository = RepositoryFactory.StatusRespository(databaseFactory);
             // Uses the same setting and default of 20 as the mentions task, so both use the same
             // number of mentions.
-            int statusAmount = appSettings.Get<int>("StatusesToDisplay", 20);
+            int statusAmount = appSettings.Get<int>("StatusesToDisplay", Constants.Default.StatusToDisplay);
 
             // Reads from local storage only; nothing is fetched from the network here.
             return repository.Mentions(statusAmount);

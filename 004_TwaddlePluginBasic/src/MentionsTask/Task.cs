@@ -36,7 +36,7 @@ namespace Twaddle.Plugin.Basic.MentionsTask
         {
             string token = fUserInfo.OAuthToken;
             string secret = fUserInfo.OAuthSecret;
-            int statusCount = fAppSettings.Get<int>("StatusesToDisplay", 20);
+            int statusCount = fAppSettings.Get<int>("StatusesToDisplay", Constants.Default.StatusToDisplay);
 
             // Without both OAuth values no request is made and the saved position is left
             // unchanged.

@@ -34,7 +34,7 @@ namespace Twaddle.Plugin.Basic.ReceivedDirectMessagesTask
     {
       string accessToken = fUserInfo.OAuthToken;
       string accessSecret = fUserInfo.OAuthSecret;
-      int retrieveItems = fAppSettings.Get<int>("StatusesToDisplay", 20);
+      int retrieveItems = fAppSettings.Get<int>("StatusesToDisplay", Constants.Default.StatusToDisplay);
       // Without both OAuth token and secret nothing is fetched and the stored id is left
       // unchanged.
       if (String.IsNullOrEmpty(accessToken) == false && String.IsNullOrEmpty(accessSecret) == false)

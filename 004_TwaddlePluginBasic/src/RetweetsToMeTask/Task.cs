@@ -32,7 +32,7 @@ namespace Twaddle.Plugin.Basic.RetweetsToMeTask
             string secret= fUserInfo.OAuthSecret;
             // This setting (default 20) is both the fetch size given to Command and, doubled, the
             // size given to the relationship manager.
-            int count    = fAppSettings.Get<int>( "StatusesToDisplay", 20 );
+            int count    = fAppSettings.Get<int>( "StatusesToDisplay", Constants.Default.StatusToDisplay );
             if( string.IsNullOrEmpty( token ) == false &&
                 string.IsNullOrEmpty( secret ) == false )
             {

@@ -43,7 +43,7 @@ namespace Twaddle.Plugin.Basic.SentDirectMessagesTask
             string oauthToken = fUserInfo.OAuthToken;
             string oauthSecret = fUserInfo.OAuthSecret;
             // The display count also caps how many messages are asked for per poll.
-            int statusToRetrieve = fAppSettings.Get<int>("StatusesToDisplay", 20);
+            int statusToRetrieve = fAppSettings.Get<int>("StatusesToDisplay", Constants.Default.StatusToDisplay);
 
             // Without OAuth credentials the task does nothing and the saved position stays where
             // it was.
