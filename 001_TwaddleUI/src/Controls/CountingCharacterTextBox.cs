@@ -32,7 +32,7 @@ namespace Twaddle.UI.Controls
         private bool fStandardLast = false;
         private bool fStandardMiddle = false;
 
-        private int file = 0;
+        private int fSavedFrameNumber = 0;
         #endregion
 
         public class ParentScrollFilter : OpenNETCF.Windows.Forms.IMessageFilter
@@ -240,7 +240,7 @@ namespace Twaddle.UI.Controls
                                         Utilities.Win32.ERop.SRCCOPY);
                                 }
                             }
-                            b.Save(string.Format("{0}.jpg", file++), System.Drawing.Imaging.ImageFormat.Jpeg);
+                            b.Save(string.Format("{0}.jpg", fSavedFrameNumber++), System.Drawing.Imaging.ImageFormat.Jpeg);
                         }
                         #endregion
 
