@@ -25,8 +25,7 @@ namespace Twaddle.UI.Controls
 
         public ICollection<MenuItem> RightSoftKeyMenuItems()
         {
-            List<MenuItem> rslt = new List<MenuItem>();
-            return rslt;
+            return new List<MenuItem>();
         }
 
         public IDisposableImage Icon
@@ -35,9 +34,9 @@ namespace Twaddle.UI.Controls
             {
                 // The factory is disposed when the getter returns, and only the image it made is
                 // handed out.
-                using (IImageFactory ifac = MiniDI.Container.Resolver.Resolve<IImageFactory>())
+                using (IImageFactory factory = MiniDI.Container.Resolver.Resolve<IImageFactory>())
                 {
-                    return ifac.TransparentImage(@"IconBar\post.png", PathBase.ApplicationWorkingDirectory);
+                    return factory.TransparentImage(@"IconBar\post.png", PathBase.ApplicationWorkingDirectory);
                 }
             }
         }
@@ -157,8 +156,8 @@ namespace Twaddle.UI.Controls
                 IStatus status = fResolver.Resolve<ICache<long, IStatus>>().Fetch(
                     typed.Tag.Key);
 
-                IMenuItemFactory fac = fResolver.Resolve<IMenuItemFactory>();
-                return fac.Items(fLocation, status);
+                IMenuItemFactory factory = fResolver.Resolve<IMenuItemFactory>();
+                return factory.Items(fLocation, status);
             }
 
             #endregion
