@@ -31,7 +31,7 @@ namespace Twaddle.UI.Controls.Settings
 			// designer's 0 to 360 range.
 			this.nudRefreshInterval.Value = (decimal)settings.Get<int>(Constants.Settings.Plugins.Task.IntervalKey(info), plugin.DefaultInterval);
 
-			this.pnlContainer.Controls.Add((Control)fInner.Interface);
+			this.pnlContainer.Controls.Add(fInner.Interface);
 			fInner.Interface.Dock = DockStyle.Fill;
 			fInner.ValidConfigurationChanged += InnerValidConfigurationChanged;
 		}
