@@ -135,7 +135,7 @@ namespace Twaddle.UI.Controls
 		/// </summary>
 		private void Startup(object unused)
 		{
-			using(UnattendedMode s = new UnattendedMode())
+			using(UnattendedMode unattended = new UnattendedMode())
 			{				
 				MiniDI.Container.Init(fForm, fForm);
 
@@ -167,10 +167,10 @@ namespace Twaddle.UI.Controls
 				if (string.IsNullOrEmpty(AppSettings.Get<string>(Constants.Settings.Account.AuthToken, string.Empty)))
 				{
 					// No auth token - assume this is the first time user has run us
-					using(UI.Settings s2 = new UI.Settings(true))
+					using(UI.Settings settingsForm = new UI.Settings(true))
 					{
-						s2.ShowDialog();
-						s2.Close();
+						settingsForm.ShowDialog();
+						settingsForm.Close();
 					}
 
 					// The dialog can leave the splash behind other windows, so it is brought back
