@@ -24,9 +24,9 @@ namespace Twaddle.UI.Controls.Settings
 			InitializeComponent();
 			// Defaults apply only when no setting is stored; a stored value outside a control's
 			// range will throw when assigned.
-			nudStatusesToDisplay.Value = AppSettings.Get<int>("StatusesToDisplay", 20);
+			nudStatusesToDisplay.Value = AppSettings.Get<int>("StatusesToDisplay", Constants.Settings.Client.StatusesToDisplayDefault);
 			cbScaleImage.Checked = AppSettings.Get<bool>("ScaleImages", true);
-			nudDelayBeforePosting.Value = AppSettings.Get<int>("PostDelay", 10);
+			nudDelayBeforePosting.Value = AppSettings.Get<int>("PostDelay", Constants.Settings.Client.PostDelayDefault);
 			cbExitMenuItem.Checked = AppSettings.Get<bool>("ShowExitMenuItem", true);
 			// The combo index is the enum's numeric value, so the item order below must match the
 			// ScrollSpeedSettings order.
