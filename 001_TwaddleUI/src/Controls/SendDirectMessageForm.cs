@@ -164,8 +164,7 @@ namespace Twaddle.UI.Controls
             CurrentForm.Activated();
             //And the appropriate menus move with it.
             RightSoftKeyMenu.MenuItems.Clear();
-            var menus = CurrentForm.RightSoftKeyMenuItems();
-            foreach (var m in menus)
+            foreach (var m in CurrentForm.RightSoftKeyMenuItems())
             {
                 RightSoftKeyMenu.MenuItems.Add(m);
             }
