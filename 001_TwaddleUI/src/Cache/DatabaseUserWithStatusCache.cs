@@ -25,7 +25,7 @@ namespace Twaddle.UI.Cache
 		/// </summary>
 		public void Add(long key, IUserWithStatus value)
 		{
-			using(DatabaseLocker l = new DatabaseLocker())
+			using(DatabaseLocker locker = new DatabaseLocker())
 			{
 				using(IDbConnection cn = Database.Connection())
 				{
@@ -72,12 +72,12 @@ namespace Twaddle.UI.Cache
 		/// </summary>
 		public IUserWithStatus Fetch(long key)
 		{
-			UserWithStatus ret = null;
-			using(DatabaseLocker l = new DatabaseLocker())
+			UserWithStatus result = null;
+			using(DatabaseLocker locker = new DatabaseLocker())
 			{
 				using(IDbConnection cn = Database.Connection())
 				{
-					using(IDataReader r = Database.ExecuteQuery(cn, false, @"select
+					using(IDataReader reader = Database.ExecuteQuery(cn, false, @"select
 											S.Id as StatusId,
 											S.CreatedAt as StatusCreatedAt,
 											S.Text as StatusText,
@@ -110,21 +110,21 @@ namespace Twaddle.UI.Cache
 													U.LastStatusId = S.Id",
 														new Database.QueryParameter("@UserId", key, DbType.Int64)))
 					{
-						if (r != null)
+						if (reader != null)
 						{
 							// Id is the key, so at most one row is expected. If there were more,
 							// the last row read would win.
-							while(r.Read())
+							while(reader.Read())
 							{
-								ret = new UserWithStatus(Common.Utilities.User.FromReader(r, "User"));
-								if (ret != null)
-									ret.SetStatus(Common.Utilities.Status.FromReader(r, "Status"));
+								result = new UserWithStatus(Common.Utilities.User.FromReader(reader, "User"));
+								if (result != null)
+									result.SetStatus(Common.Utilities.Status.FromReader(reader, "Status"));
 							}
 						}
 					}
 				}
 			}
-			return ret;
+			return result;
 		}
 
 		#endregion
