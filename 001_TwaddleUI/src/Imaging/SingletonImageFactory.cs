@@ -38,35 +38,35 @@ namespace Twaddle.UI.Imaging
 		{
 			path = fResolver.Resolve(path, pathBase);			
 
-			IDisposableImage ret = null;
+			IDisposableImage image = null;
 			lock(fTransparentImage)
 			{
-				if (!fTransparentImage.TryGetValue(path, out ret))
+				if (!fTransparentImage.TryGetValue(path, out image))
 				{
-					ret = fLoader.TransparentImage(path);					
-					fTransparentImage[path] = ret;
+					image = fLoader.TransparentImage(path);					
+					fTransparentImage[path] = image;
 				}
 			}
 			
-			return ret;
+			return image;
 		}
 
 		public Image Image(string path, Twaddle.Interface.PathBase pathBase)
 		{            
 			path = fResolver.Resolve(path, pathBase);
             
-			Image ret = null;
+			Image image = null;
 			lock(fImage)
 			{
-				if (!fImage.TryGetValue(path, out ret))
+				if (!fImage.TryGetValue(path, out image))
 				{
-					ret = fLoader.Image(path);
+					image = fLoader.Image(path);
                     
-					fImage[path] = ret;
+					fImage[path] = image;
 				}
 			}
 			
-			return ret;
+			return image;
 		}
 
 		public Icon Icon(string path, Twaddle.Interface.PathBase pathBase, int width, int height)
@@ -76,17 +76,17 @@ namespace Twaddle.UI.Imaging
 			// separate entries.
 			string key = string.Format("{0}_{1}x{2}", path, width, height);
 
-			Icon ret = null;
+			Icon icon = null;
 			lock(fIcon)
 			{
-				if (!fIcon.TryGetValue(key, out ret))
+				if (!fIcon.TryGetValue(key, out icon))
 				{
-					ret = fLoader.Icon(path, width, height);					
-					fIcon[key] = ret;
+					icon = fLoader.Icon(path, width, height);					
+					fIcon[key] = icon;
 				}
 			}
 
-			return ret;
+			return icon;
 		}
 
 		#endregion
@@ -156,30 +156,30 @@ namespace Twaddle.UI.Imaging
 		{
 			lock(fImage)
 			{
-				foreach(Image i in fImage.Values)
+				foreach(Image image in fImage.Values)
 				{
-					if (i != null)
-						i.Dispose();
+					if (image != null)
+						image.Dispose();
 				}
 				fImage.Clear();
 			}
 
 			lock(fTransparentImage)
 			{
-				foreach(IDisposableImage i in fTransparentImage.Values)
+				foreach(IDisposableImage image in fTransparentImage.Values)
 				{
-					if (i != null)
-						i.Dispose();
+					if (image != null)
+						image.Dispose();
 				}
 				fTransparentImage.Clear();
 			}
 
 			lock(fIcon)
 			{
-				foreach(Icon i in fIcon.Values)
+				foreach(Icon icon in fIcon.Values)
 				{
-					if (i != null)
-						i.Dispose();
+					if (icon != null)
+						icon.Dispose();
 				}
 				fIcon.Clear();
 			}
