@@ -29,12 +29,12 @@ namespace Twaddle.UI.Imaging
             if ((data != null) && (data.Length > 0))
             {
                 IImage unmanaged;
-                MemoryStream stm = new MemoryStream(data);
-                StreamOnFile pStm = new StreamOnFile(stm);
-                this.fImageFactory.CreateImageFromStream(pStm, out unmanaged);
+                MemoryStream stream = new MemoryStream(data);
+                StreamOnFile comStream = new StreamOnFile(stream);
+                this.fImageFactory.CreateImageFromStream(comStream, out unmanaged);
                 // The managed stream and its COM wrapper are handed over with the native image so
                 // they are released together with it.
-                image = new DisposableImage(unmanaged, stm, pStm);
+                image = new DisposableImage(unmanaged, stream, comStream);
             }
             return image;
         }
