@@ -295,17 +295,17 @@ namespace Twaddle.UI.Cache
                 {
                     using (MemoryStream stream = new MemoryStream(data))
                     {
-                        using (Bitmap temp = new Bitmap(stream))
+                        using (Bitmap picture = new Bitmap(stream))
                         {
                             // Aspect ratio is not kept: a 96 by 48 picture becomes 48 by 48,
                             // squeezed horizontally.
-                            if (temp.Height > kMaxAvatarHeight || temp.Width > kMaxAvatarWidth)
+                            if (picture.Height > kMaxAvatarHeight || picture.Width > kMaxAvatarWidth)
                             {
                                 using (Bitmap smallBitmap = new Bitmap(kMaxAvatarWidth, kMaxAvatarHeight, PixelFormat.Format24bppRgb))
                                 {
                                     using (Graphics graphics = Graphics.FromImage(smallBitmap))
                                     {
-                                        graphics.DrawImage(temp, new Rectangle(0, 0, kMaxAvatarWidth, kMaxAvatarHeight), new Rectangle(0, 0, temp.Width, temp.Height), GraphicsUnit.Pixel);
+                                        graphics.DrawImage(picture, new Rectangle(0, 0, kMaxAvatarWidth, kMaxAvatarHeight), new Rectangle(0, 0, picture.Width, picture.Height), GraphicsUnit.Pixel);
                                         smallBitmap.Save(filename, ImageFormat.Jpeg);
                                     }
                                 }
