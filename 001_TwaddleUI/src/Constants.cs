@@ -51,38 +51,38 @@ namespace Twaddle.UI
 				/// </summary>
 				public static float ScrollSpeedModifier(ScrollSpeedSettings setting)
 				{
-					float ret = 0.0f;
+					float modifier = 0.0f;
 
 					switch(setting)
 					{
 						case ScrollSpeedSettings.VerySlow:
 						{
-							ret = 0.25f;
+							modifier = 0.25f;
 							break;
 						}
 						case ScrollSpeedSettings.Slow:
 						{
-							ret = 0.5f;
+							modifier = 0.5f;
 							break;
 						}
 						case ScrollSpeedSettings.Medium:
 						{
-							ret = 1.0f;
+							modifier = 1.0f;
 							break;
 						}
 						case ScrollSpeedSettings.Fast:
 						{
-							ret = 1.5f;
+							modifier = 1.5f;
 							break;
 						}
 						case ScrollSpeedSettings.VeryFast:
 						{
-							ret = 2.0f;
+							modifier = 2.0f;
 							break;
 						}
 					}
 
-					return ret;
+					return modifier;
 				}
 
 				/// <summary>
