@@ -604,7 +604,7 @@ namespace Twaddle.UI
 
       private string GetNameForIconBarItem(IIconBarItem item)
       {
-         string retval = string.Empty;
+         string name = string.Empty;
 
          RelatedIconBarItem<IFormControl> twaddleItem = item as RelatedIconBarItem<IFormControl>;
 
@@ -613,22 +613,22 @@ namespace Twaddle.UI
             IFormControl control = twaddleItem.Tag;
             if (control != null)
             {
-               retval = control.DisplayName;
+               name = control.DisplayName;
             }
          }
          else
          {
             if (item == this.fIconItemPost)
             {
-               retval = "Post";
+               name = "Post";
             }
             if (item == this.fIconItemSettings)
             {
-               retval = "Settings";
+               name = "Settings";
             }
          }
 
-         return retval;
+         return name;
       }
 
       private void SwitchUserControl(RelatedIconBarItem<IFormControl> item)
