@@ -101,9 +101,7 @@ namespace Twaddle.UI
 
          // If the first item is not a plugin item, the cast gives null and SwitchUserControl does
          // nothing, so no view is activated yet.
-         RelatedIconBarItem<IFormControl> item = this.ucIconBar.ItemAt(0) as RelatedIconBarItem<IFormControl>;
-
-         SwitchUserControl(item);
+         SwitchUserControl(this.ucIconBar.ItemAt(0) as RelatedIconBarItem<IFormControl>);
          // Select first item
          this.miOptions.Click += new EventHandler(this.miOptions_Click);
       }
@@ -429,8 +427,7 @@ namespace Twaddle.UI
          }
          else
          {
-            RelatedIconBarItem<IFormControl> itemSelected = selection as RelatedIconBarItem<IFormControl>;
-            SwitchUserControl(itemSelected);
+            SwitchUserControl(selection as RelatedIconBarItem<IFormControl>);
          }
       }
 
