@@ -630,7 +630,7 @@ namespace Twaddle.UI
 		{
 			int version = 0;
 
-			using (var l = new DatabaseLocker())
+			using (var dbLock = new DatabaseLocker())
 			{
 				using (IDataReader reader = Database.ExecuteQuery("select [Value] from AppSettings where [Name] = 'SchemaVersion';"))
 				{
@@ -655,7 +655,7 @@ namespace Twaddle.UI
 		/// </summary>
 		static void InitialSetup()
 		{
-			using (var l = new DatabaseLocker())
+			using (var dbLock = new DatabaseLocker())
 			{
 				using (var con = Database.Connection())
 				{
@@ -712,7 +712,7 @@ namespace Twaddle.UI
 		/// </summary>
 		static void CreateFriendsList()
 		{
-			using (var l = new DatabaseLocker())
+			using (var dbLock = new DatabaseLocker())
 			{
 				using (var con = Database.Connection())
 				{
@@ -734,7 +734,7 @@ namespace Twaddle.UI
 
 		static void CreateFriendsTimeLineStatus()
 		{
-			using (var l = new DatabaseLocker())
+			using (var dbLock = new DatabaseLocker())
 			{
 				using (var con = Database.Connection())
 				{
@@ -756,7 +756,7 @@ namespace Twaddle.UI
 
 		static void CreateCurrentUserTimeLineStatus()
 		{
-			using (var l = new DatabaseLocker())
+			using (var dbLock = new DatabaseLocker())
 			{
 				using (var con = Database.Connection())
 				{
@@ -784,7 +784,7 @@ namespace Twaddle.UI
 		/// </summary>
 		static void CreateStatusUserWithOnConflictReplace()
 		{
-			using (var l = new DatabaseLocker())
+			using (var dbLock = new DatabaseLocker())
 			{
 				using (var con = Database.Connection())
 				{
@@ -870,7 +870,7 @@ namespace Twaddle.UI
 
 		static void CreateMentions()
 		{
-			using (var l = new DatabaseLocker())
+			using (var dbLock = new DatabaseLocker())
 			{
 				using (var con = Database.Connection())
 				{
@@ -891,7 +891,7 @@ namespace Twaddle.UI
 
 		static void CreateDirectMessages()
 		{
-			using (var l = new DatabaseLocker())
+			using (var dbLock = new DatabaseLocker())
 			{
 				using (var con = Database.Connection())
 				{
@@ -916,7 +916,7 @@ namespace Twaddle.UI
 
 		static void CreateAvatarCacheURL()
 		{
-			using (var l = new DatabaseLocker())
+			using (var dbLock = new DatabaseLocker())
 			{
 				using (var con = Database.Connection())
 				{
@@ -944,7 +944,7 @@ namespace Twaddle.UI
 		/// </summary>
 		static void SplitNotificationSettings()
 		{
-			using (var l = new DatabaseLocker())
+			using (var dbLock = new DatabaseLocker())
 			{
 				using (var con = Database.Connection())
 				{
@@ -1004,7 +1004,7 @@ namespace Twaddle.UI
 		/// </summary>
 		static void SplitRefreshSettings()
 		{
-			using (var l = new DatabaseLocker())
+			using (var dbLock = new DatabaseLocker())
 			{
 				using (var con = Database.Connection())
 				{
@@ -1040,7 +1040,7 @@ namespace Twaddle.UI
 
 		static void CreateNotifiedStatus()
 		{
-			using (var l = new DatabaseLocker())
+			using (var dbLock = new DatabaseLocker())
 			{
 				using (var con = Database.Connection())
 				{
@@ -1065,7 +1065,7 @@ namespace Twaddle.UI
 		/// </summary>
 		static void CreateGeoVerifiedLanguageContributorsUserFields()
 		{
-			using (var l = new DatabaseLocker())
+			using (var dbLock = new DatabaseLocker())
 			{
 				using (var con = Database.Connection())
 				{
@@ -1132,7 +1132,7 @@ namespace Twaddle.UI
 		/// </summary>
 		static void CreateRetweetedGeoStatusFields()
 		{
-			using (var l = new DatabaseLocker())
+			using (var dbLock = new DatabaseLocker())
 			{
 				using (var con = Database.Connection())
 				{
@@ -1181,7 +1181,7 @@ namespace Twaddle.UI
 
 		static void CreateRetweetsToMe()
 		{
-			using (var l = new DatabaseLocker())
+			using (var dbLock = new DatabaseLocker())
 			{
 				using (var con = Database.Connection())
 				{
@@ -1207,7 +1207,7 @@ namespace Twaddle.UI
 		/// </summary>
 		static void RenameCoordinatedToCoordinates()
 		{
-			using (var l = new DatabaseLocker())
+			using (var dbLock = new DatabaseLocker())
 			{
 				using (var con = Database.Connection())
 				{
@@ -1261,7 +1261,7 @@ namespace Twaddle.UI
 		/// </summary>
 		static void SplitCoordinatesIntoLongitudeAndLatitude()
 		{
-			using (var l = new DatabaseLocker())
+			using (var dbLock = new DatabaseLocker())
 			{
 				using (var con = Database.Connection())
 				{
@@ -1383,7 +1383,7 @@ namespace Twaddle.UI
 
 		static void CreateNotifiedMessages()
 		{
-			using (var l = new DatabaseLocker())
+			using (var dbLock = new DatabaseLocker())
 			{
 				using (var con = Database.Connection())
 				{
