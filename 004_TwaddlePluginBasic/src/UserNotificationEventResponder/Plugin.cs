@@ -112,7 +112,7 @@ namespace Twaddle.Plugin.Basic.UserNotificationEventResponder
 			// Remembers up to twice the displayed status count, e.g. 40 entries for the default of
 			// 20, so recently seen items are not announced again.
 			IRelationshipManager<IStatus> notifiedStatus = RelationshipFactory.NotifiedStatusManager(fResolver.Resolve<IDatabaseFactory>(),
-				appConfig.Get<int>("StatusesToDisplay", 20) * 2);
+				appConfig.Get<int>("StatusesToDisplay", Twaddle.Constants.Default.StatusToDisplay) * 2);
 
 			NotifyUser(statuses, vibrate, popup, onActive, new PopupItemDelegate<IStatus>(PopupStatus), notifiedStatus);
 		}
@@ -124,7 +124,7 @@ namespace Twaddle.Plugin.Basic.UserNotificationEventResponder
 			bool vibrate = appConfig.Get<bool>(Constants.MessageVibrate, Constants.MessageVibrateDefault);
 			bool onActive = appConfig.Get<bool>(Constants.MessagePopupActive, Constants.MessagePopupActiveDefault);
 			IRelationshipManager<IDirectMessage> notifiedMessages = RelationshipFactory.NotifiedDirectMessageManager(fResolver.Resolve<IDatabaseFactory>(),
-				appConfig.Get<int>("StatusesToDisplay", 20) * 2);
+				appConfig.Get<int>("StatusesToDisplay", Twaddle.Constants.Default.StatusToDisplay) * 2);
 			NotifyUser(messages, vibrate, popup, onActive, new PopupItemDelegate<IDirectMessage>(PopupMessage), notifiedMessages);
 		}
 
@@ -135,7 +135,7 @@ namespace Twaddle.Plugin.Basic.UserNotificationEventResponder
 			bool vibrate = appConfig.Get<bool>(Constants.MentionVibrate, Constants.MentionVibrateDefault);
 			bool onActive = appConfig.Get<bool>(Constants.MentionPopupActive, Constants.MentionPopupActiveDefault);
 			IRelationshipManager<IStatus> notifiedStatus = RelationshipFactory.NotifiedStatusManager(fResolver.Resolve<IDatabaseFactory>(),
-				appConfig.Get<int>("StatusesToDisplay", 20) * 2);
+				appConfig.Get<int>("StatusesToDisplay", Twaddle.Constants.Default.StatusToDisplay) * 2);
 
 			NotifyUser(mentions, vibrate, popup, onActive, new PopupItemDelegate<IStatus>(PopupStatus), notifiedStatus);
 		}
