@@ -29,9 +29,9 @@ namespace Twaddle.Plugin.Basic.AvatarDownloaderEventResponder
             {
                 StringBuilder sb = new StringBuilder("MultipleAvatarDownload_");
 
-                foreach(DownloadInfo di in fDownloads)
+                foreach(DownloadInfo download in fDownloads)
                 {
-                    sb.Append(String.Format("{0}_", di.UserId));
+                    sb.Append(String.Format("{0}_", download.UserId));
                 }
 
                 return sb.ToString();

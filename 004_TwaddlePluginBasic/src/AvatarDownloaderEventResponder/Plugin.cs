@@ -333,15 +333,15 @@ namespace Twaddle.Plugin.Basic.AvatarDownloaderEventResponder
 		/// </summary>
 		private bool AvatarUpdateRequired(long userId, Uri url, ref Dictionary<long, Uri> existingUrls)
 		{
-			bool ret = true;
+			bool required = true;
 			if (fAvatarRepo.Exists(userId))
 			{
 				if (existingUrls.ContainsKey(userId))
 				{
-					ret = (existingUrls[userId] != url);
+					required = (existingUrls[userId] != url);
 				}
 			}
-			return ret;
+			return required;
 		}
 
 		private void DownloadAvatars(Dictionary<long, Uri> avatars)
