@@ -351,8 +351,7 @@ namespace Twaddle.Plugin.Basic.AvatarDownloaderEventResponder
 				MultipleAvatarDownload command = new MultipleAvatarDownload();
 				foreach (long userId in avatars.Keys)
 				{
-					Uri url = avatars[userId];
-					command.AddRequest(userId, url);
+					command.AddRequest(userId, avatars[userId]);
 				}
 				// The int state 0 is passed back unused to HandleAvatarDownloaded.
 				fCommandQueue.Queue<List<DownloadInfo>, int>(command, 0, HandleAvatarDownloaded);
