@@ -49,7 +49,7 @@ namespace Twaddle.Plugin.Basic.Menu
         /// </summary>
         public ICollection<IMenuItemInfo> Items(IStatus status)
         {
-            ICollection<IMenuItemInfo> retval = null;
+            ICollection<IMenuItemInfo> items = null;
 
             if (status.User != null)
             {
@@ -59,17 +59,17 @@ namespace Twaddle.Plugin.Basic.Menu
                 // deleted.
                 if (status.User.Id == userInfo.Id)
                 {
-                    retval = new List<IMenuItemInfo>();
+                    items = new List<IMenuItemInfo>();
                     TaggedMenuItem item = new TaggedMenuItem("Delete");
                     // The status id rides on the menu item so the shared click handler knows which
                     // tweet to remove.
                     item.SetTag(kStatusTag, status.Id);
                     item.Click += DeleteStatusClicked;
-                    retval.Add(new MenuItemInfo(MenuCategory.Tweet, item));
+                    items.Add(new MenuItemInfo(MenuCategory.Tweet, item));
                 }
             }
 
-            return retval;
+            return items;
         }
 
         public ICollection<IMenuItemInfo> Items(IUser user)
@@ -82,20 +82,20 @@ namespace Twaddle.Plugin.Basic.Menu
         /// </summary>
         public ICollection<IMenuItemInfo> Items(IDirectMessage message)
         {
-            ICollection<IMenuItemInfo> retval = null;
+            ICollection<IMenuItemInfo> items = null;
             IUserInfo userInfo = fResolver.Resolve<IUserInfo>();
             if (message.Sender.Id == userInfo.Id)
             {
-                retval = new List<IMenuItemInfo>();
+                items = new List<IMenuItemInfo>();
                 TaggedMenuItem item = new TaggedMenuItem("Delete");
                 // The message id is stored under its own tag, separate from the status tag, so the
                 // two handlers read different keys.
                 item.SetTag(kMessageTag, message.Id);
                 item.Click += DeleteMessageClicked;
-                retval.Add(new MenuItemInfo(MenuCategory.Messaging, item));
+                items.Add(new MenuItemInfo(MenuCategory.Messaging, item));
             }
 
-            return retval;
+            return items;
         }
 
         public ICollection<IMenuItemInfo> Items(IPendingTweet pending)
