@@ -114,22 +114,22 @@ namespace Twaddle.Plugin.Basic.Menu
         #region Creation
         private ICollection<IMenuItemInfo> AddSpamItem(IUser user)
         {
-            List<IMenuItemInfo> ret = null;
+            List<IMenuItemInfo> items = null;
             // No item is offered when there is no user or when the user is the signed-in account,
             // so nobody can report themselves; a null result means this plugin adds nothing to the
             // menu.
             if (user != null && fResolver.Resolve<IUserInfo>().Id != user.Id)
             {
-                ret = new List<IMenuItemInfo>(1);
+                items = new List<IMenuItemInfo>(1);
                 TaggedMenuItem menu = new TaggedMenuItem(String.Format("Report {0} for spam...", user.ScreenName));
                 // The user travels on the item itself, so one shared click handler can serve every
                 // menu this plugin builds.
                 menu.SetTag(kTagUser, user);
                 menu.Click += new EventHandler(ReportForSpamClicked);
-                ret.Add(new MenuItemInfo(MenuCategory.User, menu));
+                items.Add(new MenuItemInfo(MenuCategory.User, menu));
             }
 
-            return ret;
+            return items;
         }
 
         #endregion
