@@ -143,8 +143,8 @@ namespace Twaddle.Plugin.Basic.Menu
       {
         // Case-insensitive match keeps the poster from appearing twice when the text also mentions
         // them with different casing.
-        CaseInsensitiveComparer comp = new CaseInsensitiveComparer(postedUser.ScreenName);
-        if(!users.Exists(comp.Match))
+        CaseInsensitiveComparer poster = new CaseInsensitiveComparer(postedUser.ScreenName);
+        if(!users.Exists(poster.Match))
         {
           users.Add(postedUser.ScreenName);
         }
