@@ -206,14 +206,14 @@ namespace Twaddle.Plugin.Basic.RetweetsFormControl
 
 		public override ITask RefreshTask()
 		{
-			ITask retVal = null;
+			ITask task = null;
 			// Returns null when another view is current, so no refresh task runs for it.
 			if(fCurrentControl == ucRetweetsToMe)
 			{
-				retVal = new RetweetsToMeTask.Task(Resolver);
+				task = new RetweetsToMeTask.Task(Resolver);
 			}
 
-			return retVal;
+			return task;
 		}
 
 		public override IPreloadTask PreloadTask()
@@ -269,13 +269,13 @@ namespace Twaddle.Plugin.Basic.RetweetsFormControl
 
 		protected override StatusListControlItem CreateItem(IStatusListControl target, IStatus status)
 		{
-			StatusListControlItem retVal = null;
+			StatusListControlItem result = null;
 
 			// Statuses without a user give null, so no list item is built for them.
 			IUser user = status.User;
 			if(user != null)
 			{
-				retVal = new StatusListControlItem(ucRetweetsToMe, this, Host,
+				result = new StatusListControlItem(ucRetweetsToMe, this, Host,
 					user.Id,
 					Common.Utilities.Text.ReplaceHTMLEntities(user.ScreenName),
 					Common.Utilities.Status.Text(status),
@@ -283,33 +283,33 @@ namespace Twaddle.Plugin.Basic.RetweetsFormControl
 					Common.Utilities.Status.DetermineAttributes(status));
 				// The tag keeps the status id and time so the status can be fetched from the cache
 				// later.
-				retVal.Tag = new StatusListControlItemInfo(status.Id, status.CreatedAt);
+				result.Tag = new StatusListControlItemInfo(status.Id, status.CreatedAt);
 			}
-			return retVal;
+			return result;
 		}
 
 		protected override IStatus FirstItemInList()
 		{
-			IStatus retVal = null;
+			IStatus result = null;
 			if(ucRetweetsToMe.CountItems() > 0)
 			{
 				// Assumes the first item is a StatusListControlItem; any other type would cause a
 				// null dereference here.
-				retVal = fStatusCache.Fetch((ucRetweetsToMe.ItemAt(0) as StatusListControlItem).Tag.Key);
+				result = fStatusCache.Fetch((ucRetweetsToMe.ItemAt(0) as StatusListControlItem).Tag.Key);
 			}
-			return retVal;
+			return result;
 		}
 
 		public override IStatus DataForItem(IStatusListControl control, IStatusListControlItem item)
 		{
-			IStatus retVal = null;
-			StatusListControlItem itemInternal = item as StatusListControlItem;
-			if(itemInternal != null)
+			IStatus result = null;
+			StatusListControlItem statusItem = item as StatusListControlItem;
+			if(statusItem != null)
 			{
-				retVal = fStatusCache.Fetch(itemInternal.Tag.Key);
+				result = fStatusCache.Fetch(statusItem.Tag.Key);
 			}
 
-			return retVal;
+			return result;
 		}
 
 		#region IFormControl Members
