@@ -166,15 +166,15 @@ namespace Twaddle.Plugin.Basic.CurrentUserTimelineFormControl
                 return;
             }
 
-            foreach (IPendingTweet t in tweets)
+            foreach (IPendingTweet tweet in tweets)
             {
-                PendingStatusListControlItemFinder finder = new PendingStatusListControlItemFinder(t.Id);
+                PendingStatusListControlItemFinder finder = new PendingStatusListControlItemFinder(tweet.Id);
                 PendingStatusListControlItem pending = fPendingItem.Find(finder.MatchTag);
                 if (pending != null)
                 {
                     // States with no case here leave the item's state unchanged, though the text
                     // is still refreshed.
-                    switch (t.Status)
+                    switch (tweet.Status)
                     {
                         case PendingStatus.Sending:
                             pending.Tag.Status = PendingItemInfo.State.AttemptingSend;
@@ -192,8 +192,8 @@ namespace Twaddle.Plugin.Basic.CurrentUserTimelineFormControl
                             pending.Tag.Status = PendingItemInfo.State.Waiting;
                             break;
                     }
-                    pending.Text = t.Content;
-                    pending.Tag.Content = t.Content;
+                    pending.Text = tweet.Content;
+                    pending.Tag.Content = tweet.Content;
                 }
             }
             ucTimeLine.DrawItems();
