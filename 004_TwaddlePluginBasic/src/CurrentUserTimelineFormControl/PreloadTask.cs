@@ -28,8 +28,8 @@ namespace Twaddle.Plugin.Basic.CurrentUserTimelineFormControl
 			int statusesToDisplay = fResolver.Resolve<IAppSettings>().Get<int>("StatusesToDisplay", Constants.Default.StatusToDisplay);
 			// The relationship manager tracks twice the display count, for example 40 for 20, and
 			// a status is returned only if it is in that set.
-			IRelationshipManager<IStatus> live = RelationshipFactory.CurrentUserTimeLineStatusManager(factory, statusesToDisplay * 2);
-			return repo.RecentUpdatesForUser(fResolver.Resolve<IUserInfo>().Id, statusesToDisplay, delegate(IStatus target) { return live.Exists(target); });
+			IRelationshipManager<IStatus> timelineManager = RelationshipFactory.CurrentUserTimeLineStatusManager(factory, statusesToDisplay * 2);
+			return repo.RecentUpdatesForUser(fResolver.Resolve<IUserInfo>().Id, statusesToDisplay, delegate(IStatus target) { return timelineManager.Exists(target); });
 		} 
 
 		#endregion
