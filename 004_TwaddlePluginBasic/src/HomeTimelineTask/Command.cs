@@ -78,9 +78,9 @@ namespace Twaddle.Plugin.Basic.HomeTimelineTask
             IOAuth oauth = fResolver.Resolve<IOAuth>();
             string data = oauth.Request(new Uri(kURL), HTTPVerb.GET, fToken, fSecret, null, fRequest);
 
-            using (IXmlDeserialiser<IStatus[]> de = XmlSerialiserFactory.Get<IStatus[]>())
+            using (IXmlDeserialiser<IStatus[]> deserialiser = XmlSerialiserFactory.Get<IStatus[]>())
             {
-                result = de.Deserialise(data);
+                result = deserialiser.Deserialise(data);
             }
 
             return true;

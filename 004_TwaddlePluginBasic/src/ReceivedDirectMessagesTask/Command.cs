@@ -78,9 +78,9 @@ namespace Twaddle.Plugin.Basic.ReceivedDirectMessagesTask
             IOAuth oauth = fResolver.Resolve<IOAuth>();
             string data = oauth.Request(new Uri(kURL), HTTPVerb.GET, fToken, fSecret, null, fRequestContent);
 
-            using (IXmlDeserialiser<IDirectMessage[]> de = XmlSerialiserFactory.Get<IDirectMessage[]>())
+            using (IXmlDeserialiser<IDirectMessage[]> deserialiser = XmlSerialiserFactory.Get<IDirectMessage[]>())
             {
-                result = de.Deserialise(data);
+                result = deserialiser.Deserialise(data);
             }
             return true;
         }
