@@ -49,10 +49,10 @@ namespace Twaddle.Plugin.Basic.ReceivedDirectMessagesTask
           // Sorted so new messages are stored and announced in a stable order.
           Array.Sort(unprocessedItems);
           List<IDirectMessage> newItems = new List<IDirectMessage>();
-          IRelationshipManager<IDirectMessage> rManager = RelationshipFactory.DirectMessageManager(fDBFactory, true);
+          IRelationshipManager<IDirectMessage> messageManager = RelationshipFactory.DirectMessageManager(fDBFactory, true);
           foreach (IDirectMessage message in unprocessedItems)
           {
-            if (rManager.Exists(message) == false)
+            if (messageManager.Exists(message) == false)
             {
               newItems.Add(message);
             }
