@@ -660,10 +660,10 @@ namespace Twaddle.Plugin.Basic.DirectMessagesFormControl
 		{
 			IDirectMessage dm = null;
 		
-			StatusListControlItem cur = item as StatusListControlItem;
-			if (cur != null)
+			StatusListControlItem statusItem = item as StatusListControlItem;
+			if (statusItem != null)
 			{
-				dm = fDirectMessageCache.Fetch(cur.Tag.Key);
+				dm = fDirectMessageCache.Fetch(statusItem.Tag.Key);
 			}
 			
 			return dm;
@@ -693,10 +693,10 @@ namespace Twaddle.Plugin.Basic.DirectMessagesFormControl
 
 				// Pending items get menus built from their pending message; all other items fall
 				// back to the wrapped creator.
-				PendingStatusListControlItem dm = item as PendingStatusListControlItem;
-				if (dm != null)
+				PendingStatusListControlItem pending = item as PendingStatusListControlItem;
+				if (pending != null)
 				{
-					menu = fResolver.Resolve<IMenuItemFactory>().Items(fLocation, dm.Tag.PendingMessage);
+					menu = fResolver.Resolve<IMenuItemFactory>().Items(fLocation, pending.Tag.PendingMessage);
 				}
 				else
 				{
