@@ -228,14 +228,14 @@ namespace Twaddle.Plugin.Basic.AutoURLShortener
                         using (System.IO.MemoryStream mem = new System.IO.MemoryStream())
                         {
                             byte[] buffer = new byte[512];
-                            int iRead = stream.Read(buffer, 0, buffer.Length);
-                            while (iRead > 0)
+                            int bytesRead = stream.Read(buffer, 0, buffer.Length);
+                            while (bytesRead > 0)
                             {
                                 // Decodes each chunk on its own; a multibyte character split
                                 // across a 512-byte boundary would be decoded badly.
-                                sb.Append(Encoding.UTF8.GetString(buffer, 0, iRead));
-                                Array.Clear(buffer, 0, iRead);
-                                iRead = stream.Read(buffer, 0, buffer.Length);
+                                sb.Append(Encoding.UTF8.GetString(buffer, 0, bytesRead));
+                                Array.Clear(buffer, 0, bytesRead);
+                                bytesRead = stream.Read(buffer, 0, buffer.Length);
                             }
 
                             shortURL = sb.ToString();
