@@ -164,17 +164,17 @@ namespace Twaddle.Plugin.Basic.TwitPicUploader
 			string response = oauth.Echo(new Uri(kUrl), new Uri(kAuthServiceProvider), HTTPVerb.POST, userInfo.OAuthToken, userInfo.OAuthSecret, null, form);
 			using (StringReader reader = new StringReader(response))
 			{
-				using (XmlTextReader rdr = new XmlTextReader(reader))
+				using (XmlTextReader xmlReader = new XmlTextReader(reader))
 				{
 					// With no resolver, external DTDs or entities in the response are not fetched.
-					rdr.XmlResolver = null;
-					while (rdr.Read())
+					xmlReader.XmlResolver = null;
+					while (xmlReader.Read())
 					{
 						// Keeps the last element named url in any case; the whole document is
 						// read.
-						if (string.Equals(rdr.Name, "url", StringComparison.CurrentCultureIgnoreCase))
+						if (string.Equals(xmlReader.Name, "url", StringComparison.CurrentCultureIgnoreCase))
 						{
-							url = new Uri(rdr.ReadElementContentAsString());
+							url = new Uri(xmlReader.ReadElementContentAsString());
 						}
 					}
 				}
