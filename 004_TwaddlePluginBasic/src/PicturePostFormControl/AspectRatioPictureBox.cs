@@ -76,13 +76,13 @@ namespace Twaddle.Plugin.Basic.PicturePostFormControl
 					{
 						height = Math.Min(height, fImage.Height);
 					}
-					int offset = (ClientSize.Height - height) / 2;
+					int offsety = (ClientSize.Height - height) / 2;
 					// Integer division runs before the conversion to float, so the width is
 					// truncated.
 					float width = (height * fImage.Width) / fImage.Height;
 					int offsetx = (int)((ClientSize.Width - width) / 2f);
 
-					dest = new Rectangle(offsetx, offset, (int)width, height);
+					dest = new Rectangle(offsetx, offsety, (int)width, height);
 				}
 				else
 				{
@@ -92,11 +92,11 @@ namespace Twaddle.Plugin.Basic.PicturePostFormControl
 					{
 						width = Math.Min(width, fImage.Width);
 					}
-					int offset = (ClientSize.Width - width) / 2;
+					int offsetx = (ClientSize.Width - width) / 2;
 					float height = (width * fImage.Height) / fImage.Width;
 					int offsety = (int)((ClientSize.Height - height) / 2f);
 
-					dest = new Rectangle(offset, offsety, width, (int)height);
+					dest = new Rectangle(offsetx, offsety, width, (int)height);
 				}
 
 				e.Graphics.DrawImage(fImage, dest, source, GraphicsUnit.Pixel);
