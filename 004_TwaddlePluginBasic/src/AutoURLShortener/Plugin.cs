@@ -45,8 +45,8 @@ namespace Twaddle.Plugin.Basic.AutoURLShortener
         /// <returns>Continue, so that further processing goes on</returns>
         public PreProcessResult PreProcess(IPendingTweet pending)
         {
-            // Here the stored flag's value is used as is and links are shortened when it is false
-            // or missing, which is the opposite of how the direct message overload reads it.
+            // Links are shortened when the stored flag is false or missing, as in the direct
+            // message overload.
             bool doNotShorten = false;
 
             if (pending.HasData<bool>(NoShortenURLs))
