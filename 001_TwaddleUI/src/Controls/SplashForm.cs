@@ -47,8 +47,8 @@ namespace Twaddle.UI.Controls
 
 			InitializeComponent();
 
-			Version v = Constants.Application.Version;
-			lblAuthor.Text += string.Format(" - v{0}.{1}.{2}.{3}", v.Major, v.Minor, v.Build, v.Revision);
+			Version version = Constants.Application.Version;
+			lblAuthor.Text += string.Format(" - v{0}.{1}.{2}.{3}", version.Major, version.Minor, version.Build, version.Revision);
 
 			SetText("Initialising...");
 			fBitmap = new Bitmap(Path.Combine(Constants.Application.Path, @"Content/progress.png"));
