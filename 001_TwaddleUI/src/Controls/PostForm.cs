@@ -46,22 +46,22 @@ namespace Twaddle.UI.Controls
 
         protected override void Initialise()
         {
-            PostFormControlWrapper c = new PostFormControlWrapper(Resolver);
+            PostFormControlWrapper textControl = new PostFormControlWrapper(Resolver);
             if (fPending == null)
-                c.Init(fReplyStatus, fInitialContent);
+                textControl.Init(fReplyStatus, fInitialContent);
             else
-                c.Init(fPending);
+                textControl.Init(fPending);
 
             // The wrapper titles the post (update, reply or retweet); the form takes its title.
-            Text = c.Text;
-            c.Dock = DockStyle.Fill;
-            c.Visible = true;
-            PluginContainer.Controls.Add(c);
-            IconBar.AddItem(new RelatedIconBarItem<IPostFormControl>(Resolver.Resolve<IIconBarItemFactory>().CreateItem(c.Icon), c));
-            c.Focus();
-            c.Activated();
-            fTextUpdate = c;
-            CurrentForm = c;
+            Text = textControl.Text;
+            textControl.Dock = DockStyle.Fill;
+            textControl.Visible = true;
+            PluginContainer.Controls.Add(textControl);
+            IconBar.AddItem(new RelatedIconBarItem<IPostFormControl>(Resolver.Resolve<IIconBarItemFactory>().CreateItem(textControl.Icon), textControl));
+            textControl.Focus();
+            textControl.Activated();
+            fTextUpdate = textControl;
+            CurrentForm = textControl;
 
             PluginContainer.SuspendLayout();
             base.Initialise();
@@ -72,21 +72,21 @@ namespace Twaddle.UI.Controls
         protected override bool PluginLoaded(Plugin info, IPostFormControlPlugin plugin)
         {
             var resolver = MiniDI.Container.ResolverFor(info, plugin);
-            var c = plugin.InstantiateControl(resolver);
-            if (c == null)
+            var formControl = plugin.InstantiateControl(resolver);
+            if (formControl == null)
                 return false;
-            Control ctrl = c.PostFormControl;
+            Control ctrl = formControl.PostFormControl;
             if (ctrl == null)
                 return false;
-            fForms.Add(c);
+            fForms.Add(formControl);
             if (fPending == null)
-                c.Init(fReplyStatus, fInitialContent);
+                formControl.Init(fReplyStatus, fInitialContent);
             else
-                c.Init(fPending);
+                formControl.Init(fPending);
             ctrl.Dock = DockStyle.Fill;
             ctrl.Visible = false;
-            IIconBarItem tab = resolver.Resolve<IIconBarItemFactory>().CreateItem(c.Icon);
-            IconBar.AddItem(new RelatedIconBarItem<IPostFormControl>(tab, c));
+            IIconBarItem tab = resolver.Resolve<IIconBarItemFactory>().CreateItem(formControl.Icon);
+            IconBar.AddItem(new RelatedIconBarItem<IPostFormControl>(tab, formControl));
             PluginContainer.Controls.Add(ctrl);
             return true;
         }
@@ -97,17 +97,17 @@ namespace Twaddle.UI.Controls
         /// </summary>
         protected override void OnSubmit()
         {
-            var p = new PendingTweet();
+            var pending = new PendingTweet();
             if (fPending != null)
-                p.InReplyToId = fPending.InReplyToId;
+                pending.InReplyToId = fPending.InReplyToId;
             if (fReplyStatus != null)
-                p.InReplyToId = fReplyStatus.Id;
-            fTextUpdate.Submitted(p);
-            foreach (var c in fForms)
+                pending.InReplyToId = fReplyStatus.Id;
+            fTextUpdate.Submitted(pending);
+            foreach (var formControl in fForms)
             {
-                c.Submitted(p);
+                formControl.Submitted(pending);
             }
-            fHandler.Submitted(this, p);
+            fHandler.Submitted(this, pending);
             base.OnSubmit();
         }
 

@@ -78,22 +78,22 @@ namespace Twaddle.UI.Controls
 
         protected override void Initialise()
         {
-            DirectMessageControlWrapper c = new DirectMessageControlWrapper(Resolver);
+            DirectMessageControlWrapper textControl = new DirectMessageControlWrapper(Resolver);
             if (fPending == null)
-                c.Init(fUser, fReplyStatus, fReplyMessage);
+                textControl.Init(fUser, fReplyStatus, fReplyMessage);
             else
-                c.Init(fPending);
+                textControl.Init(fPending);
 
             // The built-in control starts as the visible, active tab. Plugin controls are added
             // hidden.
-            c.Dock = DockStyle.Fill;
-            c.Visible = true;
-            PluginContainer.Controls.Add(c);
-            IconBar.AddItem(new RelatedIconBarItem<ISendMessageFormControl>(Resolver.Resolve<IIconBarItemFactory>().CreateItem(c.Icon), c));
-            c.Focus();
-            c.Activated();
-            fTextUpdate = c;
-            CurrentForm = c;
+            textControl.Dock = DockStyle.Fill;
+            textControl.Visible = true;
+            PluginContainer.Controls.Add(textControl);
+            IconBar.AddItem(new RelatedIconBarItem<ISendMessageFormControl>(Resolver.Resolve<IIconBarItemFactory>().CreateItem(textControl.Icon), textControl));
+            textControl.Focus();
+            textControl.Activated();
+            fTextUpdate = textControl;
+            CurrentForm = textControl;
 
             // Layout is suspended across base.Initialise so that controls added there are laid out
             // only once, on ResumeLayout.
@@ -106,23 +106,23 @@ namespace Twaddle.UI.Controls
         protected override bool PluginLoaded(Plugin info, ISendMessageFormControlPlugin plugin)
         {
             var resolver = MiniDI.Container.ResolverFor(info, plugin);
-            var c = plugin.InstantiateControl(resolver);
-            if (c == null)
+            var formControl = plugin.InstantiateControl(resolver);
+            if (formControl == null)
                 return false;
-            Control ctrl = c.DirectMessageFormControl;
+            Control ctrl = formControl.DirectMessageFormControl;
             if (ctrl == null)
                 return false;
             // A plugin is only recorded after both null checks pass, so rejected plugins never
             // receive Submitted.
-            fForms.Add(c);
+            fForms.Add(formControl);
             if (fPending == null)
-                c.Init(fUser, fReplyStatus, fReplyMessage);
+                formControl.Init(fUser, fReplyStatus, fReplyMessage);
             else
-                c.Init(fPending);
+                formControl.Init(fPending);
             ctrl.Dock = DockStyle.Fill;
             ctrl.Visible = false;
-            IIconBarItem tab = resolver.Resolve<IIconBarItemFactory>().CreateItem(c.Icon);
-            IconBar.AddItem(new RelatedIconBarItem<ISendMessageFormControl>(tab, c));
+            IIconBarItem tab = resolver.Resolve<IIconBarItemFactory>().CreateItem(formControl.Icon);
+            IconBar.AddItem(new RelatedIconBarItem<ISendMessageFormControl>(tab, formControl));
             PluginContainer.Controls.Add(ctrl);
             return true;
         }
@@ -131,18 +131,18 @@ namespace Twaddle.UI.Controls
         {
             // The built-in control fills the message first, then each plugin in load order. The
             // handler receives the fully populated message.
-            var p = new PendingDirectMessage();
-            p.ToUserId = (fPending != null) ? fPending.ToUserId : fUser.Id;
+            var pending = new PendingDirectMessage();
+            pending.ToUserId = (fPending != null) ? fPending.ToUserId : fUser.Id;
             if(fReplyMessage != null)
-                p.InReplyToMessageId = fReplyMessage.Id;
+                pending.InReplyToMessageId = fReplyMessage.Id;
             if(fReplyStatus != null)
-                p.InReplyToStatusId = fReplyStatus.Id;
-            fTextUpdate.Submitted(p);
-            foreach (var c in fForms)
+                pending.InReplyToStatusId = fReplyStatus.Id;
+            fTextUpdate.Submitted(pending);
+            foreach (var formControl in fForms)
             {
-                c.Submitted(p);
+                formControl.Submitted(pending);
             }
-            fHandler.Submitted(this, p);
+            fHandler.Submitted(this, pending);
             base.OnSubmit();
         }
 
