@@ -218,9 +218,9 @@ namespace Twaddle.UI.Controls
                         IntPtr hdc = Utilities.Win32.BeginPaint(m.HWnd, ref ps);
 
                         #region Internal GDI Buffer
-                        using (Bitmap b = new Bitmap(ClientRectangle.Width, ClientRectangle.Height))
+                        using (Bitmap buffer = new Bitmap(ClientRectangle.Width, ClientRectangle.Height))
                         {
-                            using (System.Drawing.Graphics g = Graphics.FromImage(b))
+                            using (System.Drawing.Graphics g = Graphics.FromImage(buffer))
                             {
                                 using (HDC bufferDC = new HDC(g))
                                 {
@@ -240,7 +240,7 @@ namespace Twaddle.UI.Controls
                                         Utilities.Win32.ERop.SRCCOPY);
                                 }
                             }
-                            b.Save(string.Format("{0}.jpg", fSavedFrameNumber++), System.Drawing.Imaging.ImageFormat.Jpeg);
+                            buffer.Save(string.Format("{0}.jpg", fSavedFrameNumber++), System.Drawing.Imaging.ImageFormat.Jpeg);
                         }
                         #endregion
 
@@ -292,9 +292,9 @@ namespace Twaddle.UI.Controls
             }
 
             // Measure the dimensions of our text
-            using (Bitmap b = new Bitmap(1, 1, System.Drawing.Imaging.PixelFormat.Format16bppRgb565))
+            using (Bitmap bitmap = new Bitmap(1, 1, System.Drawing.Imaging.PixelFormat.Format16bppRgb565))
             {
-                using (Graphics g = Graphics.FromImage(b))
+                using (Graphics g = Graphics.FromImage(bitmap))
                 {
                     SizeF theSize = g.MeasureString(fText, fCountFont);
                     
