@@ -19,18 +19,18 @@ namespace Twaddle.UI.MiniDI
 
         public TDependency Build(IDependencyResolver resolver, string name)
         {
-            TDependency dep = default(TDependency);
+            TDependency instance = default(TDependency);
 
             // Building inside the lock runs the wrapped builder at most once per name; if it
             // throws, nothing is cached.
             lock (fInstances)
-                if (!fInstances.TryGetValue(name, out dep))
+                if (!fInstances.TryGetValue(name, out instance))
                 {
-                    dep = this.fBuilder.Build(resolver, name);
-                    fInstances[name] = dep;
+                    instance = this.fBuilder.Build(resolver, name);
+                    fInstances[name] = instance;
                 }
 
-            return dep;
+            return instance;
         }
     }
 }
