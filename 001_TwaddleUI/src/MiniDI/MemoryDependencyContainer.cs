@@ -39,9 +39,6 @@ namespace Twaddle.UI.MiniDI
             where TDependency :
                 IDependency
         {
-            // default a null return
-            TDependency result = default(TDependency);
-            
             // allocate a predicate
             DependencyInfoPredicate predicate =
                 new DependencyInfoPredicate(typeof(TDependency), name);
@@ -60,9 +57,7 @@ namespace Twaddle.UI.MiniDI
             
             // now we know we have the requested object, so request that requested object
             // build a new instance of what's been asked for and then cast it on the way out
-            result = (TDependency)info.Create<TDependency>(this);
-                
-            return result;
+            return (TDependency)info.Create<TDependency>(this);
         }
         
         public void Inject<TDependency>(IDependencyBuilder<TDependency> builder) 
@@ -119,11 +114,11 @@ namespace Twaddle.UI.MiniDI
         
         #region Private
 
-        private MemoryDependencyContainer(MemoryDependencyContainer right)
+        private MemoryDependencyContainer(MemoryDependencyContainer source)
         {
-            foreach (DependencyInfo di in right.fDependencyInfo)
+            foreach (DependencyInfo info in source.fDependencyInfo)
             {
-                fDependencyInfo.Add(di);
+                fDependencyInfo.Add(info);
             }
             fInherited.AddRange(fDependencyInfo);
         }
