@@ -28,11 +28,11 @@ namespace Twaddle.UI.Utilities
 		/// </summary>
 		public bool HasData<TDataType>(string name)
 		{
-			bool ret;
+			bool found;
 			lock(fData)
-				ret = fData.ContainsKey(name);
+				found = fData.ContainsKey(name);
 
-			return ret;
+			return found;
 		}
 
 		/// <summary>
@@ -41,11 +41,11 @@ namespace Twaddle.UI.Utilities
 		/// </summary>
 		public TDataType GetData<TDataType>(string name)
 		{
-			TDataType ret;
+			TDataType data;
 			lock(fData)
-				ret = (TDataType)fData[name];
+				data = (TDataType)fData[name];
 
-			return ret;
+			return data;
 		}
 
 		private Guid fGuid = Guid.NewGuid();
