@@ -64,11 +64,11 @@ namespace Twaddle.UI.Utilities
 		public bool Perform(out IStatus result)
 		{
 			IOAuth oauth = fResolver.Resolve<IOAuth>();
-			string content = oauth.Request(new Uri(kURL), HTTPVerb.POST, fToken, fSecret, null, fRequestContent);
+			string responseXml = oauth.Request(new Uri(kURL), HTTPVerb.POST, fToken, fSecret, null, fRequestContent);
 
 			using (var deserialiser = XmlSerialiserFactory.Get<IStatus>())
 			{
-				result = deserialiser.Deserialise(content);
+				result = deserialiser.Deserialise(responseXml);
 			}
 			return true;
 		}

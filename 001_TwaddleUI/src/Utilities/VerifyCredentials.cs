@@ -37,9 +37,9 @@ namespace Twaddle.UI.Utilities
 			IOAuth oauth = fResolver.Resolve<IOAuth>();
 			string response = oauth.Request(new Uri(kURL), HTTPVerb.GET, fToken, fTokenSecret, null, null);
 
-			using (IXmlDeserialiser<Interface.Twitter.IUser> des = XmlSerialiserFactory.Get<Interface.Twitter.IUser>())
+			using (IXmlDeserialiser<Interface.Twitter.IUser> deserialiser = XmlSerialiserFactory.Get<Interface.Twitter.IUser>())
 			{
-				result = des.Deserialise(response);
+				result = deserialiser.Deserialise(response);
 			}
 			// Always reports success; any exception from the request or the parsing passes to the
 			// caller.
