@@ -130,11 +130,11 @@ namespace Twaddle.UI.OAuth
 			signed.AddRange(Parse(url.Query.TrimStart('?')));
 			signed.Sort(new OAuthParameterComparer());
 
-			string content = string.Format("{0}&{1}&{2}",
+			string baseString = string.Format("{0}&{1}&{2}",
 				method,
 				Url.UrlEncode(url.GetLeftPart(UriPartial.Path)),
 				Url.UrlEncode(OAuthParameter.Join(signed, "{0}={1}", "&")));
-			oauth.Add(new OAuthParameter("oauth_signature", fSignatureGenerator.Sign(kConsumerSecret, secret, content)));
+			oauth.Add(new OAuthParameter("oauth_signature", fSignatureGenerator.Sign(kConsumerSecret, secret, baseString)));
 
 			return "OAuth " + OAuthParameter.Join(oauth, "{0}=\"{1}\"", ", ");
 		}
