@@ -26,10 +26,8 @@ namespace Twaddle.UI.OAuth
 			// ASCII encoding turns any non-ASCII character into '?', so content must already be
 			// URL-encoded.
 			HMACSHA1 hasher = new HMACSHA1(Encoding.ASCII.GetBytes(key));
-			byte[] contentBytes = Encoding.ASCII.GetBytes(content);
-			byte[] hashed = hasher.ComputeHash(contentBytes);
 
-			return Convert.ToBase64String(hashed);
+			return Convert.ToBase64String(hasher.ComputeHash(Encoding.ASCII.GetBytes(content)));
 		}
 
 		#endregion
