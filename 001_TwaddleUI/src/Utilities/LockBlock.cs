@@ -11,9 +11,9 @@ namespace Twaddle.UI.Utilities
 	{
 		private ILock fLock;
 
-		public LockBlock(ILock l)
+		public LockBlock(ILock target)
 		{
-			fLock = l;
+			fLock = target;
 			fLock.Reset();
 		}
 
