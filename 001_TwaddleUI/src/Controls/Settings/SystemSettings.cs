@@ -90,12 +90,12 @@ namespace Twaddle.UI.Controls.Settings
 					FileAccess.Write,
 					FileShare.ReadWrite);
 
-				StreamWriter sw = new StreamWriter(fileStream);
+				StreamWriter writer = new StreamWriter(fileStream);
 
 				// The file holds one line in the form size#target.
-				sw.WriteLine(size.ToString() + "#" + target);
+				writer.WriteLine(size.ToString() + "#" + target);
 
-				sw.Close();
+				writer.Close();
 				fileStream.Close();
 
 				success = true;
