@@ -29,7 +29,7 @@ namespace Twaddle.UI.Controls.Settings
 
 			// Falls back to the plugin's default when nothing is stored. The value must fit the
 			// designer's 0 to 360 range.
-			this.nudRefreshInterval.Value = (decimal)settings.Get<int>(Constants.Settings.Plugins.Task.IntervalKey(info), plugin.DefaultInterval);
+			this.nudRefreshInterval.Value = settings.Get<int>(Constants.Settings.Plugins.Task.IntervalKey(info), plugin.DefaultInterval);
 
 			this.pnlContainer.Controls.Add(fInner.Interface);
 			fInner.Interface.Dock = DockStyle.Fill;
