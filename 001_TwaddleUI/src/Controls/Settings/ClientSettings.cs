@@ -39,9 +39,8 @@ namespace Twaddle.UI.Controls.Settings
 			AppSettings.Set("ScaleImages", cbScaleImage.Checked);
 			AppSettings.Set("PostDelay", (int)nudDelayBeforePosting.Value);
 			AppSettings.Set("ShowExitMenuItem", cbExitMenuItem.Checked);
-			// An index of -1 with nothing selected would be cast and saved as -1.
-			Twaddle.Constants.Settings.Client.ScrollSpeedSettings scrollSpeed = (Twaddle.Constants.Settings.Client.ScrollSpeedSettings)ddlScrollSpeed.SelectedIndex;
-			AppSettings.Set("ScrollSpeed", (int) scrollSpeed);
+			// An index of -1 with nothing selected would be saved as -1.
+			AppSettings.Set("ScrollSpeed", ddlScrollSpeed.SelectedIndex);
 		}
 
 		protected override void Dispose(bool disposing)
