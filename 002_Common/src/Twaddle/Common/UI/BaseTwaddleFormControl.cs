@@ -200,7 +200,7 @@ namespace Twaddle.Common.UI
         protected virtual void RemoveExcessItems(IStatusListControl target)
         {
             // Max number of items
-            int maxItems = fAppSettings.Get<int>("StatusesToDisplay", 20);
+            int maxItems = fAppSettings.Get<int>("StatusesToDisplay", Constants.Default.StatusToDisplay);
             bool reflow = false;
 
             // Trim the back of the queue
