@@ -375,8 +375,8 @@ namespace Twaddle.Common.UI
 
                 // These repeat the bottom-right badge maths from Draw, so the text starts to the
                 // right of the overhanging badge and never under it.
-                int topRightIcon = (int)Math.Round(newWidth / 3.0);
-                int topRightHeight = (int)Math.Round(newHeight / 3.0);
+                int thirdWidth = (int)Math.Round(newWidth / 3.0);
+                int thirdHeight = (int)Math.Round(newHeight / 3.0);
 
                 int bottomRightIconWidth = (int)Math.Round(newWidth / 2.0);
                 int bottomRightIconHeight = (int)Math.Round(newHeight / 2.0);
@@ -384,8 +384,8 @@ namespace Twaddle.Common.UI
 
                 // Top-left corner of the bottom-right badge: a third of the avatar inside its
                 // right and bottom edges, less the edge padding.
-                int x1 = iconLeft + newWidth - kImageAttributeEdgePadding - topRightIcon;
-                int y1 = contentTop + newHeight - kImageAttributeEdgePadding - topRightHeight;
+                int x1 = iconLeft + newWidth - kImageAttributeEdgePadding - thirdWidth;
+                int y1 = contentTop + newHeight - kImageAttributeEdgePadding - thirdHeight;
 
                 int x2 = x1 + bottomRightIconWidth;
                 int y2 = y1 + bottomRightIconHeight;
@@ -414,11 +414,11 @@ namespace Twaddle.Common.UI
                     native.Font = new FontGDI(dateFont.Target.ToHfont());
                     // Measures a sample string as wide as a typical timestamp to right-align the
                     // date. Longer real values, such as a three-digit count, can run past it.
-                    Size bsize = native.GetTextExtent("~ XX WWW ago");
+                    Size dateSize = native.GetTextExtent("~ XX WWW ago");
                     // Stored as a format pattern; Draw fills it in with TimeStampText on each
                     // paint.
-                    store.DateLine = new TextLine(new Point(totalWidth - bsize.Width, contentTop), "~ {0} {1}{2} ago");
-                    contentTop += bsize.Height;
+                    store.DateLine = new TextLine(new Point(totalWidth - dateSize.Width, contentTop), "~ {0} {1}{2} ago");
+                    contentTop += dateSize.Height;
 
                     contentTop += kEdgePadding;
                 }
