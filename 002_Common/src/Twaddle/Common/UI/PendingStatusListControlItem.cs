@@ -398,14 +398,14 @@ namespace Twaddle.Common.UI {
 
                 int attrWidth = (int)Math.Round(scaledWidth/3.0);
                 int attrHeight = (int)Math.Round(scaledHeight/3.0);
-                int favWidth = (int)Math.Round(scaledWidth/2.0);
-                int favHeight = (int)Math.Round(scaledHeight/2.0);
+                int halfWidth = (int)Math.Round(scaledWidth/2.0);
+                int halfHeight = (int)Math.Round(scaledHeight/2.0);
                 // Mirrors the bottom-right badge placement in Draw; the text column starts past
                 // that badge's right edge, so text never runs under it.
                 int attrLeft = curX + scaledWidth - kImageAttributeEdgePadding - attrWidth;
                 int imgAttrTop = curY + scaledHeight - kImageAttributeEdgePadding - attrHeight;
-                int imgAttrSecondLeft = attrLeft + favWidth;
-                int imgAttrSecondTop  = imgAttrTop + favHeight;
+                int imgAttrSecondLeft = attrLeft + halfWidth;
+                int imgAttrSecondTop  = imgAttrTop + halfHeight;
                 curX = imgAttrSecondLeft + kImagePadding + kPenWidth;
 
                 store.UsernameLine = new TextLine(
