@@ -131,7 +131,7 @@ join   User RU on
 		{
 			// The list is pre-sized to count, so count must not be negative.
 			List<IDirectMessage> Messages = new List<IDirectMessage> (count);
-			int Page = 0;
+			int Offset = 0;
 			using (IDisposable locker = fDBFactory.Lock ())
 			{
 				using (IDbConnection Conn = fDBFactory.Connection ())
@@ -203,7 +203,7 @@ offset
 							Command ["@Limit"].Value = count;
 							// The offset is in rows, not pages. It moves forward by count after
 							// each pass: 0, 20, 40 and so on for count 20.
-							Command ["@Offset"].Value = Page;
+							Command ["@Offset"].Value = Offset;
 
 							using (IDataReader Reader = fDBFactory.ExecuteQuery (Command))
 							{
@@ -229,10 +229,10 @@ offset
 										if (Messages.Count == count)
 											break;
 									}
-									Page += count;
+									Offset += count;
 									// The cap of five pages limits the scan when match rejects
 									// most rows.
-									if (HaveResults == false || Page >= count * 5)
+									if (HaveResults == false || Offset >= count * 5)
 										break;
 								}
 								else
@@ -259,7 +259,7 @@ offset
 		public List<IDirectMessage> RecentSentMessages (long sentByUserId, int count, Predicate<IDirectMessage> match)
 		{
 			List<IDirectMessage> Messages = new List<IDirectMessage> (count);
-			int Page = 0;
+			int Offset = 0;
 			using (IDisposable locker = fDBFactory.Lock ())
 			{
 				using (IDbConnection Conn = fDBFactory.Connection ())
@@ -325,7 +325,7 @@ offset
 						{
 							Command ["@SentByUserId"].Value = sentByUserId;
 							Command ["@Limit"].Value = count;
-							Command ["@Offset"].Value = Page;
+							Command ["@Offset"].Value = Offset;
 
 							using (IDataReader Reader = fDBFactory.ExecuteQuery (Command))
 							{
@@ -348,8 +348,8 @@ offset
 										if (Messages.Count == count)
 											break;
 									}
-									Page += count;
-									if (HaveResults == false || Page >= count*5)
+									Offset += count;
+									if (HaveResults == false || Offset >= count*5)
 										break;
 								}
 								else
