@@ -73,13 +73,13 @@ namespace Twaddle.Common.Relationship.Database
 
         public bool Exists(IStatus item)
         {
-            bool retValue = false;
+            bool exists = false;
 
             // The cached list is filled in the constructor and kept up by Create, Destroy and
             // BulkCreate.
             if (fPreload)
             {
-                retValue = fCurrentUserTimeLine.Contains(item.Id);
+                exists = fCurrentUserTimeLine.Contains(item.Id);
             }
             else
             {
@@ -97,13 +97,13 @@ namespace Twaddle.Common.Relationship.Database
                             "	StatusId = @StatusId",
                         fDBFactory.CreateParameter("@StatusId", item.Id, DbType.Int64)))
                         {
-                            // No matching row leaves retValue false. A match returns the literal
+                            // No matching row leaves exists false. A match returns the literal
                             // 'true', which bool.Parse turns into true.
                             if (sqlReader != null)
                             {
                                 while (sqlReader.Read())
                                 {
-                                    retValue = bool.Parse(sqlReader["Exists"].ToString());
+                                    exists = bool.Parse(sqlReader["Exists"].ToString());
                                 }
                             }
                         }
@@ -111,7 +111,7 @@ namespace Twaddle.Common.Relationship.Database
                 }
             }
 
-            return retValue;
+            return exists;
         }
 
         /// <summary>

@@ -58,12 +58,12 @@ namespace Twaddle.Common.Relationship.Database
 
         public bool Exists(IStatus item)
         {
-            bool ret = false;
+            bool exists = false;
             // With preloading on, an id older than the preloaded window reports false even if it
             // is in the table.
             if (fPreload)
             {
-                ret = fFriendTimeLineStatus.Contains(item.Id);
+                exists = fFriendTimeLineStatus.Contains(item.Id);
             }
             else
             {
@@ -79,15 +79,15 @@ namespace Twaddle.Common.Relationship.Database
                         {
                             while (reader.Read())
                             {
-                                // The query returns a row only on a match, so no row leaves ret
+                                // The query returns a row only on a match, so no row leaves exists
                                 // false.
-                                ret = bool.Parse(reader["Exists"].ToString());
+                                exists = bool.Parse(reader["Exists"].ToString());
                             }
                         }
                     }
                 }
             }
-            return ret;
+            return exists;
         }
 
         public void Create(IStatus item)

@@ -70,12 +70,12 @@ namespace Twaddle.Common.Relationship.Database
 
         public bool Exists(IStatus item)
         {
-            bool output = false;
+            bool exists = false;
             // With preloading on, ids stored after construction, including those from BulkCreate,
             // are not in the list and report false here.
             if (fPreload)
             {
-                output = fNotified.Contains(item.Id);
+                exists = fNotified.Contains(item.Id);
             }
             else
             {
@@ -100,15 +100,15 @@ namespace Twaddle.Common.Relationship.Database
                                 while (reader.Read())
                                 {
                                     // The query returns the literal 'true' only when a row
-                                    // matches; no row leaves output false.
-                                    output = bool.Parse(reader["Exists"].ToString());
+                                    // matches; no row leaves exists false.
+                                    exists = bool.Parse(reader["Exists"].ToString());
                                 }
                             }
                         }
                     }
                 }
             }
-            return output;
+            return exists;
         }
 
         public void Create(IStatus item)
