@@ -31,7 +31,7 @@ namespace Twaddle.Common.Relationship.Database
       
       if (preload)
       {
-        using (IDisposable resource = fDBFactory.Lock())
+        using (IDisposable dbLock = fDBFactory.Lock())
         using (IDbConnection connection = fDBFactory.Connection())
         using (IDataReader reader = fDBFactory.ExecuteQuery(connection, false, "select Id from   DirectMessage "))
         {
@@ -62,7 +62,7 @@ namespace Twaddle.Common.Relationship.Database
       }
       else
       {
-        using (IDisposable resource = fDBFactory.Lock())
+        using (IDisposable dbLock = fDBFactory.Lock())
         using (IDbConnection connection = fDBFactory.Connection())
         using (IDataReader reader = fDBFactory.ExecuteQuery(connection, false, "select 'true' as [Exists] from   DirectMessage where  Id = @Id ", fDBFactory.CreateParameter("@Id", item.Id, System.Data.DbType.Int64)))
         {
