@@ -330,24 +330,24 @@ namespace Twaddle.Common.Utilities
         /// </summary>
         public static string ReplaceHTMLEntities(string text)
         {
-            string rez = text;
-            MatchCollection matches = fRegExNamedEntity.Matches(rez);
+            string decoded = text;
+            MatchCollection matches = fRegExNamedEntity.Matches(decoded);
             foreach (Match match in matches)
             {
                 string replacement;
                 if (fHTMLEntity.TryGetValue(match.Value, out replacement))
-                    rez = rez.Replace(match.Value, replacement);
+                    decoded = decoded.Replace(match.Value, replacement);
             }
 
-            matches = fRegExEntity.Matches(rez);
+            matches = fRegExEntity.Matches(decoded);
             foreach (Match match in matches)
             {
                 // The cast to char keeps only the low 16 bits of the parsed number; all four-digit
                 // decimal values fit.
-                rez = rez.Replace(match.Value, new String((char)int.Parse(match.Groups[1].Value), 1));
+                decoded = decoded.Replace(match.Value, new String((char)int.Parse(match.Groups[1].Value), 1));
             }
 
-            return rez;
+            return decoded;
         } 
 
         #endregion
@@ -405,15 +405,15 @@ namespace Twaddle.Common.Utilities
         {
             List<string> users = Text.MentionedUsers(currentUserInfo, text);
 
-            StringBuilder rez = new StringBuilder();
+            StringBuilder builder = new StringBuilder();
             foreach (string user in users)
             {
-                rez.Append(prefix);
-                rez.Append(user);
-                rez.Append(suffix);
+                builder.Append(prefix);
+                builder.Append(user);
+                builder.Append(suffix);
             }
 
-            return rez.ToString();
+            return builder.ToString();
         } 
         #endregion
 
