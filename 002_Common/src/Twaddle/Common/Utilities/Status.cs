@@ -41,16 +41,16 @@ namespace Twaddle.Common.Utilities
 
         public static string Text(IStatus status)
         {
-            string retVal = string.Empty;
+            string text = string.Empty;
             if (status.RetweetedStatus != null)
             {
-                retVal = RetweetText(status.RetweetedStatus, status.RetweetedStatus.User);
+                text = RetweetText(status.RetweetedStatus, status.RetweetedStatus.User);
             }
             else
             {
-                retVal = status.Text;
+                text = status.Text;
             }
-            return Twaddle.Common.Utilities.Text.ReplaceHTMLEntities(retVal);
+            return Twaddle.Common.Utilities.Text.ReplaceHTMLEntities(text);
         }
 
         /// <summary>
@@ -60,28 +60,28 @@ namespace Twaddle.Common.Utilities
         /// </summary>
         public static OverlayIconInfo[] DetermineAttributes(IStatus status)
         {
-            List<OverlayIconInfo> retVal = new List<OverlayIconInfo>();
+            List<OverlayIconInfo> overlays = new List<OverlayIconInfo>();
 
             if (status.Favourited)
             {
-                retVal.Add(new OverlayIconInfo(kAttributeImageFavourite, OverlayIconInfo.IconLocation.TopLeft));
+                overlays.Add(new OverlayIconInfo(kAttributeImageFavourite, OverlayIconInfo.IconLocation.TopLeft));
             }
             if (status.User != null && status.User.Protected)
             {
-                retVal.Add(new OverlayIconInfo(kAttributeImageProtected, OverlayIconInfo.IconLocation.TopRight));
+                overlays.Add(new OverlayIconInfo(kAttributeImageProtected, OverlayIconInfo.IconLocation.TopRight));
             }
             if (status.RetweetedStatus != null)
             {
-                retVal.Add(new OverlayIconInfo(kAttributeImageRetweet, OverlayIconInfo.IconLocation.BottomLeft));
+                overlays.Add(new OverlayIconInfo(kAttributeImageRetweet, OverlayIconInfo.IconLocation.BottomLeft));
                 // The avatar is named by the user id in the avatar cache. User 42, for example,
                 // becomes "../AvatarCache/42".
-                retVal.Add(new OverlayIconInfo(string.Format("../AvatarCache/{0}", status.RetweetedStatus.User.Id), OverlayIconInfo.IconLocation.BottomRight, OverlayIconInfo.DrawingOptions.Border));
+                overlays.Add(new OverlayIconInfo(string.Format("../AvatarCache/{0}", status.RetweetedStatus.User.Id), OverlayIconInfo.IconLocation.BottomRight, OverlayIconInfo.DrawingOptions.Border));
             }
             else
             {
                 if (status.InReplyToUserId != null)
                 {
-                    retVal.Add(new OverlayIconInfo(string.Format("../AvatarCache/{0}", status.InReplyToUserId), OverlayIconInfo.IconLocation.BottomRight, OverlayIconInfo.DrawingOptions.Border));
+                    overlays.Add(new OverlayIconInfo(string.Format("../AvatarCache/{0}", status.InReplyToUserId), OverlayIconInfo.IconLocation.BottomRight, OverlayIconInfo.DrawingOptions.Border));
                 }
                 // Any one of the three reply fields is enough for the reply badge. The avatar
                 // above, though, needs InReplyToUserId.
@@ -89,11 +89,11 @@ namespace Twaddle.Common.Utilities
                     status.InReplyToStatusId != null ||
                     status.InReplyToUserId != null)
                 {
-                    retVal.Add(new OverlayIconInfo(kAttributeImageReply, OverlayIconInfo.IconLocation.BottomLeft));
+                    overlays.Add(new OverlayIconInfo(kAttributeImageReply, OverlayIconInfo.IconLocation.BottomLeft));
                 }
             }
 
-            return retVal.ToArray();
+            return overlays.ToArray();
         }
 
         public static OverlayIconInfo ReplyAttribute()
@@ -107,12 +107,12 @@ namespace Twaddle.Common.Utilities
         /// </summary>
         public static List<string> MentionedUsers(IUserInfo currentUser, IStatus status, bool includePostedUser)
         {
-            List<string> retValue = Twaddle.Common.Utilities.Text.MentionedUsers(currentUser, Twaddle.Common.Utilities.Text.ReplaceHTMLEntities(status.Text));
+            List<string> users = Twaddle.Common.Utilities.Text.MentionedUsers(currentUser, Twaddle.Common.Utilities.Text.ReplaceHTMLEntities(status.Text));
             if (includePostedUser)
             {
-                retValue.Add(status.User.ScreenName);
+                users.Add(status.User.ScreenName);
             }
-            return retValue;
+            return users;
         }
 
         public static string MentionedUsers(IUserInfo currentUser, IStatus status, bool includePostedUser, string prefix, string suffix)
