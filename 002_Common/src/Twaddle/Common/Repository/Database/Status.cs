@@ -185,7 +185,7 @@ from
 		{
 			// count is also the list capacity, so a negative count throws before any query runs. A
 			// count of zero skips the loop and returns an empty list.
-			List<IStatus> ret = new List<IStatus>(count);
+			List<IStatus> statuses = new List<IStatus>(count);
 
 			int offset = 0;
 
@@ -276,7 +276,7 @@ limit
 						// 20, 40, 60 and 80, so at most 100 rows are examined. The result can
 						// therefore be shorter than count even when more matching rows exist
 						// further back.
-						while (ret.Count < count)
+						while (statuses.Count < count)
 						{
 							command["@Limit"].Value = count;
 							command["@Offset"].Value = offset;
@@ -311,10 +311,10 @@ limit
 										}
 										if (match(status))
 										{
-											ret.Add(status);
+											statuses.Add(status);
 										}
 
-										if (ret.Count == count)
+										if (statuses.Count == count)
 										{
 											break;
 										}
@@ -323,7 +323,7 @@ limit
 
 								// The offset moves by the page size whether or not the page was
 								// read to the end. An early break on a full list also ends the
-								// outer loop, because ret.Count is no longer below count.
+								// outer loop, because statuses.Count is no longer below count.
 								offset += count;
 
 								// The cap of count * 5 bounds the work when the filter matches
@@ -339,7 +339,7 @@ limit
 				}
 			}
 
-			return ret;
+			return statuses;
 		}
 
 		public List<IStatus> FriendsTimeline(int count)
@@ -354,7 +354,7 @@ limit
 		/// </summary>
 		public List<IStatus> FriendsTimeline(int count, Predicate<IStatus> match)
 		{
-			List<IStatus> ret = new List<IStatus>(count);
+			List<IStatus> statuses = new List<IStatus>(count);
 
 			int offset = 0;
 
@@ -443,7 +443,7 @@ limit
 					{
 						// This uses the same five-page paging as RecentUpdates. With count 10,
 						// offsets 0 to 40 are tried, so up to 50 rows are examined.
-						while (ret.Count < count)
+						while (statuses.Count < count)
 						{
 							command["@Limit"].Value = count;
 							command["@Offset"].Value = offset;
@@ -475,10 +475,10 @@ limit
 										}
 										if (match(status))
 										{
-											ret.Add(status);
+											statuses.Add(status);
 										}
 
-										if (ret.Count == count)
+										if (statuses.Count == count)
 										{
 											break;
 										}
@@ -497,7 +497,7 @@ limit
 				}
 			}
 
-			return ret;
+			return statuses;
 		}
 
 		public List<IStatus> RecentUpdatesForUser(long userId, int count)
@@ -511,7 +511,7 @@ limit
 		/// </summary>
 		public List<IStatus> RecentUpdatesForUser(long userId, int count, Predicate<IStatus> match)
 		{
-			List<IStatus> ret = new List<IStatus>(count);
+			List<IStatus> statuses = new List<IStatus>(count);
 
 			int offset = 0;
 
@@ -600,7 +600,7 @@ limit
 					{
 						// The parameters are reassigned on every pass, and only the offset changes
 						// between passes.
-						while (ret.Count < count)
+						while (statuses.Count < count)
 						{
 							command["@UserId"].Value = userId;
 							command["@Limit"].Value = count;
@@ -636,10 +636,10 @@ limit
 										}
 										if (match(status))
 										{
-											ret.Add(status);
+											statuses.Add(status);
 										}
 
-										if (ret.Count == count)
+										if (statuses.Count == count)
 										{
 											break;
 										}
@@ -658,7 +658,7 @@ limit
 				}
 			}
 
-			return ret;
+			return statuses;
 		}
 
 		/// <summary>
@@ -924,7 +924,7 @@ limit
 		public List<IStatus> Mentions(int count, Predicate<IStatus> match)
 		{
 			int offset = 0;
-			List<IStatus> ret = new List<IStatus>(count);
+			List<IStatus> statuses = new List<IStatus>(count);
 
 			using (IDisposable dbLock = fDBFactory.Lock())
 			{
@@ -1009,7 +1009,7 @@ limit
 						fDBFactory.CreateParameter("@Limit", DbType.Int64),
 						fDBFactory.CreateParameter("@Offset", DbType.Int32)))
 					{
-						while (ret.Count < count)
+						while (statuses.Count < count)
 						{
 							command["@Limit"].Value = count;
 							command["@Offset"].Value = offset;
@@ -1044,10 +1044,10 @@ limit
 											// still sets anyResults, so paging continues.
 											if (match(status))
 											{
-												ret.Add(status);
+												statuses.Add(status);
 											}
 
-											if (ret.Count == count)
+											if (statuses.Count == count)
 											{
 												break;
 											}
@@ -1068,7 +1068,7 @@ limit
 			}
 
 
-			return ret;
+			return statuses;
 		}
 
 		public List<IStatus> InReplyTo(IStatus status)
@@ -1082,7 +1082,7 @@ limit
 		/// </summary>
 		public List<IStatus> InReplyTo(IStatus status, Predicate<IStatus> match)
 		{
-			List<IStatus> ret = new List<IStatus>();
+			List<IStatus> replies = new List<IStatus>();
 
 			using (IDisposable dbLock = fDBFactory.Lock())
 			{
@@ -1189,7 +1189,7 @@ order by
 									// InReplyToStatusId equal to this id.
 									if (match(replyTo))
 									{
-										ret.Add(replyTo);
+										replies.Add(replyTo);
 									}
 								}
 							}
@@ -1198,7 +1198,7 @@ order by
 				}
 			}
 
-			return ret;
+			return replies;
 		}
 
 		/// <summary>
@@ -1208,7 +1208,7 @@ order by
 		public List<IStatus> RecentRetweetsToMe(int count)
 		{
 			int offset = 0;
-			List<IStatus> ret = new List<IStatus>(count);
+			List<IStatus> statuses = new List<IStatus>(count);
 
 			using (IDisposable dbLock = fDBFactory.Lock())
 			{
@@ -1293,7 +1293,7 @@ limit
 						fDBFactory.CreateParameter("@Limit", DbType.Int64),
 						fDBFactory.CreateParameter("@Offset", DbType.Int32)))
 					{
-						while (ret.Count < count)
+						while (statuses.Count < count)
 						{
 							command["@Limit"].Value = count;
 							command["@Offset"].Value = offset;
@@ -1325,10 +1325,10 @@ limit
 
 											// Unlike the other paged readers, nothing is filtered
 											// here before counting toward the limit.
-											ret.Add(status);
+											statuses.Add(status);
 										}
 
-										if (ret.Count == count)
+										if (statuses.Count == count)
 										{
 											break;
 										}
@@ -1347,7 +1347,7 @@ limit
 				}
 			}
 
-			return ret;
+			return statuses;
 		}
 
         #endregion
