@@ -362,7 +362,7 @@ namespace Twaddle.Common.UI
 
         public ListItemInfo ListItemInfoAt(Size size, int index)
         {
-            ListItemInfo ret = null;
+            ListItemInfo info = null;
 
             lock (fItem)
             {
@@ -372,12 +372,12 @@ namespace Twaddle.Common.UI
                 {
                     if (fResolutionItem.ContainsKey(size))
                     {
-                        ret = fResolutionItem[size].Items[index];
+                        info = fResolutionItem[size].Items[index];
                     }
                 }
             }
 
-            return ret;
+            return info;
         }
 
         /// <summary>
