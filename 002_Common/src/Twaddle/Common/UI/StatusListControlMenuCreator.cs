@@ -73,12 +73,12 @@ namespace Twaddle.Common.UI
         /// </summary>
         public ICollection<MenuItem> Generate(IStatusListControl parent, IStatusListControlItem item)
         {
-            List<MenuItem> retValue = null;
+            List<MenuItem> menuItems = null;
             if (parent != null && item != null)
             {
-                retValue = new List<MenuItem>(fBuilder(parent, item));
+                menuItems = new List<MenuItem>(fBuilder(parent, item));
             }
-            return retValue;
+            return menuItems;
         }
         #endregion
 
@@ -113,20 +113,20 @@ namespace Twaddle.Common.UI
         /// </summary>
         private ICollection<MenuItem> UserWithStatusBasedBuilder(IStatusListControl parent, IStatusListControlItem item)
         {
-            List<MenuItem> retValue = new List<MenuItem>();
+            List<MenuItem> menuItems = new List<MenuItem>();
             IUserWithStatus userWithStatus = fControl.DataForItem(parent, item) as IUserWithStatus;
             if (userWithStatus != null)
             {
                 // The cast to IUser picks the user overload of Items, so the status items are not
                 // chosen for this object.
-                retValue.AddRange(fFactory.Items(fLocation, (IUser)userWithStatus));
-                retValue.AddRange(fFactory.Items(fLocation, userWithStatus.Status));
+                menuItems.AddRange(fFactory.Items(fLocation, (IUser)userWithStatus));
+                menuItems.AddRange(fFactory.Items(fLocation, userWithStatus.Status));
             }
             else
             {
                 fResolver.Resolve<ILogger>().WriteMessage("Got a request for a UserWithStatus menu but item was null!");
             }
-            return retValue;
+            return menuItems;
         }
 
         private ICollection<MenuItem> PendingTweetBasedBuilder(IStatusListControl parent, IStatusListControlItem item)
