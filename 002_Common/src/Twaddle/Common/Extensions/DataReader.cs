@@ -10,14 +10,14 @@ namespace Twaddle.Common.Extensions
         }
         public static TType? NullableValue<TType>(this IDataReader reader, string column, TType nullValue) where TType : struct
         {
-            var ret = NullableValue<TType>(reader, column);
+            var value = NullableValue<TType>(reader, column);
 
             // A DBNull value is replaced by the given default, so this overload never returns
             // null.
-            if (!ret.HasValue)
-                ret = nullValue;
+            if (!value.HasValue)
+                value = nullValue;
 
-            return ret;
+            return value;
         }
         public static TType? NullableValue<TType>(this IDataReader reader, string prefix, string column) where TType : struct
         {
@@ -28,17 +28,17 @@ namespace Twaddle.Common.Extensions
         /// </summary>
         public static TType? NullableValue<TType>(this IDataReader reader, string column) where TType : struct
         {
-            TType? ret = null;
+            TType? value = null;
 
             int ndx = reader.GetOrdinal(column);
             if (!reader.IsDBNull(ndx))
             {
                 // This is a plain unboxing cast, so the stored type must match TType exactly; an
                 // Int32 column read as long throws.
-                ret = (TType)reader[ndx];
+                value = (TType)reader[ndx];
             }
 
-            return ret;
+            return value;
         }
 
 
@@ -61,15 +61,15 @@ namespace Twaddle.Common.Extensions
         /// </summary>
         public static TType Value<TType>(this IDataReader reader, string column, TType nullValue)
         {
-            TType ret = nullValue;
+            TType value = nullValue;
 
             int ndx = reader.GetOrdinal(column);
             if (!reader.IsDBNull(ndx))
             {
-                ret = (TType)reader[ndx];
+                value = (TType)reader[ndx];
             }
             
-            return ret;
+            return value;
 
         }
     }
