@@ -49,9 +49,9 @@ namespace Twaddle.Common.Twitter.Status
                 IOAuth oauth = fResolver.Resolve<IOAuth>();
                 string content = oauth.Request(new Uri(String.Format(Show.kUrlFormat, fId)), HTTPVerb.GET, fToken, fSecret, null, null);
 
-                using (IXmlDeserialiser<IStatus> de = XmlSerialiserFactory.Get<IStatus>())
+                using (IXmlDeserialiser<IStatus> deserialiser = XmlSerialiserFactory.Get<IStatus>())
                 {
-                    result = de.Deserialise(content);
+                    result = deserialiser.Deserialise(content);
                 }
                 success = true;
             }

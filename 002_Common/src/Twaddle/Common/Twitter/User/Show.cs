@@ -53,9 +53,9 @@ namespace Twaddle.Common.Twitter.User
             IOAuth oauth = fResolver.Resolve<IOAuth>();
             string xml = oauth.Request(new Uri(kBaseUrl), HTTPVerb.GET, fToken, fSecret, null, fRequestContent);
 
-            using (IXmlDeserialiser<IUserWithStatus> ser = XmlSerialiserFactory.Get<IUserWithStatus>())
+            using (IXmlDeserialiser<IUserWithStatus> deserialiser = XmlSerialiserFactory.Get<IUserWithStatus>())
             {
-                result = ser.Deserialise(xml);
+                result = deserialiser.Deserialise(xml);
             }
 
             return true;
