@@ -180,17 +180,17 @@ namespace Twaddle.Common.UI.Utilities
             }
 
             // The space left for text is the width minus the width of the ellipsis.
-            int ellipse_width = width - GetTextExtent("...").Width;
-            int max_width = ellipse_width;
+            int textWidth = width - GetTextExtent("...").Width;
+            int ellipsisOffset = textWidth;
             int i = maxfit;
 
             // Walks back from the last fitting character to find the longest prefix that still
             // leaves room for "...", using its cumulative extent to place the ellipsis.
             for (; i > 0; i--)
             {
-                if (extents[i - 1] <= ellipse_width)
+                if (extents[i - 1] <= textWidth)
                 {
-                    max_width = extents[i - 1];
+                    ellipsisOffset = extents[i - 1];
                     break;
                 }
             }
@@ -198,7 +198,7 @@ namespace Twaddle.Common.UI.Utilities
             // If no prefix fits, i is 0 and only the ellipsis is drawn, at x plus the reduced
             // width.
             ExtTextOut(x, y, text.Substring(0, i));
-            ExtTextOut(x + max_width, y, "...");
+            ExtTextOut(x + ellipsisOffset, y, "...");
         }
 
         public int DrawText(string text, Win32.RECT rect, Win32.DT format)
