@@ -124,14 +124,14 @@ namespace Twaddle.Common.UI.MessageBox
         /// </summary>
         public bool MouseMoved(IMessageBoxButtonHandler handler, Point point)
         {
-            bool ret = true;
+            bool keepTracking = true;
             if (!fBounds.Contains(point))
             {
-                ret = false;
+                keepTracking = false;
                 fMouseDown = false;
                 handler.RedrawButton(this);
             }
-            return ret;
+            return keepTracking;
         }
 
         /// <summary>
