@@ -42,10 +42,10 @@ namespace Twaddle.Common.UI.Utilities
                 return;
             }
 
-            foreach (var disp in fTargets)
+            foreach (var target in fTargets)
             {
                 // Targets are disposed in the order given; if one throws, the rest are skipped.
-                disp.Dispose();
+                target.Dispose();
             }
 
             // Clearing the array makes later calls return at the null check, so each target is
