@@ -71,11 +71,11 @@ namespace Twaddle.Common.Utilities
                     }
                     else if (c == '%' && n + 2 < value.Length)
                     {
-                        string str = string.Format("{0}{1}", value[n + 1], value[n + 2]);
+                        string hex = string.Format("{0}{1}", value[n + 1], value[n + 2]);
 
                         try
                         {
-                            byte val = byte.Parse(str, System.Globalization.NumberStyles.HexNumber);
+                            byte val = byte.Parse(hex, System.Globalization.NumberStyles.HexNumber);
                             memStream.WriteByte(val);
                             n += 2;
                         }
