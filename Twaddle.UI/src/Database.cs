@@ -294,7 +294,7 @@ namespace Twaddle.UI
 		/// </summary>
 		public static IDbConnection Connection()
 		{
-			var connection   = new SQLiteConnection(kConnection);
+			var connection = new SQLiteConnection(kConnection);
 			SetPragmas(connection);
 
 			return connection;
