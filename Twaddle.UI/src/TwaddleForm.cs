@@ -442,6 +442,7 @@ namespace Twaddle.UI
             this.fHideLabelTimer.Enabled = false;
             this.ucFloatingLabel.Text = label;
             this.ucFloatingLabel.Visible = true;
+            this.ucFloatingLabel.BringToFront();
             this.fHideLabelTimer.Enabled = true;
          }
       }
@@ -449,6 +450,9 @@ namespace Twaddle.UI
       private void fHideLabelTimer_Tick(object sender, EventArgs e)
       {
          this.ucFloatingLabel.Visible = false;
+         // Behind the views while hidden, since under Mono a press that ends a menu bar's
+         // tracking goes to the first child whose bounds hold it, shown or hidden.
+         this.ucFloatingLabel.SendToBack();
          // The timer is one-shot in effect. It stops after hiding the label and is restarted by
          // the next hover or switch.
          this.fHideLabelTimer.Enabled = false;
@@ -675,6 +679,7 @@ namespace Twaddle.UI
             this.fHideLabelTimer.Enabled = false;
             this.ucFloatingLabel.Text = formName;
             this.ucFloatingLabel.Visible = true;
+            this.ucFloatingLabel.BringToFront();
             this.fHideLabelTimer.Enabled = true;
 
             this.ucIconBar.Refresh();

@@ -85,11 +85,12 @@ namespace Twaddle.Plugin.Basic.DirectMessagesFormControl
 
 			InitializeComponent();
 			
-			// The received list is the starting view; menu checks, visibility and fCurrentControl
-			// are kept in step here and in SwitchView.
+			// The received list is the starting view; menu checks, visibility, the list in front
+			// and fCurrentControl are kept in step here and in SwitchView.
 			fCurrentControl = fReceivedDMs;
       fReceivedDMs.Visible = true;
       fSentDMs.Visible = false;
+      fReceivedDMs.BringToFront();
       
 			fMenuSent.Text = "Sent";
 			fMenuSent.Enabled = true;
@@ -451,6 +452,8 @@ namespace Twaddle.Plugin.Basic.DirectMessagesFormControl
 				
 				fMenuSent.Checked = view == fSentDMs;
 				fSentDMs.Visible = fMenuSent.Checked;
+				// In front of the hidden list, as BaseTwaddleFormControl.Activate puts a view.
+				view.BringToFront();
 				fCurrentControl = view;
 				
 				// Showing or leaving the sent list changes whether the fast pending redraw rate

@@ -16,6 +16,7 @@ using Twaddle.UI.Controls.Settings;
 using Twaddle.UI.MiniDI;
 using Twaddle.UI.Utilities;
 using Xunit;
+using static Twaddle.Tests.Configuration.SettingsForm;
 
 namespace Twaddle.Tests.Menus
 {
@@ -161,6 +162,59 @@ namespace Twaddle.Tests.Menus
 			Assert.Equal(new[] { "Block / Unblock bob...", "Copy", "Copy http://example.org/other", "Follow / Unfollow bob...",
 				"Open http://example.org/other", "Reply All...", "Reply...", "Report bob for spam...", "Send Message...",
 				"View Conversation..." }, Texts(Factory.Items(MenuLocation.Both, other)));
+		}
+
+		/// <summary>
+		/// Under Mono a press that ends the menu bar's tracking goes to the first child of the main
+		/// form whose bounds hold it, shown or hidden. Once a view is chosen on the icon bar, or
+		/// Sent or Received in direct messages, a press where the view's floating name is reaches
+		/// the name while it shows, and the list shown once it has gone.
+		/// </summary>
+		[Fact]
+		public void APressThatEndsTheMenuBarsTrackingReachesTheListShown()
+		{
+			Twaddle.UI.TwaddleForm form = fProgram.Form;
+			IconBar bar = Find<IconBar>(form, "ucIconBar");
+			Control label = Find<FloatingLabel>(form, "ucFloatingLabel");
+			BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+			List<string> missed = new List<string>();
+			Func<Control> pressed = () => (Control)typeof(Control).GetMethod("GetRealChildAtPoint", hidden).Invoke(form,
+				new object[] { label.Parent.PointToScreen(new Point(label.Left + label.Width / 2, label.Top + label.Height / 2)) });
+			Action<IFormControl> press = view =>
+			{
+				Control name = pressed();
+				if (label.Visible && name != label && !label.Contains(name))
+				{
+					missed.Add(view.DisplayName + " behind its name");
+				}
+				typeof(Twaddle.UI.TwaddleForm).GetMethod("fHideLabelTimer_Tick", hidden).Invoke(form, new object[] { null, EventArgs.Empty });
+				Control list = pressed();
+				if (!(list is StatusListBox && list.Visible && list.Parent == view.UserControl))
+				{
+					missed.Add(view.DisplayName);
+				}
+			};
+			Plugins.OnUIThread(() =>
+			{
+				for (int i = 0; i < bar.CountItems(); i++)
+				{
+					RelatedIconBarItem<IFormControl> item = bar.ItemAt(i) as RelatedIconBarItem<IFormControl>;
+					if (item != null)
+					{
+						typeof(Twaddle.UI.TwaddleForm).GetMethod("ucIconBar_SelectedItemChanged", hidden).Invoke(form, new object[] { bar, item });
+						press(item.Tag);
+						ICollection<MenuItem> options = item.Tag.RightSoftKeyMenuItems();
+						if (Texts(options).Contains("Sent"))
+						{
+							Entry(options, "Sent").PerformClick();
+							press(item.Tag);
+							Entry(options, "Received").PerformClick();
+							press(item.Tag);
+						}
+					}
+				}
+			});
+			Assert.Empty(missed);
 		}
 
 		/// <summary>

@@ -317,6 +317,9 @@ namespace Twaddle.Common.UI
             if(!applicationWide)
             {
                 this.Visible = true;
+                // Under Mono a press that ends a menu bar's tracking goes to the first child whose
+                // bounds hold it, shown or hidden, so the view shown stands in front of the others.
+                this.BringToFront();
             }
             fVisible = true;
 
