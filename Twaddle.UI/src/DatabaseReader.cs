@@ -33,15 +33,6 @@ namespace Twaddle.UI
             fReader = reader;
         }
 
-        /// <summary>
-        /// The finalizer releases nothing: the reader, command and connection it holds may already
-        /// be finalized, so an abandoned reader leaves them to their own clean-up.
-        /// </summary>
-        ~DatabaseReader()
-        {
-            Dispose(false);
-        }
-
         #region IDataReader Members
 
         public void Close()
@@ -93,8 +84,6 @@ namespace Twaddle.UI
         public void Dispose()
         {
           Dispose(true);
-          // Suppressing finalization spares the finalizer, which releases nothing, a needless run.
-          GC.SuppressFinalize(this);
         }
 
         #endregion
@@ -225,13 +214,12 @@ namespace Twaddle.UI
         }
 
         /// <summary>
-        /// Called from Dispose, the reader goes first, then the command and connection as their
-        /// flags allow; called from the finalizer, nothing is touched.
+        /// The reader goes first, then the command and connection as their flags allow. There is
+        /// no finalizer: the reader, command and connection it holds may already be finalized, so
+        /// an abandoned reader leaves them to their own clean-up.
         /// </summary>
         void Dispose(bool disposing)
         {
-          if(!disposing)
-            return;
           fReader.Dispose();
           if(fDisposeCommand)
             fCommand.Dispose();
